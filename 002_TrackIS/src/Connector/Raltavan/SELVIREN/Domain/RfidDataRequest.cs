@@ -1,0 +1,7 @@
+namespace TrackIS.Connector.Raltavan.SELVIREN.Domain
+{
+	public class RfidDataRequest
+	{
+		public string rfid;		
+	}
+}

@@ -1,0 +1,7 @@
+namespace TrackIS.SharedProperties.Communication.Request
+{
+    public class GetMenuRequest
+    {
+        public int worker_id;
+    }
+}

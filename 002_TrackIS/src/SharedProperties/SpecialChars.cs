@@ -1,0 +1,7 @@
+namespace TrackIS.SharedProperties
+{
+    public class SpecialChars
+    {
+        public static char EOT = '\u0003';
+    }
+}

@@ -1,0 +1,12 @@
+namespace TrackIS.SharedProperties
+{
+    public class WCFIPAndPort
+    {
+        private int port;
+        private string iP;
+
+
+        public int Port { get => port; set => port = value; }
+        public string IP { get => iP; set => iP = value; }
+    }
+}

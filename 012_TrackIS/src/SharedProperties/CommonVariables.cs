@@ -1,0 +1,10 @@
+namespace TrackIS.SharedProperties
+{
+    public class CommonVariables
+    {
+        public static string ProgramVersion;
+        public static int ActiveLicences { get; internal set; }
+        public static string AggregatorHostName { get; internal set; }
+        public static string ConnectionString;
+    }
+}

@@ -1,0 +1,16 @@
+using Microsoft.AspNetCore.Mvc;
+using TrackIS.Service.Diagnostics.DiagnosticTools;
+
+
+namespace TrackIS.Service.Communication
+{
+    [Route("TrackIS_Service/[controller]")]
+    public class StopDiagnosticsController : ControllerBase
+    {
+        [HttpGet]
+        public bool GetValue()
+        {
+            return Diagnostic.StopDiagnostics();
+        }
+    }
+}

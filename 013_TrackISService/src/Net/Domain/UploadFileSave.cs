@@ -1,0 +1,12 @@
+using System.IO.Compression;
+
+namespace TrackIS.Service.Net.Domain
+{
+    internal class UploadFileSave
+    {
+        public UploadFileSave()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Text.Json.Serialization;
+
+namespace RenvoMex.SharedMethods.Domain.Communication.Request
+{
+    /// <summary>
+    /// A URL with its HTML content.
+    /// </summary>
+    public class StoreWebQueryRequest
+    {
+        public string url { get; set; }
+        public string html { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace RenvoMex.SharedMethods.Interfaces
+{
+    /// <summary>
+    /// Starts and stops a service's worker threads.
+    /// </summary>
+    public interface IThreadController
+    {
+        void StartThreads();
+        void StopThreads();
+    }
+}

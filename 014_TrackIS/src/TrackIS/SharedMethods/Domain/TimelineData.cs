@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace TrackIS.SharedMethods.Domain
+{
+    public class TimelineData
+    {
+        public List<string> Timestamps { get; set; }
+        public int Count { get; set; }
+    }
+}
