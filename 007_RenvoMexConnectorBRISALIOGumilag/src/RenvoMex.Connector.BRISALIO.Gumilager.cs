@@ -3,19 +3,18 @@ using System.Data;
 using System.Runtime.CompilerServices;
 using System.Security.AccessControl;
 using S7.Net;
-using S7.Net.Types;
 using System.Net.NetworkInformation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using RenvoMex.Connector.Processi.BRISALIO;
-using RenvoMex.SharedMethods;
-using RenvoMex.SharedMethods.Domain;
-using RenvoMex.SharedMethods.Domain.Siemens;
+using TrackIS.Connector.Jalrofen.BRISALIO;
+using TrackIS.SharedMethods;
+using TrackIS.SharedMethods.Domain;
+using TrackIS.SharedMethods.Domain.Siemens;
 using Serilog.Events;
 
-namespace RenvoMex.Connector.BRISALIO.Gumilager
+namespace TrackIS.Connector.BRISALIO.Gumilager
 {
     public class GumilagerBrezice
     {

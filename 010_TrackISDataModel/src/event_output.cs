@@ -48,6 +48,14 @@ namespace TrackIS.DataModel
         public int id_web_event_request_type { get; set; }
         public string web_event_headers_keys { get; set; }
         public string web_event_headers_values { get; set; }
+        public Nullable<int> id_read_point_event { get; set; }
+        public Nullable<bool> active { get; set; }
+        public Nullable<bool> process_single_execution { get; set; }
+        public Nullable<int> plugin_id { get; set; }
+        /// <summary>
+        /// Not a table column: it names, in memory only, what triggered the current dispatch.
+        /// </summary>
+        public string TriggerSource { get; set; }
     
         public virtual output_event_type output_event_type { get; set; }
         public virtual System.Collections.ObjectModel.ObservableCollection<read_point_events> read_point_events { get; set; }

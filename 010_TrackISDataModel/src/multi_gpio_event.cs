@@ -17,6 +17,10 @@ namespace TrackIS.DataModel
         public string condition { get; set; }
         public Nullable<int> event_input_id { get; set; }
         public Nullable<int> event_output_id { get; set; }
+        /// <summary>
+        /// Not a table column: it lives only in memory and is false for every row read.
+        /// </summary>
+        public bool ended { get; set; }
     
         public virtual event_input event_input { get; set; }
         public virtual event_output event_output { get; set; }

@@ -29,6 +29,7 @@ namespace TrackIS.DataModel
         public Nullable<int> port { get; set; }
         public bool rfid_fast_rf_mode { get; set; }
         public bool rfid_state_aware_singulation { get; set; }
+        public Nullable<int> tag_stop_delay { get; set; }
     
         public virtual System.Collections.ObjectModel.ObservableCollection<read_point> read_point { get; set; }
         public virtual System.Collections.ObjectModel.ObservableCollection<reader_io> reader_io { get; set; }

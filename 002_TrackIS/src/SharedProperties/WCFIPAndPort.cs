@@ -1,4 +1,4 @@
-namespace TrackIS.SharedProperties
+namespace TrackIS.SharedMethods
 {
     public class WCFIPAndPort
     {

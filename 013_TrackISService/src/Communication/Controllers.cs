@@ -9,10 +9,8 @@ using System.Text.Json;
 using TrackIS.Service;
 using TrackIS.Service.Net;
 using TrackIS.Service.Net.Domain;
-using TrackIS.Service.Net.Domain.DataTransferObjects;
 using TrackIS.Service.Plugins;
 using TrackIS.SharedMethods;
-using TrackIS.SharedMethods.DataExchange;
 using TrackIS.SharedMethods.Domain.Attributes;
 
 namespace TrackIS.Service.Communication

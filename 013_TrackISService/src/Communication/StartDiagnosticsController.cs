@@ -1,5 +1,5 @@
 using Microsoft.AspNetCore.Mvc;
-using TrackIS.Service.Diagnostics.DiagnosticTools;
+using static TrackIS.Service.Diagnostics.DiagnosticTools;
 
 namespace TrackIS.Service.Communication
 {

@@ -1,4 +1,3 @@
-using ReadPointSpecificIO;
 using Serilog.Events;
 using Symbol.RFID3;
 using System;
@@ -6,10 +5,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 using TrackIS.Service.CustomEventArgs;
-using TrackIS.Service.DataModel;
 using TrackIS.Service.Net;
 using TrackIS.SharedMethods;
-using static TrackIS.Service.CustomEventArgs.TagChangeEventArgs;
 using System.Linq;
 
 namespace TrackIS.Service.Domain

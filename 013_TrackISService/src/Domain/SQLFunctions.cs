@@ -451,14 +451,14 @@ namespace TrackIS.Service.Domain
                         {
                             rfidItemList.Add(new RfidItem
                             (
-                                tagId: rfidTag, tagValue: rfid.name
+                                epc: rfidTag, productName: rfid.name
                             ));
                         }
                         else
                         {
                             rfidItemList.Add(new RfidItem
                             (
-                                tagId: rfidTag, tagValue: null
+                                epc: rfidTag, productName: null
                             ));
                         }
 

@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.OpenApi.Models;
 using Newtonsoft.Json;
-using ReaderB;
 using Serilog;
 using Serilog.Events;
 using Serilog.Sinks.MSSqlServer;
@@ -13,7 +12,6 @@ using System.ServiceProcess;
 using TrackIS.DataModel;
 using TrackIS.Service.CustomEventArgs;
 using TrackIS.Service.Domain;
-using TrackIS.Service.Net.Controllers;
 using TrackIS.Service.Net.Domain;
 using TrackIS.SharedMethods;
 using S7.Net;
@@ -26,7 +24,6 @@ using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using System.Threading.Channels;
 using System.Text.Json;
-using TrackIS.SharedMethods.Communicators;
 using static TrackIS.Service.Domain.RFIDReadDataStorage;
 using System.Net.NetworkInformation;
 using System.Text.Json.Nodes;
@@ -34,13 +31,9 @@ using System.Text.Json.Serialization.Metadata;
 using System.Threading.RateLimiting;
 using Microsoft.Extensions.Localization;
 using Opc.Ua;
-using System.Management;
 using System.Security.Cryptography;
 using System.Text.Json.Serialization;
-using TrackIS.Connector.BRISALIO.Qualenix.Gate.Net;
 using TrackIS.Connector.Jalrofen.BRISALIO.Net;
-using TrackIS.Plugin.Raltavan.SELVIREN;
-using TrackIS.Connector.BRISALIO.KTL.Alnoro.Net;
 using TrackIS.Connector.BRISALIO.Pralnica.In.Prese.Net;
 using TrackIS.Connector.BRISALIO.PralnaLinija.Torronix;
 
@@ -231,8 +224,8 @@ namespace TrackIS.Service.Net
                         .ToDictionary(g => g.Key, g => g.First().readPointName ?? "");
                 }
 
-                _webEventBroadcaster.Broadcast(new WebEventEntry(DateTime.Now, readPointName, "NO READ", "[]", source: triggerSource,
-                    readPointId: idReadPoint, readerHostName: readerHostName, diagnostics: diag));
+                _webEventBroadcaster.Broadcast(new WebEventEntry(DateTime.Now, readPointName, "NO READ", "[]", TriggerSource: triggerSource,
+                    ReadPointId: idReadPoint, ReaderHostName: readerHostName, DiagnosticsReport: diag));
             }
             catch (Exception ex)
             {
@@ -358,6 +351,59 @@ namespace TrackIS.Service.Net
 
                 // Called once per client iteration, matching the hit-count handler.
                 RemoveUnresponsiveClients(unresponsiveURIs);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Entry point: reads the settings, then hosts the service (a Windows service there, a console
+    /// host elsewhere) with its REST controllers, Swagger and the MCP tools on ServiceIP:ServicePort.
+    /// </summary>
+    public class Program
+    {
+        internal static TrackISWindowsService _trackIsService;
+
+        public static void Main(string[] args)
+        {
+            TrackISWindowsService.LoadServiceSettings();
+            DbProviderFactories.RegisterFactory("System.Data.SqlClient", SqlClientFactory.Instance);
+
+            ColumnOptions columnOptions = new ColumnOptions();
+            columnOptions.Store.Remove(StandardColumn.Properties);
+            columnOptions.Store.Remove(StandardColumn.MessageTemplate);
+            Log.Logger = new LoggerConfiguration()
+                .MinimumLevel.Information()
+                .WriteTo.MSSqlServer(CommonVariables.Instance.ConnectionString, new MSSqlServerSinkOptions { TableName = "system_log", AutoCreateSqlTable = true }, columnOptions: columnOptions)
+                .CreateLogger();
+
+            _trackIsService = new TrackISWindowsService();
+
+            WebApplicationBuilder builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
+            builder.Host.UseWindowsService();
+            builder.Host.UseSerilog();
+            builder.WebHost.ConfigureKestrel(options => options.Listen(IPAddress.Parse(CommonVariables.Instance.ServiceIP), CommonVariables.Instance.ServicePort));
+            builder.Services.AddControllers().AddJsonOptions(options => options.JsonSerializerOptions.IncludeFields = true);
+            builder.Services.AddSwaggerGen(options =>
+            {
+                options.SwaggerDoc("v1", new OpenApiInfo { Title = "TrackIS Service", Version = "v1" });
+                options.DocumentFilter<TrackIS.Service.Net.Communication.HideInSwaggerDocumentFilter>();
+            });
+            builder.Services.AddMcpServer().WithHttpTransport().WithTools<TrackIS.Service.Net.Communication.McpTools.SystemLogTool>();
+            builder.Services.AddHostedService(_ => _trackIsService);
+
+            WebApplication app = builder.Build();
+            app.UseSwagger();
+            app.UseSwaggerUI();
+            app.MapControllers();
+            app.MapMcp("/mcp");
+
+            try
+            {
+                app.Run();
+            }
+            finally
+            {
+                Log.CloseAndFlush();
             }
         }
     }

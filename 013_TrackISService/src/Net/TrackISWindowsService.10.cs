@@ -9,7 +9,7 @@ using TrackIS.SharedMethods;
 using TrackIS.SharedMethods.Domain;
 using TrackIS.SharedMethods.Domain.Siemens;
 using TrackIS.Service.Net.Domain;
-using TrackIS.Service.Net.Domain.ZebraFSCameraStorage;
+using static TrackIS.Service.Net.Domain.ZebraFSCameraStorage;
 using Microsoft.Extensions.Hosting;
 using Serilog.Events;
 using Symbol.RFID3;
@@ -358,13 +358,6 @@ namespace TrackIS.Service.Net
             public ReaderInitializer ReaderInitializer;
 
             internal void RunSiemensPolling() => ReaderInitializer.Service.SiemensPollingLoop(siemensEvents);
-        }
-
-        public enum EventStatus
-        {
-            Negative,
-            Positive,
-            MixedForbiden
         }
     }
 

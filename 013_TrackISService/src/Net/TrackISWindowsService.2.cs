@@ -3,8 +3,7 @@ using Newtonsoft.Json;
 using Opc.Ua.Client;
 using S7.Net;
 using Symbol.RFID3;
-using Symbol.RFID3.Events;
-using Symbol.RFID3.Host;
+using static Symbol.RFID3.Events;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -22,7 +21,6 @@ using TrackIS.Connector.Jalrofen.BRISALIO.Net;
 using TrackIS.Connector.BRISALIO.Pralnica.In.Prese.Net;
 using TrackIS.Connector.Qualenix.Gate;
 using TrackIS.DataModel;
-using TrackIS.Plugin.Raltavan.SELVIREN;
 using TrackIS.Service.Domain;
 using TrackIS.SharedMethods;
 
@@ -165,11 +163,11 @@ namespace TrackIS.Service.Net
                         _readerRFIDSettings.TryGetValue(rfidReaderObject.HostName, out var settings);
                         RFIDFunctions.startReadOperation(
                             rfidReaderObject,
-                            settings.isEnabled,
-                            settings.isTrigger,
-                            settings.power,
-                            settings.settings,
-                            settings.antenna);
+                            settings.fastMode,
+                            settings.rfState,
+                            settings.antDwell,
+                            settings.antPowerIdx,
+                            settings.configuredPorts);
                     }
 
                     List<String> result = new List<String>();
@@ -230,7 +228,7 @@ namespace TrackIS.Service.Net
                                         if (_events.event_input.multi_gpio_event.Where(_multiConditionEvent => !_multiConditionEvent.ended).All(
                                             _multiConditionEvent =>
                                             {
-                                                bool ioValue = (bool)_multiConditionEvent.value;
+                                                bool ioValue = Convert.ToInt32(_multiConditionEvent.value) == 1;
 
                                                 bool ret = (ioValue == e.StatusEventData.GPIEventData.GPIPortState);
 
@@ -267,7 +265,7 @@ namespace TrackIS.Service.Net
                                         // throws on the cast.
                                         if (_events.event_input.multi_gpio_event.All(_multiConditionEvent =>
                                         {
-                                            bool ioValue = (bool)_multiConditionEvent.value;
+                                            bool ioValue = Convert.ToInt32(_multiConditionEvent.value) == 1;
 
                                             return (ioValue == e.StatusEventData.GPIEventData.GPIPortState);
 

@@ -10,7 +10,7 @@ using Symbol.RFID3;
 using TrackIS.DataModel;
 using TrackIS.SharedMethods;
 using TrackIS.SharedMethods.Domain.Siemens;
-using TrackIS.Service.Net.Domain.DatabaseEventInputStorage;
+using static TrackIS.Service.Net.Domain.DatabaseEventInputStorage;
 
 namespace TrackIS.Service.Net
 {

@@ -10,37 +10,21 @@ using Microsoft.Extensions.FileProviders;
 using Symbol.RFID3;
 using TrackIS.DataModel;
 using TrackIS.Service.Domain;
-using TrackIS.Service.Domain.RFIDReadDataStorage;
-using TrackIS.Service.Middleware;
-using TrackIS.Service.MVC;
+using static TrackIS.Service.Domain.RFIDReadDataStorage;
 using TrackIS.Service.Net.Domain;
-using TrackIS.Service.Net.Domain.CameraPollingStorage;
-using TrackIS.Service.Net.Domain.ZebraFSCameraStorage;
+using static TrackIS.Service.Net.Domain.ZebraFSCameraStorage;
 using TrackIS.Service.PollingThreadController;
 using TrackIS.Service.Plugins;
-using TrackIS.Service.Workers;
-using TrackIS.Service.Workers.TOTE;
 using TrackIS.SharedMethods;
 using TrackIS.SharedMethods.Domain.Siemens;
-using TrackIS.SharedMethods.Reader;
-using TrackIS.SharedMethods.RestRequests;
-using TrackIS.SharedMethods.Interface;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Opc.Ua;
 using Opc.Ua.Client;
-using Opc.Ua.Configuration;
 using Quickstarts;
 using Quickstarts.ReferenceClient;
 using S7.Net;
-using TrackIS.Connector.BRISALIO.PralnaLinija.Torronix.Choose;
-using TrackIS.Connector.Tire_Transport_Inform;
-using TrackIS.Service.Domain.Dashboard;
-using TrackIS.Service.Workers.Program_to_climate;
-using TrackIS.SharedMethods.Camera;
-using TrackIS.Service.Net.Services;
 using Serilog.Events;
-using TrackIS.Plugin.Raltavan.SELVIREN.Plugin;
 using TrackIS.Service.Net;
 using TrackISWindowsService = TrackIS.Service.Net.TrackISWindowsService;
 using Microsoft.Extensions.Primitives;
@@ -52,8 +36,8 @@ namespace TrackIS.Service.Net
     {
         private static Opc.Ua.Client.ReverseConnectManager reverseConnectManager = null;
         public static Dictionary<int, UAClient> UAClientList = new Dictionary<int, UAClient>();
-        private static List<Uri> _trackISManagerActiveRESTConnections = new();
-        private static ConcurrentDictionary<string, int> _trackISMonitorActiveRESTConnections = new();
+        public static List<Uri> trackISManagerActiveRESTConnections = new();
+        public static ConcurrentDictionary<string, int> trackISMonitorActiveRESTConnections = new();
         private static ConcurrentDictionary<Uri, DateTime> _managerFirstFailure = new ConcurrentDictionary<Uri, DateTime>();
         /// <summary>
         /// Manager REST connections that fail are kept until one minute has passed since their
@@ -62,7 +46,7 @@ namespace TrackIS.Service.Net
         private static readonly TimeSpan _managerGracePeriod = TimeSpan.FromMinutes(1); // Custom grace period
 
         public static List<RFIDReader> RFIDReaders = new();
-        private static Dictionary<string, (bool rfidSearchMode, bool rfidSessionMode, ushort rfidTriggerTime, Dictionary<int, ushort> antennaPower, HashSet<int> disabledAntennas)> _readerRFIDSettings = new();
+        private static Dictionary<string, (bool fastMode, bool rfState, ushort antDwell, Dictionary<int, ushort> antPowerIdx, HashSet<int> configuredPorts)> _readerRFIDSettings = new();
         private static Dictionary<string, Dictionary<int, int>> _readerReadPointReadsPerSec = new();
         public static readonly object synchronization_locker = new object();
         public static readonly object synchronization_locker_for_manager_clients = new object();

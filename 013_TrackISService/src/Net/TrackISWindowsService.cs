@@ -2,7 +2,6 @@ using Microsoft.Extensions.Hosting;
 using Newtonsoft.Json.Linq;
 using Opc.Ua;
 using Opc.Ua.Client;
-using Opc.Ua.Configuration;
 using S7.Net;
 using Serilog;
 using Symbol.RFID3;
@@ -14,9 +13,7 @@ using System.Text.Json;
 using System.Text.RegularExpressions;
 using TrackIS.DataModel;
 using TrackIS.Service.Domain;
-using TrackIS.Service.Helpers;
 using TrackIS.Service.Net.Domain;
-using TrackIS.Service.Net.Helpers;
 using TrackIS.Service.Plugins;
 using TrackIS.SharedMethods;
 
@@ -171,7 +168,7 @@ namespace TrackIS.Service.Net
                     SharedFunctions.GetCurrentMethod(),
                     $"Reader {reader.HostName}: skipping EPC prefilters — {prefixes.Count} minimal prefixes (from {allEpcs.Count} tags) exceeds limit of {100}.",
                     CommonVariables.Instance.ProgramVersion,
-                    teznost: Serilog.Events.LogEventLevel.Warning);
+                    logEventLevel: Serilog.Events.LogEventLevel.Warning);
                 return;
             }
 
@@ -309,7 +306,7 @@ namespace TrackIS.Service.Net
                         if (!RFIDReadDataStorageObject.storage[readPointId].IsDataCollectionTriggered())
                         {
                             // -1 marks a trigger that did not come from a configured input event.
-                            RFIDReadDataStorageObject.storage[readPointId].TriggerDataCollection(true, value: -1);
+                            RFIDReadDataStorageObject.storage[readPointId].TriggerDataCollection(true, _sourceInputTriggerId: -1);
                         }
 
                         //Sleep for the time we need
@@ -319,7 +316,7 @@ namespace TrackIS.Service.Net
                         // timer or another trigger, so it is only stopped if still running.
                         if (RFIDReadDataStorageObject.storage[readPointId].IsDataCollectionTriggered())
                         {
-                            RFIDReadDataStorageObject.storage[readPointId].TriggerDataCollection(false, value: -1);
+                            RFIDReadDataStorageObject.storage[readPointId].TriggerDataCollection(false, _sourceInputTriggerId: -1);
                         }
                     }
                     catch (Exception ex)

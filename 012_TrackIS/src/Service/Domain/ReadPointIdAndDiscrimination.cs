@@ -8,6 +8,7 @@ namespace TrackIS.Service.Domain
         public int? antennaPhysicalPort;
         public string hostName;
         public int readPointId;
+        public string readPointName;
         public bool discrimanate;
     }
 }

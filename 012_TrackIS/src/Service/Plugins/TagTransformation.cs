@@ -1,8 +1,5 @@
 using Symbol.RFID3;
 using System;
-using System.Runtime.Remoting.Messaging;
-using TrackIS.Plugins.Raltavan;
-using TrackIS.SharedProperties;
 
 namespace TrackIS.Service.Plugins
 {

@@ -1,4 +1,4 @@
-namespace RenvoMex.SharedMethods
+namespace TrackIS.SharedMethods
 {
     /// <summary>
     /// Name and numeric id pair for a property; neither value is validated.

@@ -2,7 +2,7 @@ using System;
 using System.Security.Cryptography;
 using System.Text.Json;
 
-namespace RenvoMex.SharedMethods
+namespace TrackIS.SharedMethods
 {
     /// <summary>
     /// Shared constant strings.
@@ -76,7 +76,15 @@ namespace RenvoMex.SharedMethods
     {
         Connected = 1,
         Disconnected = 2,
-        Offline = 3
+        Offline = 3,
+        // The names the service's diagnostics and reader watchdog use for the same states.
+        connected = Connected,
+        disconnected = Disconnected,
+        LIVE = Connected,
+        DEAD = Disconnected,
+        OFFLINE = Offline,
+        DEREGISTERED = 4,
+        CONNECTION_LOST = 5
     }
 
     /// <summary>

@@ -2,13 +2,13 @@ using System;
 using Microsoft.Data.SqlClient;
 using System.Linq;
 
-namespace RenvoMex.SharedMethods
+namespace TrackIS.SharedMethods
 {
     /// <summary>
     /// Static helpers that read typed values from a SqlDataReader row by column name, returning a
     /// default instead of throwing when the column is missing or holds DBNull.
     /// </summary>
-    public class DbCommHelper
+    public static class DbCommHelper
     {
         /// <summary>
         /// Sentinel returned by GetIntFromReader when no value is present; callers such as
@@ -16,7 +16,7 @@ namespace RenvoMex.SharedMethods
         /// indistinguishable from "no value".
         /// </summary>
         public const int NULL_INT = -1;
-        public static string GetStringFromReader(SqlDataReader reader, string columnName)
+        public static string GetStringFromReader(this SqlDataReader reader, string columnName)
         {
             // A column absent from the result set yields null rather than an
             // IndexOutOfRangeException, so one helper can serve queries with differing column
@@ -27,7 +27,7 @@ namespace RenvoMex.SharedMethods
                 return null;
         }
 
-        public static decimal? GetDecimalNullableFromReader(SqlDataReader reader, string columnName)
+        public static decimal? GetDecimalNullableFromReader(this SqlDataReader reader, string columnName)
         {
             if (ColumnExists(reader, columnName))
                 return (reader[columnName] != null && reader[columnName] != System.DBNull.Value) ? Convert.ToDecimal(reader[columnName]) : (decimal?)null;
@@ -35,14 +35,14 @@ namespace RenvoMex.SharedMethods
                 return null;
         }
 
-        public static decimal GetDecimalFromReader(SqlDataReader reader, string columnName)
+        public static decimal GetDecimalFromReader(this SqlDataReader reader, string columnName)
         {
             // Missing or NULL columns become 0m, so a stored zero and an absent value look the
             // same to the caller.
             return DbCommHelper.GetDecimalNullableFromReader(reader, columnName) ?? default(decimal);
         }
 
-        public static decimal GetDecimalFromReader(SqlDataReader reader, string columnName, decimal defValue)
+        public static decimal GetDecimalFromReader(this SqlDataReader reader, string columnName, decimal defValue)
         {
             return DbCommHelper.GetDecimalNullableFromReader(reader, columnName) ?? defValue;
         }
@@ -50,7 +50,7 @@ namespace RenvoMex.SharedMethods
         /// <summary>
         /// True both when the column is DBNull and when the result set has no such column.
         /// </summary>
-        public static bool IsNull(SqlDataReader reader, string columnName)
+        public static bool IsNull(this SqlDataReader reader, string columnName)
         {
             if (ColumnExists(reader, columnName))
                 return !(reader[columnName] != null && reader[columnName] != System.DBNull.Value);
@@ -58,18 +58,18 @@ namespace RenvoMex.SharedMethods
                 return true;
         }
 
-        public static int GetIntFromReader(SqlDataReader reader, string columnName)
+        public static int GetIntFromReader(this SqlDataReader reader, string columnName)
         {
             // Missing or NULL becomes NULL_INT (-1), not 0.
             return DbCommHelper.GetIntNullableFromReader(reader, columnName) ?? NULL_INT;
         }
 
-        public static int GetIntFromReader(SqlDataReader reader, string columnName, int defValue)
+        public static int GetIntFromReader(this SqlDataReader reader, string columnName, int defValue)
         {
             return DbCommHelper.GetIntNullableFromReader(reader, columnName) ?? defValue;
         }
 
-        public static int? GetIntNullableFromReader(SqlDataReader reader, string columnName)
+        public static int? GetIntNullableFromReader(this SqlDataReader reader, string columnName)
         {
             if (ColumnExists(reader, columnName))
                 return (reader[columnName] != null && reader[columnName] != System.DBNull.Value) ? Convert.ToInt32(reader[columnName]) : (int?)null;
@@ -78,7 +78,7 @@ namespace RenvoMex.SharedMethods
         }
 
 
-        public static DateTime? GetDateTimeNullableFromReader(SqlDataReader reader, string columnName)
+        public static DateTime? GetDateTimeNullableFromReader(this SqlDataReader reader, string columnName)
         {
             if (ColumnExists(reader, columnName))
                 return (reader[columnName] != null && reader[columnName] != System.DBNull.Value) ? Convert.ToDateTime(reader[columnName]) : (DateTime?)null;
@@ -86,7 +86,7 @@ namespace RenvoMex.SharedMethods
                 return null;
         }
 
-        public static DateTime GetDateTimeFromReader(SqlDataReader reader, string columnName)
+        public static DateTime GetDateTimeFromReader(this SqlDataReader reader, string columnName)
         {
             var dateTime = GetDateTimeNullableFromReader(reader, columnName);
 
@@ -99,7 +99,7 @@ namespace RenvoMex.SharedMethods
         /// Matches column names case-insensitively by upper-casing both sides; GetSchemaTable is
         /// fetched on every call, so each typed read costs one schema lookup.
         /// </summary>
-        public static bool ColumnExists(SqlDataReader reader, string columnName)
+        public static bool ColumnExists(this SqlDataReader reader, string columnName)
         {
             // A null reader throws here rather than being reported as "column missing".
             if (reader == null)
@@ -109,14 +109,14 @@ namespace RenvoMex.SharedMethods
             return schemaTable.Rows.OfType<System.Data.DataRow>().Any(row => row["ColumnName"].ToString().ToUpper() == columnName.ToUpper());
         }
 
-        public static bool GetBooleanFromReader(SqlDataReader reader, string columnName)
+        public static bool GetBooleanFromReader(this SqlDataReader reader, string columnName)
         {
             // Missing or NULL reads as false.
             bool? value = DbCommHelper.GetBooleanFromReader(reader, columnName, false);
             return value.HasValue && value.Value;
         }
 
-        public static bool? GetBooleanFromReader(SqlDataReader reader, string columnName, bool? defValue)
+        public static bool? GetBooleanFromReader(this SqlDataReader reader, string columnName, bool? defValue)
         {
             if (ColumnExists(reader, columnName))
                 return (reader[columnName] != null && reader[columnName] != System.DBNull.Value) ? Convert.ToBoolean(reader[columnName]) : defValue;

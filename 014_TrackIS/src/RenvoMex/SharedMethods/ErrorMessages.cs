@@ -1,4 +1,4 @@
-namespace RenvoMex.SharedMethods
+namespace TrackIS.SharedMethods
 {
     /// <summary>
     /// Error code strings returned to clients; handheld codes are resolved to text through a

@@ -1,4 +1,4 @@
-namespace RenvoMex.SharedMethods
+namespace TrackIS.SharedMethods
 {
     /// <summary>
     /// Optional product and work order references.

@@ -2,14 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+#if NETFRAMEWORK
 using System.Windows.Forms;
+#endif
 using Serilog.Events;
 using Symbol.RFID3;
-using Symbol.RFID3.Antennas;
-using Symbol.RFID3.PreFilters;
+using static Symbol.RFID3.Antennas;
+using static Symbol.RFID3.PreFilters;
 using System.Threading;
 
-namespace RenvoMex.SharedMethods
+namespace TrackIS.SharedMethods
 {
     /// <summary>
     /// Static helpers that connect Symbol.RFID3 readers, configure antennas, start and stop
@@ -52,7 +54,9 @@ namespace RenvoMex.SharedMethods
         {
             try
             {
+#if NETFRAMEWORK
                 Cursor.Current = Cursors.WaitCursor;
+#endif
                 if (rfidReader != null && rfidReader.IsConnected)
                 {
                     rfidReader.Disconnect();
@@ -69,22 +73,30 @@ namespace RenvoMex.SharedMethods
             }
             catch (OperationFailureException ex)
             {
+#if NETFRAMEWORK
                 Cursor.Current = Cursors.Default;
+#endif
                 throw new System.Exception("Napaka pri povezovanju (OperationFailureException): INFO: $" + ex.Message + " STATUS: " + ex.StatusDescription + "  StackTrace:" + ex.StackTrace);
             }
             catch (EntryPointNotFoundException ex2)
             {
+#if NETFRAMEWORK
                 Cursor.Current = Cursors.Default;
+#endif
                 throw new System.Exception("Napaka pri povezovanju (EntryPointNotFoundException): INFO: $" + ex2.Message + " StackTrace:" + ex2.StackTrace);
             }
             catch (System.Exception ex3)
             {
+#if NETFRAMEWORK
                 Cursor.Current = Cursors.Default;
+#endif
                 throw new System.Exception("Napaka pri povezovanju (System.Exception): INFO: $" + ex3.Message + " StackTrace:" + ex3.StackTrace);
             }
             finally
             {
+#if NETFRAMEWORK
                 Cursor.Current = Cursors.Default;
+#endif
             }
         }
 
@@ -98,7 +110,9 @@ namespace RenvoMex.SharedMethods
             {
                 try
                 {
+#if NETFRAMEWORK
                     Cursor.Current = Cursors.WaitCursor;
+#endif
                     if (rfidReader != null && rfidReader.IsConnected)
                     {
                         rfidReader.Disconnect();
@@ -109,7 +123,9 @@ namespace RenvoMex.SharedMethods
                         rfidReader.TimeoutMilliseconds = motorolaTimeout;
                         rfidReader.HostName = rfidReaderIP;
                         rfidReader.Connect();
+#if NETFRAMEWORK
                         Cursor.Current = Cursors.Default;
+#endif
                         return true;
                     }
                 }
@@ -129,7 +145,9 @@ namespace RenvoMex.SharedMethods
                 // See if user requested cancel.
                 if (cancelationToken.IsCancellationRequested)
                 {  
+#if NETFRAMEWORK
                     Cursor.Current = Cursors.Default;
+#endif
                     return false;
                 }
             }

@@ -1,6 +1,6 @@
 using System;
 
-namespace RenvoMex.SharedMethods
+namespace TrackIS.SharedMethods
 {
     /// <summary>
     /// Snapshot of one reader's connection, GPI input levels and read rate.

@@ -1,4 +1,4 @@
-namespace RenvoMex.SharedMethods
+namespace TrackIS.SharedMethods
 {
     /// <summary>
     /// Simple mutable key/value pair; neither value is validated.

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using static TrackIS.SharedMethods.Domain.ServiceSettings;
 
 namespace TrackIS.SharedMethods
@@ -61,6 +62,11 @@ namespace TrackIS.SharedMethods
         public TrackIS.SharedMethods.Domain.ServiceSettings.Swagger_Settings SwaggerSettings { get; set; }
 
         public bool LogClientMessages { get; set; }
+
+        /// <summary>
+        /// Plugin ids whose output may run only once at a time (process_single_execution).
+        /// </summary>
+        public Dictionary<int, int> AllExclusivePluginIDFrameworkThreads { get; } = new Dictionary<int, int>();
     }
 
 }

@@ -16,8 +16,8 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using System.Data.SqlClient;
-using Symbol.RFID3.GPIs;
-using Symbol.RFID3.GPOs;
+using static Symbol.RFID3.GPIs;
+using static Symbol.RFID3.GPOs;
 using Symbol.RFID3;
 using System.Threading.Tasks;
 
@@ -54,6 +54,14 @@ namespace TrackIS.SharedMethods
             {
                 Debug.WriteLine(serilogEx.Message);
             }
+        }
+
+        /// <summary>
+        /// Logs with the program version from CommonVariables, for callers that don't pass it.
+        /// </summary>
+        public static void LogEvent(string FunctionName, string message, LogEventLevel _Level = LogEventLevel.Information)
+        {
+            LogEvent(FunctionName, message, CommonVariables.Instance.ProgramVersion, _Level);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -8,7 +8,7 @@ using System.Text.Json;
 using System.Text;
 using System.Net;
 using System.Threading.Tasks;
-using TrackIS.SharedProperties;
+using TrackIS.SharedMethods;
 
 namespace TrackIS.Connector.Raltavan.SELVIREN
 {
@@ -31,7 +31,7 @@ namespace TrackIS.Connector.Raltavan.SELVIREN
                 using (HttpClient client = new HttpClient())
                 {
 
-                    System.Configuration.Configuration config = ConfigurationManager.OpenExeConfiguration(Assembly.GetExecutingAssembly().Location);
+                    System.Configuration.Configuration config = System.Configuration.ConfigurationManager.OpenExeConfiguration(Assembly.GetExecutingAssembly().Location);
                     endpoint = config.AppSettings.Settings["PairRfidWithWorkOrder_Endpoint"].Value;
                     if (string.IsNullOrEmpty(endpoint))
                     {
@@ -82,7 +82,7 @@ namespace TrackIS.Connector.Raltavan.SELVIREN
             {
                 //napaka pri izvajanju lkienta
                 string errorMessage = String.Format("TrackIS.Connector.Raltavan.SELVIREN:  {0} v metodi {1}; ENDPOINT:{2}", ex.Message, SharedFunctions.GetCurrentMethod(), endpoint);
-                SharedFunctions.LogEvent(errorMessage, ex, CommonVariables.ProgramVersion, Serilog.Events.LogEventLevel.Error);
+                SharedFunctions.LogEvent(errorMessage, ex, CommonVariables.Instance.ProgramVersion, Serilog.Events.LogEventLevel.Error);
                 return new PairingResponse() { ResultMessage = errorMessage };
             }
 
@@ -104,7 +104,7 @@ namespace TrackIS.Connector.Raltavan.SELVIREN
                 using (HttpClient client = new HttpClient())
                 {
 
-                    System.Configuration.Configuration config = ConfigurationManager.OpenExeConfiguration(Assembly.GetExecutingAssembly().Location);
+                    System.Configuration.Configuration config = System.Configuration.ConfigurationManager.OpenExeConfiguration(Assembly.GetExecutingAssembly().Location);
                     endpoint = config.AppSettings.Settings["NotifyPalletePresentAtGate_Endpoint"].Value;
                     if (string.IsNullOrEmpty(endpoint))
                     {
@@ -148,7 +148,7 @@ namespace TrackIS.Connector.Raltavan.SELVIREN
             {
                 //napaka pri izvajanju lkienta
                 string errorMessage = String.Format("TrackIS.Connector.Raltavan.SELVIREN:  {0} v metodi {1}; ENDPOINT:{2}", ex.Message, SharedFunctions.GetCurrentMethod(), endpoint);
-                SharedFunctions.LogEvent(errorMessage, ex, CommonVariables.ProgramVersion, Serilog.Events.LogEventLevel.Error);
+                SharedFunctions.LogEvent(errorMessage, ex, CommonVariables.Instance.ProgramVersion, Serilog.Events.LogEventLevel.Error);
                 return new PalletePresentResponse() { ResultMessage = errorMessage };
             }
         }

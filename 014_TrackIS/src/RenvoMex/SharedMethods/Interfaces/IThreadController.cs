@@ -1,4 +1,4 @@
-namespace RenvoMex.SharedMethods.Interfaces
+namespace TrackIS.SharedMethods.Interfaces
 {
     /// <summary>
     /// Starts and stops a service's worker threads.

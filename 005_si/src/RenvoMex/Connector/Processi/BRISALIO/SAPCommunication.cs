@@ -1,13 +1,15 @@
 using Microsoft.Extensions.Configuration;
-using si.brisalio.sapp.GETHUM;
-using si.brisalio.sapp.MOVE;
+using si.brisalio.sapq.GETHUM;
+using si.brisalio.sapq.MOVE;
 using System.Globalization;
 using System.Net;
 using System.ServiceModel;
-using RenvoMex.SharedMethods;
-using RenvoMex.SharedMethods.Domain.SAP;
+using System.ServiceModel.Channels;
+using TrackIS.SharedMethods;
+using TrackIS.SharedMethods.Domain.SAP;
+using TrackIS.Connector.Jalrofen.BRISALIO.Net;
 
-namespace RenvoMex.Connector.Processi.BRISALIO
+namespace TrackIS.Connector.Jalrofen.BRISALIO
 {
     public class SAPCommunication
     {
@@ -48,7 +50,7 @@ namespace RenvoMex.Connector.Processi.BRISALIO
                 {
                     EndpointAddress endpointAddress = new EndpointAddress(configuration["RenvoMex_Connector_Processi_BRISALIO_si_brisalio_sapp_GETHUM_PRCSSSFMODEL"]);
 
-                    si.brisalio.sapp.GETHUM._PRCSS_SF_MODELClient client = new si.brisalio.sapp.GETHUM._PRCSS_SF_MODELClient(binding, endpointAddress);
+                    si.brisalio.sapq.GETHUM._PRCSS_SF_MODELClient client = new si.brisalio.sapq.GETHUM._PRCSS_SF_MODELClient(binding, endpointAddress);
 
                     client.ClientCredentials.UserName.UserName = username;
                     client.ClientCredentials.UserName.Password = password;
@@ -57,7 +59,7 @@ namespace RenvoMex.Connector.Processi.BRISALIO
                     cookieContainer.Add(client.Endpoint.Address.Uri, cookie);
                     client.InnerChannel.GetProperty<IHttpCookieContainerManager>().CookieContainer = cookieContainer;
 
-                    var response = await client._PRCSS_SF_GETHUMCONTAINERAsync(new si.brisalio.sapp.GETHUM._PRCSS_SF_GETHUMCONTAINER()
+                    var response = await client._PRCSS_SF_GETHUMCONTAINERAsync(new si.brisalio.sapq.GETHUM._PRCSS_SF_GETHUMCONTAINER()
                     {
                         I_HUMNUMBERIN = "",
                         I_HUMNUMBEREX = roof,
@@ -108,7 +110,7 @@ namespace RenvoMex.Connector.Processi.BRISALIO
             return response_ztpv_ktl_1280;
         }
 
-        public async Task<SAPMoveResponse> RunSAPMoveProcess(string roof, string process, string moveToLoc, string sub_process)
+        public async Task<SAPMoveResponse> RunSAPMoveProcess(string roof, string process, string moveToLoc, string sub_process = "")
         {
             SAPMoveResponse response = new SAPMoveResponse() {E_RESULT_STR = "DUMMY", E_RESULT_NUM = -1 };
 
@@ -126,7 +128,7 @@ namespace RenvoMex.Connector.Processi.BRISALIO
                 {
                     EndpointAddress endpointAddress = new EndpointAddress(configuration["RenvoMex_Connector_Processi_BRISALIO_si_brisalio_sapp_MOVE_PRCSSSFMODEL"]);
 
-                    si.brisalio.sapp.MOVE._PRCSS_SF_PROCESS_01Client client = new si.brisalio.sapp.MOVE._PRCSS_SF_PROCESS_01Client(binding, endpointAddress);
+                    si.brisalio.sapq.MOVE._PRCSS_SF_PROCESS_01Client client = new si.brisalio.sapq.MOVE._PRCSS_SF_PROCESS_01Client(binding, endpointAddress);
 
                     client.ClientCredentials.UserName.UserName = username;
                     client.ClientCredentials.UserName.Password = password;
@@ -135,7 +137,7 @@ namespace RenvoMex.Connector.Processi.BRISALIO
                     cookieContainer.Add(client.Endpoint.Address.Uri, cookie);
                     client.InnerChannel.GetProperty<IHttpCookieContainerManager>().CookieContainer = cookieContainer;
 
-                    si.brisalio.sapp.MOVE._PRCSS_SF_PROCESS_01Response1 return01 = await client._PRCSS_SF_PROCESS_01Async(new si.brisalio.sapp.MOVE._PRCSS_SF_PROCESS_011()
+                    si.brisalio.sapq.MOVE._PRCSS_SF_PROCESS_01Response1 return01 = await client._PRCSS_SF_PROCESS_01Async(new si.brisalio.sapq.MOVE._PRCSS_SF_PROCESS_011()
                     {
                         I_HUMNUMBERIN = "",
                         I_HUMNUMBEREX = roof,
@@ -143,13 +145,13 @@ namespace RenvoMex.Connector.Processi.BRISALIO
                         I_LOC = "",
                         I_ORDERNUM = "",
                         I_PROCESSTYPE = process,
-                        I_LOCTO = "",
+                        I_LOCTO = moveToLoc,
                         I_LOCFROM = ""
                     });
 
                     if(return01._PRCSS_SF_PROCESS_01Response.E_RESULT_NUM == 0 && !String.IsNullOrEmpty(sub_process))
                     {
-                        si.brisalio.sapp.MOVE._PRCSS_SF_PROCESS_01Response1 return02 = await client._PRCSS_SF_PROCESS_01Async(new si.brisalio.sapp.MOVE._PRCSS_SF_PROCESS_011()
+                        si.brisalio.sapq.MOVE._PRCSS_SF_PROCESS_01Response1 return02 = await client._PRCSS_SF_PROCESS_01Async(new si.brisalio.sapq.MOVE._PRCSS_SF_PROCESS_011()
                         {
                             I_HUMNUMBERIN = "",
                             I_HUMNUMBEREX = roof,
@@ -189,7 +191,7 @@ namespace RenvoMex.Connector.Processi.BRISALIO
                         I_LOC = "",
                         I_ORDERNUM = "",
                         I_PROCESSTYPE = process,
-                        I_LOCTO = "",
+                        I_LOCTO = moveToLoc,
                         I_LOCFROM = ""
                     });
 
@@ -233,8 +235,177 @@ namespace RenvoMex.Connector.Processi.BRISALIO
             return response;
         }
 
+        public async Task<MultiHUMReponsePOCO> GetRoofMultiInfo(string roof)
+        {
+            try
+            {
+                si.brisalio.sapq.GETHUM_MultiHU._PRCSS_SF_GETHUMCONTAINER_01Client client = new si.brisalio.sapq.GETHUM_MultiHU._PRCSS_SF_GETHUMCONTAINER_01Client(CreateBinding(), GetEndpointAddress("GETHUM_MultiHU_PRCSSSFGETHUMCONTAINER01"));
+                SetCredentialsAndCookie(client);
+
+                var response = await client._prcss_sfGethumcontainer01Async(new si.brisalio.sapq.GETHUM_MultiHU._prcss_sfGethumcontainer01Request()
+                {
+                    _prcss_sfGethumcontainer01 = new si.brisalio.sapq.GETHUM_MultiHU._prcss_sfGethumcontainer01()
+                    {
+                        IHumnumberex = roof,
+                        IHumnumberin = "",
+                        ILanguage = "",
+                        IProcesstimestamp1 = 0,
+                        IProcesstype = ""
+                    }
+                });
+
+                return SoapResponseMapper.MapFromService(response._prcss_sfGethumcontainer01Response);
+            }
+            catch (Exception exNapaka)
+            {
+                SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(),
+                    string.Format("ERROR:{0} STACK TRACE:{1} ( GetRoofMultiInfo )", exNapaka.Message, exNapaka.StackTrace),
+                    CommonVariables.Instance.ProgramVersion,
+                    Serilog.Events.LogEventLevel.Error);
+
+                return new MultiHUMReponsePOCO() { eOut = new EOut() { EResultNum = -1, EResultStr = exNapaka.Message } };
+            }
+        }
+
+        /// <summary>
+        /// Books a wash step (process type only, no location) with the same SAP process call as a move.
+        /// </summary>
+        public async Task<SAPMoveResponse> RunSAPWashProcess(string roof, string process)
+        {
+            return await RunSAPMoveProcess(roof, process, "");
+        }
+
+        /// <summary>
+        /// Books the press output of one product (HUMOUT): quantity of ident from roof into bin at workcenter.
+        /// </summary>
+        public async Task<HUMOUTResponsePOCO> RunPressOutputProcess(string roof, string ident, string bin, int quantity, string workcenter, string processType)
+        {
+            try
+            {
+                HUMOUTRequestPOCO request = new HUMOUTRequestPOCO() { ILgpla = bin, IMaterial = ident, IQty = quantity, IRoofid = roof, IWerks = workcenter };
+
+                si.brisalio.sapq.HUMOUT._PRCSS_SF_05Client client = new si.brisalio.sapq.HUMOUT._PRCSS_SF_05Client(CreateBinding(), GetEndpointAddress("HUMOUT_PRCSSSF05"));
+                SetCredentialsAndCookie(client);
+
+                var response = await ((si.brisalio.sapq.HUMOUT._PRCSS_SF_05)client)._prcss_sf05Async(new si.brisalio.sapq.HUMOUT._prcss_sf05Request()
+                {
+                    ILgpla = request.ILgpla,
+                    IMaterial = request.IMaterial,
+                    IQty = request.IQty,
+                    IRoofid = request.IRoofid,
+                    IWerks = request.IWerks
+                });
+
+                return new HUMOUTResponsePOCO() { EResultNum = response.EResultNum, EResultStr = response.EResultStr };
+            }
+            catch (Exception exNapaka)
+            {
+                SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(),
+                    string.Format("ERROR:{0} STACK TRACE:{1} ( RunPressOutputProcess {2} )", exNapaka.Message, exNapaka.StackTrace, processType),
+                    CommonVariables.Instance.ProgramVersion,
+                    Serilog.Events.LogEventLevel.Error);
+
+                return new HUMOUTResponsePOCO() { EResultNum = -1, EResultStr = string.Format("Error executing RunPressOutputProcess. ERROR: {0}", exNapaka.Message) };
+            }
+        }
+
+        /// <summary>
+        /// Books the roof onto the stacker of a press input (SF_05_01).
+        /// </summary>
+        public async Task<StackerInputData.PRCSS_SF_05_01Response1> RunStackerInProcess(string roof, string workcenter, string processType)
+        {
+            return await RunStackerProcess(new si.brisalio.saqp.SF_05_01_SVC._PRCSS_SF_05_011()
+            {
+                I_HUMNUMBEREX = roof,
+                I_HUMNUMBERIN = "",
+                I_MATNR = "",
+                I_QTY = 0,
+                I_WORKCENTER = workcenter,
+                I_PROCESSTYPE = processType
+            });
+        }
+
+        /// <summary>
+        /// Books the consumption of amount of ident (ME humnumberin) from the roof on the stacker (SF_05_01).
+        /// </summary>
+        public async Task<StackerInputData.PRCSS_SF_05_01Response1> RunStackerConsProcess(string roof, string ident, int amount, string humnumberin, string processType)
+        {
+            return await RunStackerProcess(new si.brisalio.saqp.SF_05_01_SVC._PRCSS_SF_05_011()
+            {
+                I_HUMNUMBEREX = roof,
+                I_HUMNUMBERIN = humnumberin,
+                I_MATNR = ident,
+                I_QTY = amount,
+                I_WORKCENTER = "",
+                I_PROCESSTYPE = processType
+            });
+        }
+
+        private async Task<StackerInputData.PRCSS_SF_05_01Response1> RunStackerProcess(si.brisalio.saqp.SF_05_01_SVC._PRCSS_SF_05_011 input)
+        {
+            try
+            {
+                si.brisalio.saqp.SF_05_01_SVC._PRCSS_SF_05_01Client client = new si.brisalio.saqp.SF_05_01_SVC._PRCSS_SF_05_01Client(CreateBinding(), GetEndpointAddress("SF_05_01_SVC_PRCSSSF0501"));
+                SetCredentialsAndCookie(client);
+
+                var response = await client._PRCSS_SF_05_01Async(new si.brisalio.saqp.SF_05_01_SVC._PRCSS_SF_05_01Request() { _PRCSS_SF_05_01 = input });
+
+                return new StackerInputData.PRCSS_SF_05_01Response1()
+                {
+                    Response = new StackerInputData.PRCSS_SF_05_01Response()
+                    {
+                        ResultNum = response._PRCSS_SF_05_01Response.RESPONSE.RESULT_NUM,
+                        ResultStr = response._PRCSS_SF_05_01Response.RESPONSE.RESULT_STR
+                    }
+                };
+            }
+            catch (Exception exNapaka)
+            {
+                SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(),
+                    string.Format("ERROR:{0} STACK TRACE:{1} ( {2} )", exNapaka.Message, exNapaka.StackTrace, input.I_PROCESSTYPE),
+                    CommonVariables.Instance.ProgramVersion,
+                    Serilog.Events.LogEventLevel.Error);
+
+                return new StackerInputData.PRCSS_SF_05_01Response1()
+                {
+                    Response = new StackerInputData.PRCSS_SF_05_01Response() { ResultNum = -1, ResultStr = string.Format("Error executing {0}. ERROR: {1}", input.I_PROCESSTYPE, exNapaka.Message) }
+                };
+            }
+        }
+
+        /// <summary>
+        /// Endpoint from appsettings.json: RenvoMex_Connector_Processi_BRISALIO_si_brisalio_{sapp|sapq}_{service}.
+        /// </summary>
+        private EndpointAddress GetEndpointAddress(string service)
+        {
+            var builder = new ConfigurationBuilder().SetBasePath(AppDomain.CurrentDomain.BaseDirectory).AddJsonFile("appsettings.json", optional: true, reloadOnChange: false);
+            IConfigurationRoot configuration = builder.Build();
+
+            return new EndpointAddress(configuration[string.Format("RenvoMex_Connector_Processi_BRISALIO_si_brisalio_{0}_{1}", runInProduction ? "sapp" : "sapq", service)]);
+        }
+
+        private static BasicHttpBinding CreateBinding()
+        {
+            BasicHttpBinding binding = new BasicHttpBinding();
+            binding.AllowCookies = true;
+            binding.Security.Mode = BasicHttpSecurityMode.TransportCredentialOnly;
+            binding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Basic;
+            return binding;
+        }
+
+        private void SetCredentialsAndCookie<TChannel>(ClientBase<TChannel> client) where TChannel : class
+        {
+            client.ClientCredentials.UserName.UserName = username;
+            client.ClientCredentials.UserName.Password = password;
+
+            CookieContainer cookieContainer = new CookieContainer();
+            Cookie cookie = new Cookie(client.Endpoint.Address.Uri.ToString(), "sap-usercontext = sap-client=100");
+            cookieContainer.Add(client.Endpoint.Address.Uri, cookie);
+            client.InnerChannel.GetProperty<IHttpCookieContainerManager>().CookieContainer = cookieContainer;
+        }
+
         #region .: Private Methods :.
-        private static ZTPV_KTL_1280 ParseResponse_ZTPV_KTL_1280_List_Production(si.brisalio.sapp.GETHUM._PRCSS_SF_GETHUMCONTAINERResponse response)
+        private static ZTPV_KTL_1280 ParseResponse_ZTPV_KTL_1280_List_Production(si.brisalio.sapq.GETHUM._PRCSS_SF_GETHUMCONTAINERResponse response)
         {
             ZTPV_KTL_1280 objReturn = new ZTPV_KTL_1280();
 
@@ -255,7 +426,7 @@ namespace RenvoMex.Connector.Processi.BRISALIO
 
         }
 
-        private static ZTPV_KTL_1280 Parse_MATERIAL_ZTPV_KTL_1280_Production(si.brisalio.sapp.GETHUM._PRCSS_SF_OUT baseProperties, si.brisalio.sapp.GETHUM._PRCSS_SF_MATERIAL material)
+        private static ZTPV_KTL_1280 Parse_MATERIAL_ZTPV_KTL_1280_Production(si.brisalio.sapq.GETHUM._PRCSS_SF_OUT baseProperties, si.brisalio.sapq.GETHUM._PRCSS_SF_MATERIAL material)
         {
             ZTPV_KTL_1280 objReturn = new ZTPV_KTL_1280();
 
@@ -292,11 +463,11 @@ namespace RenvoMex.Connector.Processi.BRISALIO
 
                 if (material.CLASS001 != null)
                 {
-                    foreach(si.brisalio.sapp.GETHUM._PRCSS_SF_MAT_CLASS_001 c in material.CLASS001)
+                    foreach(si.brisalio.sapq.GETHUM._PRCSS_SF_MAT_CLASS_001 c in material.CLASS001)
                     {
                         if (c.NAME == "ZTPV_KTL_1280")
                         {
-                            foreach (si.brisalio.sapp.GETHUM._PRCSS_SF_CHARACT c1 in c.CHARACT)
+                            foreach (si.brisalio.sapq.GETHUM._PRCSS_SF_CHARACT c1 in c.CHARACT)
                             {
 
                                 switch (c1.NAME)

@@ -4,11 +4,25 @@ namespace si.brisalio.sapq.HUMOUT {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "8.0.11.1")]
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="urn:sap-com:document:sap:soap:functions:mc-style")]
-    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="_-prcss_-sf05", WrapperNamespace="urn:sap-com:document:sap:soap:functions:mc-style", IsWrapped=true)]
     public partial class _prcss_sf05Request {
         
-        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="urn:sap-com:document:sap:soap:functions:mc-style", Order=0)]
-        [System.Xml.Serialization.XmlElementAttribute(Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="", Order=0)]
+        public string ILgpla;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="", Order=1)]
+        public string IMaterial;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="", Order=2)]
+        public decimal IQty;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="", Order=3)]
+        public string IRoofid;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="", Order=4)]
+        public string IWerks;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="", Order=5)]
         [System.Xml.Serialization.XmlArrayItemAttribute(typeof(PRCSS_SF_05_SOLPSExMesssageLin2), Namespace="urn:sap-com:document:sap:rfc:functions", IsNullable=false)]
         public PRCSS_SF_05_SOLPSExMesssageLin2[] SOLPSEXMESSSAGELIN;
     }
@@ -54,15 +68,19 @@ namespace si.brisalio.sapq.HUMOUT {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "8.0.11.1")]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.ServiceModel.MessageContractAttribute(WrapperName="_prcss_sf05Response", WrapperNamespace="urn:sap-com:document:sap:soap:functions:mc-style", IsWrapped=false)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="_-prcss_-sf05Response", WrapperNamespace="urn:sap-com:document:sap:soap:functions:mc-style", IsWrapped=true)]
     public partial class _prcss_sf05Response1 {
         
         [System.ServiceModel.MessageHeaderAttribute(Namespace="urn:sap-com:document:sap:rfc:functions")]
-        [System.Xml.Serialization.XmlElementAttribute(Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
         public System.Xml.XmlElement MTOMRESPONSE;
         
-        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="urn:sap-com:document:sap:soap:functions:mc-style", Order=0)]
-        [System.Xml.Serialization.XmlElementAttribute(Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="", Order=0)]
+        public int EResultNum;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="", Order=1)]
+        public string EResultStr;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="", Order=2)]
         [System.Xml.Serialization.XmlArrayItemAttribute(typeof(PRCSS_SF_05_SOLPSExMesssageLin2), Namespace="urn:sap-com:document:sap:rfc:functions", IsNullable=false)]
         public PRCSS_SF_05_SOLPSExMesssageLin2[] SOLPSEXMESSSAGELIN;
         
@@ -85,18 +103,6 @@ namespace si.brisalio.sapq.HUMOUT {
     public partial class _PRCSS_SF_05Client : System.ServiceModel.ClientBase<si.brisalio.sapq.HUMOUT._PRCSS_SF_05>, si.brisalio.sapq.HUMOUT._PRCSS_SF_05 {
         
         public _PRCSS_SF_05Client() {
-        }
-        
-        public _PRCSS_SF_05Client(string endpointConfigurationName) : 
-                base(endpointConfigurationName) {
-        }
-        
-        public _PRCSS_SF_05Client(string endpointConfigurationName, string remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
-        }
-        
-        public _PRCSS_SF_05Client(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
         }
         
         public _PRCSS_SF_05Client(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 

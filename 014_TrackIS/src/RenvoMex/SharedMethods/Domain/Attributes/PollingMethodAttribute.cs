@@ -1,6 +1,6 @@
 using System;
 
-namespace RenvoMex.SharedMethods.Domain.Attributes
+namespace TrackIS.SharedMethods.Domain.Attributes
 {
     /// <summary>
     /// Marks a method as a polling method, with a description.

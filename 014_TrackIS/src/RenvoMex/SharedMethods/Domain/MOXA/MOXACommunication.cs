@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using MOXA_CSharp_MXIO;
 using Serilog.Events;
 
-namespace RenvoMex.SharedMethods.Domain.MOXA
+namespace TrackIS.SharedMethods.Domain.MOXA
 {
     /// <summary>
     /// Sets digital outputs of MOXA I/O modules through MXIO.

@@ -1,4 +1,4 @@
-namespace RenvoMex.SharedMethods.Domain.SAP
+namespace TrackIS.SharedMethods.Domain.SAP
 {
     /// <summary>
     /// Result text and number of a move call.

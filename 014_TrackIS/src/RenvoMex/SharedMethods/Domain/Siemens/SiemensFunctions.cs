@@ -4,7 +4,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using S7.Net;
 
-namespace RenvoMex.SharedMethods.Domain.Siemens
+namespace TrackIS.SharedMethods.Domain.Siemens
 {
     /// <summary>
     /// Static helpers that read and write S7 PLC values through connections shared per IP address
@@ -194,7 +194,7 @@ namespace RenvoMex.SharedMethods.Domain.Siemens
 								object charRead = null;
 								// One read per character, each at the next byte address. A length
 								// of 0 gives "".
-								for (int index = 0; index < (byte)length; index++)
+								for (int index = 0; index < (newRead.optionalStringLength > 0 ? newRead.optionalStringLength : (byte)length); index++)
 								{
 									try
 									{

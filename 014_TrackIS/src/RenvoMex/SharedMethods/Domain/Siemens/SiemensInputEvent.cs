@@ -2,7 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using S7.Net;
 
-namespace RenvoMex.SharedMethods.Domain.Siemens
+namespace TrackIS.SharedMethods.Domain.Siemens
 {
     /// <summary>
     /// Configuration and last-read state for one PLC-triggered input event.

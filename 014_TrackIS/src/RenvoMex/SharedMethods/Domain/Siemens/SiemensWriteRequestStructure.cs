@@ -1,6 +1,6 @@
 using S7.Net;
 
-namespace RenvoMex.SharedMethods.Domain.Siemens
+namespace TrackIS.SharedMethods.Domain.Siemens
 {
     /// <summary>
     /// One address, type and value text to write in WriteToPLC.

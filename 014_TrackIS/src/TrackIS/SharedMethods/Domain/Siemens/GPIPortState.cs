@@ -1,4 +1,4 @@
-using Symbol.RFID3.GPIs;
+using static Symbol.RFID3.GPIs;
 
 namespace TrackIS.SharedMethods.Domain.Siemens
 {

@@ -1,4 +1,4 @@
-namespace RenvoMex.Connector.Processi.BRISALIO.Net 
+namespace TrackIS.Connector.Jalrofen.BRISALIO.Net 
 {
     /// <summary>
     /// Plain data holder; no validation, so null properties and zero quantity pass through

@@ -2,12 +2,12 @@ using Npgsql;
 using System;
 using System.Data;
 using System.Text;
-using RenvoMex.Connector.BRISALIO.KTL.Alnoro.Domain;
-using RenvoMex.SharedMethods;
-using static RenvoMex.SharedMethods.SharedFunctions;
+using TrackIS.Connector.BRISALIO.KTL.Alnoro.Domain;
+using TrackIS.SharedMethods;
+using static TrackIS.SharedMethods.SharedFunctions;
 using Newtonsoft.Json;
 
-namespace RenvoMex.Connector.BRISALIO.KTL.Alnoro
+namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
 {
     /// <summary>
     /// Static helpers for the PostgreSQL production table: a connection test, a single-carrier

@@ -2,6 +2,7 @@ using S7.Net;
 using TrackIS.Connector.Jalrofen.BRISALIO;
 using TrackIS.Connector.BRISALIO.KTL.Alnoro.Domain;
 using TrackIS.SharedMethods;
+using TrackIS.SharedMethods.Domain;
 using TrackIS.SharedMethods.Domain.Siemens;
 using Microsoft.IdentityModel.Tokens;
 using System;
@@ -719,7 +720,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
         /// Calls from Robot when completing loading on Caldan - reading from TOP and BOTTOM quality box (on robot PLC) and writing to local TrackIS database (independent of SAP BApi call)
         /// </summary>
         /// 
-        public static string KTLRobotFinishedCaldanLoadingAction(string SAPUsername, string SAPPassword, string siemensIP, string trackISSQLConnectionString, bool runInProduction)
+        public static string KTLRobotFinishedCaldanLoadingAction(string SAPUsername, string SAPPassword, string siemensIP, string trackISSQLConnectionString, int readPointId, bool runInProduction)
         {
             // Declared outside the try so that the SQL steps below can use the read values and
             // compare counts.
@@ -839,7 +840,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
                 if ((!readResultSiemens.IsNullOrEmpty()) && (readResultSiemens.Count == readRequest.Count))
                 {
                     // Store bapi request on Quanevel server (requires name string for roof, bobbin and article - obtained from read tags)
-                    KTLSQLFunctions.InsertSAPBookingRequestsForTriplet(trackISSQLConnectionString, readResultSiemens, SAPConstants.processKTLMOVE, SAPConstants.locationKTLIN, SAPConstants.processKTLIN, runInProduction);
+                    KTLSQLFunctions.InsertSAPBookingRequestsForTriplet(trackISSQLConnectionString, readResultSiemens, SAPConstants.processKTLMOVE, SAPConstants.locationKTLIN, SAPConstants.processKTLIN, readPointId, runInProduction);
                 }
             }
             catch (Exception exNapaka)
@@ -856,7 +857,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
         /// <summary>
         /// Calls from Robot and determines if at CALDAN UNLOADING and writes STATUS (3 for WITHOUT TAG for ROOF, 1 ok, 2 NOK...) to PLC
         /// </summary>
-        public static string KTLRobotFinishedCaldanUnloadingAction(List<TagProperties> roofList, string siemensIP, string trackISSQLConnectionString, bool runInProduction)
+        public static string KTLRobotFinishedCaldanUnloadingAction(List<TagProperties> roofList, string siemensIP, string trackISSQLConnectionString, int readPointId, bool runInProduction)
         {
             // Stays empty if the PLC read fails. The failure is only logged, and selection
             // continues with the reader list alone.
@@ -994,10 +995,36 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
             }
 
             // Triggers the BAPI booking after the exit is read with the selected roof
-            KTLSQLFunctions.InsertSAPBookingRequest(roof, trackISSQLConnectionString, SAPConstants.processKTLOUT, @"", @"", runInProduction);
+            KTLSQLFunctions.InsertSAPBookingRequest(roof, trackISSQLConnectionString, SAPConstants.processKTLOUT, @"", @"", readPointId, runInProduction);
 
             return @"";
 
+        }
+
+        /// <summary>
+        /// Calls from Presa / Pralnica read point - queues a SAP booking request (process and target location as given) for the roof, worked off by the SAP booking worker
+        /// </summary>
+        public static string PresaInPralnicaSAPBookingRequestAction(string roof, string SAPProcess, string SAPLocation, string trackISSQLConnectionString, int readPointId, bool runInProduction)
+        {
+            try
+            {
+                if (string.IsNullOrEmpty(roof))
+                {
+                    throw new Exception(string.Format(@"No ROOF received for SAP booking request (process: {0}, location: {1}, read point: {2})", SAPProcess, SAPLocation, readPointId));
+                }
+
+                if (!KTLSQLFunctions.InsertSAPBookingRequest(roof, trackISSQLConnectionString, SAPProcess, SAPLocation, @"", readPointId, runInProduction))
+                {
+                    throw new Exception(string.Format(@"Insert of SAP booking request FAILED for ROOF {0} (process: {1}, location: {2}) - see log", roof, SAPProcess, SAPLocation));
+                }
+            }
+            catch (Exception exNapaka)
+            {
+                SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), string.Format(@"ERROR:{0} STACK TRACE:{1} (Presa in Pralnica SAP booking request)", exNapaka.Message, exNapaka.StackTrace), _Level: LogEventLevel.Error);
+                return string.Format(@"ERROR:{0} STACK TRACE:{1} (Presa in Pralnica SAP booking request)", exNapaka.Message, exNapaka.StackTrace);
+            }
+
+            return @"";
         }
 
         /// <summary>

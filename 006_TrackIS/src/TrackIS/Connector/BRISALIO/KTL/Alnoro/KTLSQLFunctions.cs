@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using Microsoft.Data.SqlClient;
 using TrackIS.Connector.Jalrofen.BRISALIO;
+using TrackIS.Connector.Jalrofen.BRISALIO.Net;
 using TrackIS.Connector.BRISALIO.KTL.Alnoro.Domain;
 using TrackIS.SharedMethods;
 using TrackIS.SharedMethods.Domain.SAP;
@@ -343,6 +344,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
             String SAPProcessMove,
             String SAPLocation,
             string SAPProcessKTLIN,
+            int readPointId,
             bool runInProduction)
         {
             // The outer catch logs whatever the per-slot catches raise and rethrows it, so one
@@ -361,6 +363,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
                             SAPProcessMove,
                             SAPLocation,
                             SAPProcessKTLIN,
+                            readPointId,
                             runInProduction);
                     }
                 }
@@ -381,6 +384,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
                             SAPProcessMove,
                             SAPLocation,
                             SAPProcessKTLIN,
+                            readPointId,
                             runInProduction);
                     }
                 }
@@ -399,6 +403,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
                             SAPProcessMove,
                             SAPLocation,
                             SAPProcessKTLIN,
+                            readPointId,
                             runInProduction);
                     }
                 }
@@ -503,6 +508,72 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
 
             return result;
 
+        }
+
+        /// <summary>
+        /// Inserts a SAPBookingRequest for a single roof together with the read point it was read at
+        /// </summary>
+        /// <returns>true if the row was inserted, false (logged) if not</returns>
+        internal static bool InsertSAPBookingRequest(
+            string roof,
+            string trackISSQLConnectionString,
+            String SAPProcess,
+            String SAPLocation,
+            string SAPSubProcess,
+            int readPointId,
+            bool runInProduction)
+        {
+            try
+            {
+                using (SqlConnection conn = new SqlConnection(trackISSQLConnectionString))
+                {
+                    using (SqlCommand command = new SqlCommand("", conn))
+                    {
+                        conn.Open();
+                        command.CommandText = @"INSERT INTO " + (runInProduction ? "SAPBookingRequest_P" : "SAPBookingRequest_Q") +
+                        @"
+                        (
+                            roof,
+                            process,
+                            sub_process,
+                            microlocationTo,
+                            microlocationFrom,
+                            retryCount,
+                            success,
+                            id_read_point
+                        )
+                        VALUES
+                        (
+                            @roof,
+                            @process,
+                            @sub_process,
+                            @microlocationTo,
+                            @microlocationFrom,
+                            @retryCount,
+                            @success,
+                            @id_read_point
+                        )";
+
+                        command.Parameters.AddWithValue("@roof", roof);
+                        command.Parameters.AddWithValue("@process", NullSafe(SAPProcess));
+                        command.Parameters.AddWithValue("@sub_process", NullSafe(SAPSubProcess));
+                        command.Parameters.AddWithValue("@microlocationTo", NullSafe(SAPLocation));
+                        command.Parameters.AddWithValue("@microlocationFrom", "");
+                        command.Parameters.AddWithValue("@retryCount", 0);
+                        command.Parameters.AddWithValue("@success", 0);
+                        command.Parameters.AddWithValue("@id_read_point", readPointId);
+
+                        command.ExecuteNonQuery();
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), $"Failed to insert into {(runInProduction ? "SAPBookingRequest_P" : "SAPBookingRequest_Q")} ERROR:{e.Message} STACK TRACE:{e.StackTrace}", CommonVariables.Instance.ProgramVersion);
+                return false;
+            }
+
+            return true;
         }
 
         /// <summary>

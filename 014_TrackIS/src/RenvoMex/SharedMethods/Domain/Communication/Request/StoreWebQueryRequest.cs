@@ -1,6 +1,6 @@
 using System.Text.Json.Serialization;
 
-namespace RenvoMex.SharedMethods.Domain.Communication.Request
+namespace TrackIS.SharedMethods.Domain.Communication.Request
 {
     /// <summary>
     /// A URL with its HTML content.

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using RenvoMex.SharedMethods.Domain.Siemens;
+using TrackIS.SharedMethods.Domain.Siemens;
 
-namespace RenvoMex.SharedMethods.Domain.Communication.Response
+namespace TrackIS.SharedMethods.Domain.Communication.Response
 {
     /// <summary>
     /// Workplace settings with its devices and bins.

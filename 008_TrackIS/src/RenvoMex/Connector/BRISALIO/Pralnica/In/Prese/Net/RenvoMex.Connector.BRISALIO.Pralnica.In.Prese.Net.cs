@@ -7,18 +7,18 @@ using System.Linq.Expressions;
 using System.Threading;
 using System.Threading.Tasks;
 using S7.Net;
-using RenvoMex.Connector.Process.BRISALIO.Net;
-using RenvoMex.Connector.Processi.BRISALIO;
-using RenvoMex.Connector.Processi.BRISALIO.Net;
-using RenvoMex.DataModel;
-using RenvoMex.SharedMethods;
-using RenvoMex.SharedMethods.Domain;
-using RenvoMex.SharedMethods.Domain.Siemens;
-using RenvoMex.SharedMethods.Domain.Zebra;
-using RenvoMex.SharedMethods.Domain.MOXA;
+using TrackIS.Connector.Process.BRISALIO.Net;
+using TrackIS.Connector.Jalrofen.BRISALIO;
+using TrackIS.Connector.Jalrofen.BRISALIO.Net;
+using TrackIS.DataModel;
+using TrackIS.SharedMethods;
+using TrackIS.SharedMethods.Domain;
+using TrackIS.SharedMethods.Domain.Siemens;
+using TrackIS.SharedMethods.Domain.Zebra;
+using TrackIS.SharedMethods.Domain.MOXA;
 using Serilog.Events;
 
-namespace RenvoMex.Connector.BRISALIO.Pralnica.In.Prese.Net
+namespace TrackIS.Connector.BRISALIO.Pralnica.In.Prese.Net
 {
     public class PralnicaInPreseBrezice
     {
@@ -1764,7 +1764,7 @@ namespace RenvoMex.Connector.BRISALIO.Pralnica.In.Prese.Net
 
         private static List<work_place_devices> GetDevicesForWorkplace(string workplaceBarcode)
         {
-            using (var _dbContext = new RenvoMex_Entities())
+            using (var _dbContext = new TrackIS_Entities())
             {
                 // The connection string is replaced on every context so that all lookups use the
                 // configured database rather than the one in the model's default settings.
@@ -1790,7 +1790,7 @@ namespace RenvoMex.Connector.BRISALIO.Pralnica.In.Prese.Net
 
         private static List<work_place_devices> GetDevicesForBin(string binBarcode)
         {
-            using (var _dbContext = new RenvoMex_Entities())
+            using (var _dbContext = new TrackIS_Entities())
             {
                 _dbContext.Database.Connection.ConnectionString = CommonVariables.Instance.ConnectionString;
 

@@ -1,0 +1,28 @@
+// Stand-in for a MOXA ioLogik E1200: console front end of IoLogikSimulator.
+// Usage: dotnet IoLogikSimulator.dll [port=502]; then type lines (see "help").
+using System;
+using System.Threading;
+
+namespace MOXA_CSharp_MXIO.Simulator
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            using (IoLogikSimulator simulator = IoLogikSimulator.Start(args.Length > 0 ? int.Parse(args[0]) : 502, Console.Out))
+            {
+                simulator.HandleInput("help");
+                string line;
+                while ((line = Console.ReadLine()) != null)
+                {
+                    if (!simulator.HandleInput(line))
+                    {
+                        return;
+                    }
+                }
+                // No console input (started in the background): keep serving.
+                Thread.Sleep(Timeout.Infinite);
+            }
+        }
+    }
+}
