@@ -373,7 +373,7 @@ namespace TrackIS.Service.Net
             columnOptions.Store.Remove(StandardColumn.MessageTemplate);
             Log.Logger = new LoggerConfiguration()
                 .MinimumLevel.Information()
-                .WriteTo.MSSqlServer(CommonVariables.Instance.ConnectionString, new MSSqlServerSinkOptions { TableName = "system_log", AutoCreateSqlTable = true }, columnOptions: columnOptions)
+                .WriteTo.MSSqlServer(CommonVariables.Instance.ConnectionString, new MSSqlServerSinkOptions { TableName = "system_log" }, columnOptions: columnOptions)
                 .CreateLogger();
 
             _trackIsService = new TrackISWindowsService();

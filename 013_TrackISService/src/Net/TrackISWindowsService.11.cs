@@ -114,6 +114,7 @@ namespace TrackIS.Service.Net
             catch (Exception ex)
             {
                 SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), "Start of the service failed: " + ex.Message, CommonVariables.Instance.ProgramVersion, LogEventLevel.Fatal, ex);
+                Environment.ExitCode = 1;
                 throw;
             }
         }
