@@ -373,6 +373,7 @@ namespace TrackIS.Service.Net
             columnOptions.Store.Remove(StandardColumn.MessageTemplate);
             Log.Logger = new LoggerConfiguration()
                 .MinimumLevel.Information()
+                .MinimumLevel.Override("Microsoft.AspNetCore", LogEventLevel.Warning)
                 .WriteTo.MSSqlServer(CommonVariables.Instance.ConnectionString, new MSSqlServerSinkOptions { TableName = "system_log" }, columnOptions: columnOptions)
                 .CreateLogger();
 
