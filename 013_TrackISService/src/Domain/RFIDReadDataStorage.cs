@@ -110,7 +110,7 @@ namespace TrackIS.Service.Domain
             {
                 if (_sourceInputTriggerId != -1)
                 {
-                    Program._trackIsService.SendMessageToManagers($" Znotraj TriggerDataCollection. SourceInput trigger id: {sourceInputTriggerId}");
+                    Program._trackIsService.SendMessageToManagers($" Znotraj TriggerDataCollection. SourceInput trigger id: {_sourceInputTriggerId}");
                 }
                 this.sourceInputTriggerId = _sourceInputTriggerId;
 

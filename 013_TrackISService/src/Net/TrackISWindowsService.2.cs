@@ -241,6 +241,10 @@ namespace TrackIS.Service.Net
 
 
                                     }
+                                    else
+                                    {
+                                        RFIDReadDataStorageObject.storage[_events.id_read_point].TriggerDataCollection(true, _events.event_input.id);
+                                    }
                                 }
                             });
 
