@@ -47,6 +47,18 @@ namespace TrackIS.Service.Tests
         }
 
         [Fact]
+        public async Task FailedSapRequests_AreLimitedToTheLastHoursByTheDatabaseClock()
+        {
+            service.Execute("INSERT INTO SAPBookingRequest_Q (roof, process, retryCount, success, insertDateTime) VALUES ('ROOF-OLD', 'HUMMOVE_01', 3, 0, DATEADD(DAY, -2, GETDATE())), ('ROOF-NEW', 'HUMMOVE_01', 3, 0, GETDATE()), ('ROOF-RETRYING', 'HUMMOVE_01', 1, 0, GETDATE())");
+
+            string failed = await service.Get("TrackIS_Service/BRISALIOPralnicaInPrese/GetFailedSAPRequests?hoursBack=8");
+
+            Assert.Contains("ROOF-NEW", failed);
+            Assert.DoesNotContain("ROOF-OLD", failed);
+            Assert.DoesNotContain("ROOF-RETRYING", failed);
+        }
+
+        [Fact]
         public void MalformedStatement_ComesBackAsSqlExceptionOnAUsableConnection()
         {
             using SqlConnection connection = new SqlConnection(service.ConnectionString);

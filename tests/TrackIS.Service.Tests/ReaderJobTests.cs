@@ -155,6 +155,25 @@ namespace TrackIS.Service.Tests
         }
 
         [Fact]
+        public async Task RegisteredManager_GetsTheAggregatorStateAndMessagesUntilItDisconnects()
+        {
+            Assert.True(RunningReader.WaitFor(() => running.Calls("SetAggregatorServiceState").Any(call => call.Contains("\"isRunning\":true"))));
+
+            await service.Get("TrackIS_Service/DisconenctClient?clientIP=127.0.0.1");
+            int messagesBefore = running.Calls("SendMessageToManager").Count;
+            await service.Get("TrackIS_Service/TriggerReading?readpoint=1&value=ON");
+            await service.Get("TrackIS_Service/TriggerReading?readpoint=1&value=OFF");
+            Thread.Sleep(1000);
+            int messagesWhileDisconnected = running.Calls("SendMessageToManager").Count;
+            await service.Get("TrackIS_Service/GetDesignatedWCFPort");
+            await service.Get("TrackIS_Service/TriggerReading?readpoint=1&value=ON");
+            await service.Get("TrackIS_Service/TriggerReading?readpoint=1&value=OFF");
+
+            Assert.Equal(messagesBefore, messagesWhileDisconnected);
+            Assert.True(RunningReader.WaitFor(() => running.Calls("SendMessageToManager").Count > messagesWhileDisconnected));
+        }
+
+        [Fact]
         public async Task Diagnostics_PingsTheReaderAndReportsItsStateToManagers()
         {
             Assert.Equal("true", await service.Get("TrackIS_Service/StartDiagnostics"));
