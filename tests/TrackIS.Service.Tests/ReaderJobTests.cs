@@ -142,6 +142,21 @@ namespace TrackIS.Service.Tests
         }
 
         [Fact]
+        public async Task BestTagWithAnalyseTime_CollectsForThatTimeThenAnswers()
+        {
+            Task<string> answer = service.Get("TrackIS_Service/GetBestTagOfReadpoint?readpoint=2&analyseTime=1000");
+            Thread.Sleep(300);
+            for (int i = 0; i < 3; i++)
+            {
+                reader.SendTag("E2003412BBBB1111", 2, -41);
+            }
+
+            using JsonDocument best = JsonDocument.Parse(await answer);
+
+            Assert.Equal("E2003412BBBB1111", best.RootElement.GetProperty("tagEPC").GetString());
+        }
+
+        [Fact]
         public async Task WriteRFIDTagMemory_WritesToATagInTheField()
         {
             reader.SendTag("E2003412ABCD0007", 1, -50);

@@ -292,15 +292,15 @@ namespace TrackIS.Service.Net
 
                         //We need to clear the array values if we have something leftover from a panic button pressed, etc.
                         RFIDReadDataStorageObject.storage[readPointId].ReadValues.Clear();
-                        RFIDReadDataStorageObject.storage[readPointId].ResultOfAnalysis.Clear();
+                        RFIDReadDataStorageObject.storage[readPointId].ResultOfAnalysis?.Clear();
 
                         RFIDReadDataStorageObject.storage[readPointId].AnalyseIntervalInms = analyseTime - 100;
                         RFIDReadDataStorageObject.storage[readPointId].AnalyseTimeScopeInms = analyseTime - 100;
 
                         // Stop then Start restarts the analyse interval from now with the interval
                         // set above.
-                        RFIDReadDataStorageObject.storage[readPointId].AnalyseTimer.Stop();
-                        RFIDReadDataStorageObject.storage[readPointId].AnalyseTimer.Start();
+                        RFIDReadDataStorageObject.storage[readPointId].AnalyseTimer?.Stop();
+                        RFIDReadDataStorageObject.storage[readPointId].AnalyseTimer?.Start();
 
                         //If we are not triggered, start, else, trigger the whole thing!
                         if (!RFIDReadDataStorageObject.storage[readPointId].IsDataCollectionTriggered())
