@@ -1,6 +1,7 @@
 using S7.Net;
 using TrackIS.Connector.Jalrofen.BRISALIO;
 using TrackIS.Connector.BRISALIO.KTL.Alnoro.Domain;
+using TrackIS.Connector.BRISALIO.PralnaLinija.Torronix;
 using TrackIS.SharedMethods;
 using TrackIS.SharedMethods.Domain;
 using TrackIS.SharedMethods.Domain.Siemens;
@@ -995,7 +996,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
             }
 
             // Triggers the BAPI booking after the exit is read with the selected roof
-            KTLSQLFunctions.InsertSAPBookingRequest(roof, trackISSQLConnectionString, SAPConstants.processKTLOUT, @"", @"", readPointId, runInProduction);
+            PralnaLinijaSQLFunctions.InsertSAPBookingRequest(roof, trackISSQLConnectionString, SAPConstants.processKTLOUT, @"", @"", readPointId, runInProduction);
 
             return @"";
 
@@ -1013,7 +1014,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
                     throw new Exception(string.Format(@"No ROOF received for SAP booking request (process: {0}, location: {1}, read point: {2})", SAPProcess, SAPLocation, readPointId));
                 }
 
-                if (!KTLSQLFunctions.InsertSAPBookingRequest(roof, trackISSQLConnectionString, SAPProcess, SAPLocation, @"", readPointId, runInProduction))
+                if (!PralnaLinijaSQLFunctions.InsertSAPBookingRequest(roof, trackISSQLConnectionString, SAPProcess, SAPLocation, @"", readPointId, runInProduction))
                 {
                     throw new Exception(string.Format(@"Insert of SAP booking request FAILED for ROOF {0} (process: {1}, location: {2}) - see log", roof, SAPProcess, SAPLocation));
                 }

@@ -6,6 +6,7 @@ using Microsoft.Data.SqlClient;
 using TrackIS.Connector.Jalrofen.BRISALIO;
 using TrackIS.Connector.Jalrofen.BRISALIO.Net;
 using TrackIS.Connector.BRISALIO.KTL.Alnoro.Domain;
+using TrackIS.Connector.BRISALIO.PralnaLinija.Torronix;
 using TrackIS.SharedMethods;
 using TrackIS.SharedMethods.Domain.SAP;
 using static TrackIS.SharedMethods.SharedFunctions;
@@ -357,7 +358,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
                     // booking. Any other string is booked as it stands, with no numeric check.
                     if (!string.IsNullOrEmpty(resultSiemens["DB12.DBD704"]) && resultSiemens["DB12.DBD704"] != "0" && resultSiemens["DB12.DBD704"] != "-1")
                     {
-                        InsertSAPBookingRequest(
+                        PralnaLinijaSQLFunctions.InsertSAPBookingRequest(
                             resultSiemens["DB12.DBD704"],
                             trackISSQLConnectionString,
                             SAPProcessMove,
@@ -378,7 +379,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
                 {
                     if (!string.IsNullOrEmpty(resultSiemens["DB12.DBD740"]) && resultSiemens["DB12.DBD740"] != "0" && resultSiemens["DB12.DBD740"] != "-1")
                     {
-                        InsertSAPBookingRequest(
+                        PralnaLinijaSQLFunctions.InsertSAPBookingRequest(
                             resultSiemens["DB12.DBD740"],
                             trackISSQLConnectionString,
                             SAPProcessMove,
@@ -397,7 +398,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
                 {
                     if (!string.IsNullOrEmpty(resultSiemens["DB12.DBD776"]) && resultSiemens["DB12.DBD776"] != "0" && resultSiemens["DB12.DBD776"] != "-1")
                     {
-                        InsertSAPBookingRequest(
+                        PralnaLinijaSQLFunctions.InsertSAPBookingRequest(
                             resultSiemens["DB12.DBD776"],
                             trackISSQLConnectionString,
                             SAPProcessMove,
@@ -508,72 +509,6 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
 
             return result;
 
-        }
-
-        /// <summary>
-        /// Inserts a SAPBookingRequest for a single roof together with the read point it was read at
-        /// </summary>
-        /// <returns>true if the row was inserted, false (logged) if not</returns>
-        internal static bool InsertSAPBookingRequest(
-            string roof,
-            string trackISSQLConnectionString,
-            String SAPProcess,
-            String SAPLocation,
-            string SAPSubProcess,
-            int readPointId,
-            bool runInProduction)
-        {
-            try
-            {
-                using (SqlConnection conn = new SqlConnection(trackISSQLConnectionString))
-                {
-                    using (SqlCommand command = new SqlCommand("", conn))
-                    {
-                        conn.Open();
-                        command.CommandText = @"INSERT INTO " + (runInProduction ? "SAPBookingRequest_P" : "SAPBookingRequest_Q") +
-                        @"
-                        (
-                            roof,
-                            process,
-                            sub_process,
-                            microlocationTo,
-                            microlocationFrom,
-                            retryCount,
-                            success,
-                            id_read_point
-                        )
-                        VALUES
-                        (
-                            @roof,
-                            @process,
-                            @sub_process,
-                            @microlocationTo,
-                            @microlocationFrom,
-                            @retryCount,
-                            @success,
-                            @id_read_point
-                        )";
-
-                        command.Parameters.AddWithValue("@roof", roof);
-                        command.Parameters.AddWithValue("@process", NullSafe(SAPProcess));
-                        command.Parameters.AddWithValue("@sub_process", NullSafe(SAPSubProcess));
-                        command.Parameters.AddWithValue("@microlocationTo", NullSafe(SAPLocation));
-                        command.Parameters.AddWithValue("@microlocationFrom", "");
-                        command.Parameters.AddWithValue("@retryCount", 0);
-                        command.Parameters.AddWithValue("@success", 0);
-                        command.Parameters.AddWithValue("@id_read_point", readPointId);
-
-                        command.ExecuteNonQuery();
-                    }
-                }
-            }
-            catch (Exception e)
-            {
-                SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), $"Failed to insert into {(runInProduction ? "SAPBookingRequest_P" : "SAPBookingRequest_Q")} ERROR:{e.Message} STACK TRACE:{e.StackTrace}", CommonVariables.Instance.ProgramVersion);
-                return false;
-            }
-
-            return true;
         }
 
         /// <summary>
