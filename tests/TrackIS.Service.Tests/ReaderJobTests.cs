@@ -198,6 +198,17 @@ namespace TrackIS.Service.Tests
         }
 
         [Fact]
+        public async Task StopProcess_DisconnectsTheReader_AndReconnectReaderStartsItAgain()
+        {
+            Assert.Equal("false", await service.Get("TrackIS_Service/StopProcess"));
+            Assert.True(RunningReader.WaitFor(() => reader.ConnectionCount == 0), "reader still connected");
+            Assert.Contains("\"isRunning\":false", await service.Get("TrackIS_Service/GetAggregatorState"));
+
+            Assert.Equal("true", await service.Get("TrackIS_Service/ReconnectReader"));
+            Assert.True(RunningReader.WaitFor(() => reader.ConnectionCount == 1 && reader.InventoryRunning), "reader not reconnected");
+        }
+
+        [Fact]
         public void LostReaderConnection_IsRevivedAndReadingGoesOn()
         {
             reader.DropConnections();
