@@ -25,7 +25,10 @@ namespace TrackIS.Service.Tests
                 INSERT INTO antenna (id_read_point, power_level, name, physical_port_number, discrimination) VALUES (1, 300, 'A1', 1, 0), (2, 300, 'B2', 2, 0);
                 INSERT INTO event_input (trigger_rfid_reading, name, reader_io_port_number, reader_io_trigger_value, WCF_service_trigger_value, id_input_event_type) VALUES (1, 'GPI1 on', 1, 1, 'ON', 0), (0, 'GPI1 off', 1, 0, 'OFF', 0);
                 INSERT INTO event_output (name, web_service_address, web_service_JSON_Keys, web_service_JSON_values, id_output_event_type, active, id_read_point_event) VALUES ('To ERP', @address, 'station', 'Dock', 3, 1, 2);
-                INSERT INTO read_point_events (id_read_point, id_event_input, id_event_output, output_event_execution_order) VALUES (1, 1, 1, 0), (1, 2, 1, 0);",
+                INSERT INTO read_point_events (id_read_point, id_event_input, id_event_output, output_event_execution_order) VALUES (1, 1, 1, 0), (1, 2, 1, 0);
+                INSERT INTO event_input (trigger_rfid_reading, name, id_input_event_type, multi_gpio_event_event_sequence_matters) VALUES (1, 'GPI3 and GPI4', 4, 0);
+                INSERT INTO multi_gpio_event (sequence_number, port, value, condition, event_input_id) VALUES (1, 3, '1', 'AND', 3), (2, 4, '1', NULL, 3);
+                INSERT INTO read_point_events (id_read_point, id_event_input, id_event_output, output_event_execution_order) VALUES (2, 3, 1, 0);",
                 ("@address", $"http://127.0.0.1:{outputPort}/erp"));
 
             using JsonDocument designated = JsonDocument.Parse(Service.Get("TrackIS_Service/GetDesignatedWCFPort").Result);
@@ -154,6 +157,24 @@ namespace TrackIS.Service.Tests
             using JsonDocument best = JsonDocument.Parse(await answer);
 
             Assert.Equal("E2003412BBBB1111", best.RootElement.GetProperty("tagEPC").GetString());
+        }
+
+        [Fact]
+        public void MultiGpioInput_StartsCollectionOnlyWhenAllItsConditionsHold()
+        {
+            int startsBefore = running.Calls("GPI3 and GPI4: DATA ALL GOOD (START)").Count;
+            int stopsBefore = running.Calls("GPI3 and GPI4 :DATA ALL GOOD (STOP)").Count;
+
+            reader.SetGpi(3, true);
+            Thread.Sleep(500);
+            int startsWithOneCondition = running.Calls("GPI3 and GPI4: DATA ALL GOOD (START)").Count;
+            reader.SetGpi(4, true);
+            Assert.True(RunningReader.WaitFor(() => running.Calls("GPI3 and GPI4: DATA ALL GOOD (START)").Count > startsBefore), "no start");
+            reader.SetGpi(4, false);
+            Assert.True(RunningReader.WaitFor(() => running.Calls("GPI3 and GPI4 :DATA ALL GOOD (STOP)").Count > stopsBefore), "no stop");
+            reader.SetGpi(3, false);
+
+            Assert.Equal(startsBefore, startsWithOneCondition);
         }
 
         [Fact]

@@ -289,11 +289,12 @@ namespace TrackIS.Service.Net
             public StatusEventArgs e;
 
             /// <summary>
-            /// Stores the new state of the port that changed, so the conditions are evaluated with it.
+            /// Stores the new state and time of the port that changed, so the conditions are evaluated with it.
             /// </summary>
             internal void UpdatePortEvent(MultiGPIOPortCondition condition)
             {
                 condition.PortValue = e.StatusEventData.GPIEventData.GPIPortState;
+                condition.Timestamp = DateTime.Now.Ticks;
             }
         }
 

@@ -289,8 +289,8 @@ namespace TrackIS.Service.Net
 
 
                             // Third pass: it walks the active multi-condition entries on the
-                            // changed port. The body only reads the sequence flag and produces no
-                            // output.
+                            // changed port and hands each to the multi-GPIO handler, which evaluates
+                            // the input's conditions and starts or stops collection.
                             context.read_point_events
                             .Where(_events =>
                                 _events.read_point.reader.enabled == true && RFIDReadDataStorageObject.storage.Count > 0
@@ -304,6 +304,7 @@ namespace TrackIS.Service.Net
                                         .ForEach(_result =>
                                         {
                                             Boolean sequenceMatters = (Boolean)_events.event_input.multi_gpio_event_event_sequence_matters;
+                                            new MultiGpioHandler() { Service = new ServiceContext() { context = context, EventScope = new GpioEventScope() { Owner = this, sender = sender, e = e } }, _inputEvent = _events }.HandleMultiGpioEvent(_result);
                                         });
                                 });
                         }
