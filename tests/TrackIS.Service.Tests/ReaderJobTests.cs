@@ -28,8 +28,12 @@ namespace TrackIS.Service.Tests
                 INSERT INTO read_point_events (id_read_point, id_event_input, id_event_output, output_event_execution_order) VALUES (1, 1, 1, 0), (1, 2, 1, 0);
                 INSERT INTO event_input (trigger_rfid_reading, name, id_input_event_type, multi_gpio_event_event_sequence_matters) VALUES (1, 'GPI3 and GPI4', 4, 0);
                 INSERT INTO multi_gpio_event (sequence_number, port, value, condition, event_input_id) VALUES (1, 3, '1', 'AND', 3), (2, 4, '1', NULL, 3);
-                INSERT INTO read_point_events (id_read_point, id_event_input, id_event_output, output_event_execution_order) VALUES (2, 3, 1, 0);",
-                ("@address", $"http://127.0.0.1:{outputPort}/erp"));
+                INSERT INTO read_point_events (id_read_point, id_event_input, id_event_output, output_event_execution_order) VALUES (2, 3, 1, 0);
+                INSERT INTO read_point (id_reader, name, continuous, trigger_autostop_in_ms, min_acceptable_RSSI, analyse_time_scope_in_ms, output_on_every_analyse_interval, output_on_trigger_stop, output_only_best_tag, validated_tags_only) VALUES (1, 'Dock C', 0, 0, -70, 3000, 0, 1, 0, 0);
+                INSERT INTO antenna (id_read_point, power_level, name, physical_port_number, discrimination) VALUES (3, 300, 'C3', 3, 0);
+                INSERT INTO event_input (trigger_rfid_reading, name, db_connection_string, db_trigger_query, db_trigger_value, id_input_event_type) VALUES (1, 'Dock gate', @connection, 'SELECT string_value FROM setting WHERE name = ''dock gate''', 'open', 1);
+                INSERT INTO read_point_events (id_read_point, id_event_input, id_event_output, output_event_execution_order) VALUES (3, 4, 1, 0);",
+                ("@address", $"http://127.0.0.1:{outputPort}/erp"), ("@connection", Service.ConnectionString));
 
             using JsonDocument designated = JsonDocument.Parse(Service.Get("TrackIS_Service/GetDesignatedWCFPort").Result);
             listener.Prefixes.Add($"http://127.0.0.1:{designated.RootElement.GetProperty("port").GetInt32()}/");
@@ -175,6 +179,18 @@ namespace TrackIS.Service.Tests
             reader.SetGpi(3, false);
 
             Assert.Equal(startsBefore, startsWithOneCondition);
+        }
+
+        [Fact]
+        public void DatabaseInput_StartsCollectionWhileItsQueryReturnsTheTriggerValue()
+        {
+            int stopsBefore = running.Calls("DATABASE TRIGGER:DATA ALL GOOD (STOP)").Count;
+            service.Execute("INSERT INTO setting (name, string_value) VALUES ('dock gate', 'open')");
+            Assert.True(RunningReader.WaitFor(() => running.Calls("DATABASE TRIGGER: DATA ALL GOOD (START)").Count > 0), "no start");
+
+            service.Execute("UPDATE setting SET string_value = 'closed' WHERE name = 'dock gate'");
+
+            Assert.True(RunningReader.WaitFor(() => running.Calls("DATABASE TRIGGER:DATA ALL GOOD (STOP)").Count > stopsBefore), "no stop");
         }
 
         [Fact]
