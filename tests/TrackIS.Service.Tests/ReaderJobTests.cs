@@ -12,8 +12,8 @@ namespace TrackIS.Service.Tests
     /// </summary>
     public sealed class RunningReader : IDisposable
     {
-        public readonly RunningService Service = new RunningService();
         public readonly ReaderSimulator Reader = ReaderSimulator.Start(5084);
+        public readonly RunningService Service = new RunningService();
         private readonly HttpListener listener = new HttpListener();
         private readonly List<string> calls = new List<string>();
 
