@@ -12,6 +12,8 @@ dotnet "$root/stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll" "$sqlport" "$root
 sqlpid=$!
 trap 'kill $sqlpid 2>/dev/null' EXIT
 for _ in $(seq 1 100); do grep -q listening "$root/data/sqlserver.log" && break; sleep 0.2; done
+mironor=$("$root/stubs/MiroNor/mironor.sh" start "$root/data/mironor" "${TRACKIS_MIRONOR_PORT:-54330}")
+trap 'kill $sqlpid 2>/dev/null; "$root/stubs/MiroNor/mironor.sh" stop "$root/data/mironor"' EXIT
 config="$out/TrackIS.Service.Config.xml"
 if [ ! -f "$config" ]; then
   cat > "$config" <<XML
@@ -23,7 +25,10 @@ if [ ! -f "$config" ]; then
   <AutomaticProcessStart>false</AutomaticProcessStart>
   <LogClientMessages>true</LogClientMessages>
   <RunInProduction>false</RunInProduction>
-  <TPVKTLSettings />
+  <TPVKTLSettings>
+    <miroNorConnectionString>$mironor</miroNorConnectionString>
+    <RobotPLCIP>127.0.0.1:${TRACKIS_PLC_PORT:-102}</RobotPLCIP>
+  </TPVKTLSettings>
   <SAPSettings />
   <SwaggerSettings />
 </Settings>

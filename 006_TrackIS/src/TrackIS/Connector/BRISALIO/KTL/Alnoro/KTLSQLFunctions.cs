@@ -164,7 +164,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
                     using (SqlCommand command = new SqlCommand("", conn))
                     {
                         conn.Open();
-                        command.CommandText = @"INSERT INTO " + (runInProduction ? "KTLAlnoroTriplets_P" : "KTLAlnoroTriplets_Q") + 
+                        command.CommandText = @"INSERT INTO " + (runInProduction ? "KTLBreziceTriplets_P" : "KTLBreziceTriplets_Q") + 
                         @"
                         (
                             A_sap_id,
@@ -661,7 +661,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
                             CASE
                                 WHEN C_roof IN (@param1, @param2, @param3) THEN 1 ELSE 0
                             END AS matching_count, *
-                    FROM KTLAlnoroTriplets_P
+                    FROM " + (runInProduction ? "KTLBreziceTriplets_P" : "KTLBreziceTriplets_Q") + @"
                     WHERE
                         (A_roof IN (@param1, @param2, @param3) OR
                             B_roof IN (@param1, @param2, @param3) OR
@@ -717,8 +717,8 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
                                     _K_046_128300_RAZMASCEVANJE1 = dataReader.GetBooleanFromReader("_K_046_128300_RAZMASCEVANJE1"),
                                     _K_055_128300_RAZMASCEVANJE2 = dataReader.GetBooleanFromReader("_K_055_128300_RAZMASCEVANJE2"),
                                     _K_073_128300_ULTRAZVOK2 = dataReader.GetBooleanFromReader("_K_073_128300_ULTRAZVOK2"),
-                                    _K_082_128300_ULTRAZVOK3 = dataReader.GetBooleanFromReader("_K_073_128300_ULTRAZVOK3"),
-                                    _K_091_128300_ULTRAZVOK9 = dataReader.GetBooleanFromReader("_K_073_128300_ULTRAZVOK9"),
+                                    _K_082_128300_ULTRAZVOK3 = dataReader.GetBooleanFromReader("_K_082_128300_ULTRAZVOK3"),
+                                    _K_091_128300_ULTRAZVOK9 = dataReader.GetBooleanFromReader("_K_091_128300_ULTRAZVOK9"),
                                     _K_100_128300_IZPIHOVANJE = dataReader.GetBooleanFromReader("_K_100_128300_IZPIHOVANJE"),
                                     _K_109_128300_SOBE = dataReader.GetBooleanFromReader("_K_109_128300_SOBE"),
                                     _K_118_128300_SPUSCANJE = dataReader.GetBooleanFromReader("_K_118_128300_SPUSCANJE"),
@@ -744,7 +744,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
                             {
                                 // Marks the chosen row so the next lookup for the same checkColumn
                                 // skips it. Each stored triplet is claimed once per check column.
-                                command.CommandText = $"UPDATE {(runInProduction ? "KTLAlnoroTriplets_P" : "KTLAlnoroTriplets_Q")} SET {quotedCheckColumn} = 1 WHERE id = @id";
+                                command.CommandText = $"UPDATE {(runInProduction ? "KTLBreziceTriplets_P" : "KTLBreziceTriplets_Q")} SET {quotedCheckColumn} = 1 WHERE id = @id";
                                 command.Parameters.Clear();
                                 command.Parameters.AddWithValue("@id", response.id);
                                 command.ExecuteNonQuery();
