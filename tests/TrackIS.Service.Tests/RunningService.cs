@@ -42,9 +42,10 @@ namespace TrackIS.Service.Tests
 
         /// <summary>
         /// Copies the service to its own folder with a TrackIS.Service.Config.xml and runs it until its
-        /// start sequence has logged that it started (or the process ended).
+        /// start sequence has logged that it started (or the process ended). settings are the config's elements
+        /// from RunInProduction on; a sapPort points appsettings.json's SAP endpoints at a SAP stand-in there.
         /// </summary>
-        public Process StartService(string waitFor = "started on")
+        public Process StartService(string waitFor = "started on", string settings = "<RunInProduction>false</RunInProduction><TPVKTLSettings /><SAPSettings />", int sapPort = 0)
         {
             string serviceFolder = Path.Combine(Folder, "service");
             foreach (string file in Directory.GetFiles(Path.Combine(RepoRoot, "013_TrackISService", "bin", Configuration, "net10.0"), "*", SearchOption.AllDirectories))
@@ -61,11 +62,14 @@ namespace TrackIS.Service.Tests
   <DefaultServiceCommandPort>{port}</DefaultServiceCommandPort>
   <AutomaticProcessStart>false</AutomaticProcessStart>
   <LogClientMessages>false</LogClientMessages>
-  <RunInProduction>false</RunInProduction>
-  <TPVKTLSettings />
-  <SAPSettings />
+  {settings}
   <SwaggerSettings />
 </Settings>");
+            if (sapPort != 0)
+            {
+                string appsettings = Path.Combine(serviceFolder, "appsettings.json");
+                File.WriteAllText(appsettings, File.ReadAllText(appsettings).Replace("127.0.0.1:8096", $"127.0.0.1:{sapPort}"));
+            }
             Http.BaseAddress = new Uri($"http://127.0.0.1:{port}/");
             return Start("dotnet", "TrackIS.Service.dll", serviceFolder, waitFor);
         }
@@ -118,7 +122,7 @@ namespace TrackIS.Service.Tests
             return false;
         }
 
-        private Process Start(string fileName, string arguments, string workingDirectory, string waitFor)
+        public Process Start(string fileName, string arguments, string workingDirectory, string waitFor)
         {
             ProcessStartInfo startInfo = new ProcessStartInfo(fileName, arguments) { WorkingDirectory = workingDirectory, RedirectStandardOutput = true, RedirectStandardError = true };
             Process process = Process.Start(startInfo);
