@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using System.Data.SqlClient;
 using Xunit;
 
@@ -68,7 +69,7 @@ namespace TrackIS.Service.Tests
             if (sapPort != 0)
             {
                 string appsettings = Path.Combine(serviceFolder, "appsettings.json");
-                File.WriteAllText(appsettings, File.ReadAllText(appsettings).Replace("127.0.0.1:8096", $"127.0.0.1:{sapPort}"));
+                File.WriteAllText(appsettings, Regex.Replace(File.ReadAllText(appsettings), @"127\.0\.0\.1:\d+", $"127.0.0.1:{sapPort}"));
             }
             Http.BaseAddress = new Uri($"http://127.0.0.1:{port}/");
             return Start("dotnet", "TrackIS.Service.dll", serviceFolder, waitFor);
