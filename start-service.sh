@@ -24,7 +24,7 @@ if [ ! -f "$config" ]; then
   <LogClientMessages>true</LogClientMessages>
   <RunInProduction>false</RunInProduction>
   <TPVKTLSettings />
-  <SAPSettings />
+  <SAPSettings><sapUsername>trackis</sapUsername><sapPassword>trackis</sapPassword></SAPSettings>
   <SwaggerSettings />
 </Settings>
 XML

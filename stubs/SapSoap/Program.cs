@@ -151,7 +151,9 @@ namespace SapSoapStandIn
                         Content content = unit.Contents.FirstOrDefault(c => c.Matnr == In("IMaterial") && c.Bin == In("ILgpla"));
                         if (content == null)
                         {
-                            content = new Content() { Humnumberin = $"{roof}-{unit.Contents.Count + 1}", Matnr = In("IMaterial"), Bin = In("ILgpla") };
+                            // A new inner unit (ME) gets the next number after the highest one in the file.
+                            long me = file.Units.Values.SelectMany(u => u.Contents).Select(c => long.TryParse(c.Humnumberin, out long n) ? n : 0).DefaultIfEmpty(0).Max() + 1;
+                            content = new Content() { Humnumberin = me.ToString(), Matnr = In("IMaterial"), Bin = In("ILgpla") };
                             unit.Contents.Add(content);
                         }
                         content.Quantity += Number("IQty");
