@@ -29,7 +29,7 @@ if [ ! -f "$config" ]; then
     <miroNorConnectionString>$mironor</miroNorConnectionString>
     <RobotPLCIP>127.0.0.1:${TRACKIS_PLC_PORT:-102}</RobotPLCIP>
   </TPVKTLSettings>
-  <SAPSettings />
+  <SAPSettings><sapUsername>trackis</sapUsername><sapPassword>trackis</sapPassword></SAPSettings>
   <SwaggerSettings />
 </Settings>
 XML
