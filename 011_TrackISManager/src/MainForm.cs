@@ -1,7 +1,6 @@
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Docking2010.Views.Tabbed;
 using DevExpress.XtraBars.Ribbon;
-using Microsoft.IdentityModel.Tokens;
 using Newtonsoft.Json;
 using Serilog;
 using Serilog.Events;
@@ -21,7 +20,6 @@ using TrackIS.DataModel;
 using TrackIS.Manager.CustomEventArgs;
 using TrackIS.Manager.Domain;
 using TrackIS.Manager.SubForms;
-using TrackIS.Service.CustomEventArgs;
 using TrackIS.SharedMethods;
 
 namespace TrackIS.Manager
@@ -317,7 +315,7 @@ namespace TrackIS.Manager
                         aggregatorState = await GetAggregatorState();
                         if (
                             aggregatorState.prestartCheckSuccessul == false
-                            || !aggregatorState.RFIDReadersConnectErrorsString.IsNullOrEmpty()
+                            || !string.IsNullOrEmpty(aggregatorState.RFIDReadersConnectErrorsString)
                         )
                         {
                             ResetManagerState();

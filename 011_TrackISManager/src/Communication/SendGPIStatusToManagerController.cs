@@ -1,6 +1,6 @@
 using System.Net.Http;
 using System.Web.Http;
-using TrackIS.Service.CustomEventArgs;
+using TrackIS.Manager.CustomEventArgs;
 
 namespace TrackIS.Manager.Communication
 {

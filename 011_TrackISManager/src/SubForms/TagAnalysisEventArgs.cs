@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using TrackIS.SharedMethods;
-using TrackIS.SharedMethods.Domain.Readers;
-using TrackIS.SharedMethods.Types;
 
 namespace TrackIS.Manager.SubForms
 {

@@ -7,11 +7,7 @@ using System.Windows.Forms;
 using Newtonsoft.Json;
 using TrackIS.DataModel;
 using TrackIS.SharedMethods;
-using TrackIS.SharedMethods.Domain.Readers;
 using TrackIS.SharedMethods.Domain.Siemens;
-using TrackIS.SharedMethods.Error;
-using TrackIS.SharedMethods.Types;
-using TrackIS.SharedMethods.API.DHLApi;
 
 
 namespace TrackIS.Manager.SubForms

@@ -1,6 +1,3 @@
-using CI.Net;
-using ContextEngine.DataExchangeEngine;
-using DevExpress.XtraVerticalGrid.Rows;
 using Serilog;
 using Symbol.RFID3;
 using System;
@@ -9,14 +6,13 @@ using System.Linq;
 using System.Net.Http;
 using System.Timers;
 using System.Windows.Forms;
-using RenvoMex.DataModel;
-using RenvoMex.Management.Configuration.ConfObjects;
-using RenvoMex.SharedMethods;
-using RenvoMex.SharedMethods.Domain;
-using RenvoMex.SharedMethods.Domain.Siemens;
+using TrackIS.DataModel;
+using TrackIS.SharedMethods;
+using TrackIS.SharedMethods.Domain;
+using TrackIS.SharedMethods.Domain.Siemens;
 using Timer = System.Timers.Timer;
 
-namespace RenvoMex.Manager.SubForms
+namespace TrackIS.Manager.SubForms
 {
     /// <summary>
     /// Holds the analysis state for each read point, keyed by read point id. AnalyseData reads the
@@ -57,8 +53,8 @@ namespace RenvoMex.Manager.SubForms
             private Symbol.RFID3.RFIDReader parentRFIDReader = null;
             private Symbol.RFID3.GPIs gpis = null;
 
-            private RenvoMex.SharedMethods.TAGAnalyseResult bestTagInFrame;
-            private List<RenvoMex.SharedMethods.TAGAnalyseResult> resultOfAnalysis;
+            private TrackIS.SharedMethods.TAGAnalyseResult bestTagInFrame;
+            private List<TrackIS.SharedMethods.TAGAnalyseResult> resultOfAnalysis;
 
             private Timer hitTimer;
             private Queue<DateTime> hitQueue = new Queue<DateTime>();
@@ -295,9 +291,9 @@ namespace RenvoMex.Manager.SubForms
 
 
 
-            private List<RenvoMex.SharedMethods.TAGAnalyseResult> AnalyseData()
+            private List<TrackIS.SharedMethods.TAGAnalyseResult> AnalyseData()
             {
-                List<RenvoMex.SharedMethods.TAGAnalyseResult> results = new List<RenvoMex.SharedMethods.TAGAnalyseResult>();
+                List<TrackIS.SharedMethods.TAGAnalyseResult> results = new List<TrackIS.SharedMethods.TAGAnalyseResult>();
 
                 //I) For every tags get following statistics
 
@@ -321,7 +317,7 @@ namespace RenvoMex.Manager.SubForms
                         continue;
                     }
 
-                    RenvoMex.SharedMethods.TAGAnalyseResult analyze = new RenvoMex.SharedMethods.TAGAnalyseResult();
+                    TrackIS.SharedMethods.TAGAnalyseResult analyze = new TrackIS.SharedMethods.TAGAnalyseResult();
                     int countFE = filteredList.Where(item => item.TagEPC == tagLookup.Key && item.fromDiscriminationAntenna == false).Count();
                     int countDA = filteredList.Where(item => item.TagEPC == tagLookup.Key && item.fromDiscriminationAntenna == true).Count();
 
@@ -384,12 +380,12 @@ namespace RenvoMex.Manager.SubForms
                 // decimal division throws.
                 results.ForEach(tag => tag.TagReadScore = tag.TagReadScore * results.Count * ((decimal)MaximumScopeOfAllReadPoints / (decimal)AnalyseTimeScopeInms));
              
-                RenvoMex.SharedMethods.TAGAnalyseResult currentBestTag = results.OrderByDescending(tag => tag.TagReadScore).FirstOrDefault();
+                TrackIS.SharedMethods.TAGAnalyseResult currentBestTag = results.OrderByDescending(tag => tag.TagReadScore).FirstOrDefault();
                 if (currentBestTag != null)
                 {
                     currentBestTag.BestTagInFrame = true;
                     //if there is weaker tag check for maximum read score , if more of temporary, similiar scopes in read now 
-                    List<RenvoMex.SharedMethods.TAGAnalyseResult> validResultsAfterDiscrimination = results.OrderByDescending(tag => tag.TagReadScore).ToList();
+                    List<TrackIS.SharedMethods.TAGAnalyseResult> validResultsAfterDiscrimination = results.OrderByDescending(tag => tag.TagReadScore).ToList();
                     int ip = 0;
                     // Another read point claims the same EPC as its best tag with a higher score,
                     // so this point gives it up and moves to its next ranked tag. currentBestTag
