@@ -134,7 +134,6 @@ namespace DevExpress.XtraBars.Ribbon
         public RibbonControl()
         {
             Dock = DockStyle.Top;
-            Height = 90;
             Controls.Add(itemStrip);
             Controls.Add(pageStrip);
             Pages.Changed = RebuildPages;
@@ -193,6 +192,10 @@ namespace DevExpress.XtraBars.Ribbon
             }
         }
 
+        /// <summary>The ribbon is as high as its two strips, whatever size the designer gives.</summary>
+        protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+            => base.SetBoundsCore(x, y, width, pageStrip.Height + itemStrip.Height, specified);
+
         public void BeginInit() { }
         public void EndInit() => RebuildPages();
     }
@@ -233,7 +236,8 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
         {
             var strip = new ToolStrip { GripStyle = ToolStripGripStyle.Hidden, Dock = DockStyle.Top };
             parent.Controls.Add(strip);
-            parent.Load += (s, e) => strip.SendToBack();
+            // Docked right after the ribbon, so the tabs sit between it and the MDI area.
+            parent.Load += (s, e) => parent.Controls.SetChildIndex(strip, parent.Controls.IndexOf(parent.Controls.OfType<Ribbon.RibbonControl>().FirstOrDefault()));
             parent.MdiChildActivate += (s, e) =>
             {
                 strip.Items.Clear();

@@ -148,8 +148,8 @@ namespace DevExpress.Utils.Layout
             Rows = new TablePanelEntityCollection<TablePanelRow>(r => { RowStyles.Add(new RowStyle(Map(r.Style), r.Height)); RowCount = RowStyles.Count; });
         }
         private static SizeType Map(TablePanelEntityStyle style) => style == TablePanelEntityStyle.Absolute ? SizeType.Absolute : style == TablePanelEntityStyle.Relative ? SizeType.Percent : SizeType.AutoSize;
-        public new TablePanelEntityCollection<TablePanelColumn> Columns { get; }
-        public new TablePanelEntityCollection<TablePanelRow> Rows { get; }
+        public TablePanelEntityCollection<TablePanelColumn> Columns { get; }
+        public TablePanelEntityCollection<TablePanelRow> Rows { get; }
         public void BeginInit() { }
         public void EndInit() { }
     }
@@ -343,7 +343,7 @@ namespace DevExpress.XtraEditors
             Appearance.BackColorChanged = c => { BackColor = c.IsEmpty ? SystemColors.Control : c; UseVisualStyleBackColor = c.IsEmpty; };
         }
         public SimpleButtonImageOptions ImageOptions { get; }
-        public new AppearanceObject Appearance { get; } = new AppearanceObject();
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
     }
 
     /// <summary>Text editor; EditValue is its text.</summary>

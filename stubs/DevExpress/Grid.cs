@@ -255,7 +255,7 @@ namespace DevExpress.XtraGrid.Views.Base
         }
 
         /// <summary>Shows the visibility, order, captions and read-only state of the grid columns.</summary>
-        internal new void Layout()
+        internal void Layout()
         {
             if (building) return;
             int order = 0;
