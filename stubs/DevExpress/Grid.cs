@@ -163,11 +163,10 @@ namespace DevExpress.XtraGrid.Views.Base
                 rowDirty = true;
                 var column = (GridColumn)Grid.Columns[e.ColumnIndex].Tag;
                 CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(e.RowIndex, column, GetRowCellValue(e.RowIndex, column)));
-                ApplyCellEditors(e.RowIndex);
             };
             Grid.RowValidated += (s, e) => { if (rowDirty && !building) { rowDirty = false; RowUpdated?.Invoke(this, new RowObjectEventArgs(e.RowIndex, GetRow(e.RowIndex))); } };
             Grid.CellContentClick += Grid_CellContentClick;
-            Grid.DataBindingComplete += (s, e) => { for (int i = 0; i < Grid.Rows.Count; i++) ApplyCellEditors(i); };
+            Grid.CellClick += Grid_CellClick;
         }
 
         public GridColumnCollection Columns { get; }
@@ -241,13 +240,10 @@ namespace DevExpress.XtraGrid.Views.Base
             }
             finally { building = false; }
             Layout();
-            for (int i = 0; i < Grid.Rows.Count; i++) ApplyCellEditors(i);
         }
 
         private static DataGridViewColumn CreateColumn(RepositoryItem editor, Type type)
         {
-            if (editor is RepositoryItemLookUpEdit lookUp && lookUp.DataSource != null)
-                return new DataGridViewComboBoxColumn { DataSource = lookUp.DataSource, DisplayMember = lookUp.DisplayMember, ValueMember = lookUp.ValueMember, DisplayStyle = DataGridViewComboBoxDisplayStyle.Nothing };
             if (editor is RepositoryItemButtonEdit && !(editor is RepositoryItemLookUpEditBase))
                 return new DataGridViewButtonColumn { UseColumnTextForButtonValue = false };
             if (type == typeof(bool) || type == typeof(bool?)) return new DataGridViewCheckBoxColumn();
@@ -267,40 +263,54 @@ namespace DevExpress.XtraGrid.Views.Base
                 dgvColumn.DisplayIndex = Math.Min(order++, Grid.Columns.Count - 1);
                 dgvColumn.HeaderText = column.Caption ?? column.FieldName;
                 dgvColumn.ReadOnly = !Editable || !column.OptionsColumn.AllowEdit || column.OptionsColumn.ReadOnly
-                    || (column.ColumnEdit != null && column.ColumnEdit.ReadOnly && !(dgvColumn is DataGridViewButtonColumn));
+                    || (column.ColumnEdit != null && column.ColumnEdit.ReadOnly && !(dgvColumn is DataGridViewButtonColumn))
+                    || column.ColumnEdit is RepositoryItemLookUpEditBase;
                 dgvColumn.DefaultCellStyle.Format = column.DisplayFormat.FormatString;
             }
         }
 
-        /// <summary>Gives a row's cells the editor that CustomRowCellEdit chooses for them.</summary>
-        private void ApplyCellEditors(int row)
-        {
-            if (building || row < 0 || row >= Grid.Rows.Count || Grid.IsCurrentCellInEditMode) return;
-            foreach (DataGridViewColumn dgvColumn in Grid.Columns)
-            {
-                var column = (GridColumn)dgvColumn.Tag;
-                var editor = CellEditor(row, column);
-                if (editor == column.ColumnEdit && !(Grid[dgvColumn.Index, row] is DataGridViewComboBoxCell && !(dgvColumn is DataGridViewComboBoxColumn))) continue;
-                DataGridViewCell cell = editor is RepositoryItemLookUpEdit l && l.DataSource != null
-                    ? new DataGridViewComboBoxCell { DataSource = l.DataSource, DisplayMember = l.DisplayMember, ValueMember = l.ValueMember, DisplayStyle = DataGridViewComboBoxDisplayStyle.Nothing }
-                    : (DataGridViewCell)dgvColumn.CellTemplate.Clone();
-                if (cell.GetType() == Grid[dgvColumn.Index, row].GetType() && !(cell is DataGridViewComboBoxCell)) continue;
-                building = true;
-                try { Grid[dgvColumn.Index, row] = cell; } catch (InvalidOperationException) { } finally { building = false; }
-            }
-        }
-
+        /// <summary>Check boxes take effect at once, as the grid's own check editor does.</summary>
         private void Grid_CurrentCellDirtyStateChanged(object sender, EventArgs e)
         {
-            var cell = Grid.CurrentCell;
-            if (cell == null || !Grid.IsCurrentCellDirty) return;
-            var column = (GridColumn)Grid.Columns[cell.ColumnIndex].Tag;
-            var editor = CellEditor(cell.RowIndex, column);
-            if (!(cell is DataGridViewComboBoxCell) && !(cell is DataGridViewCheckBoxCell)) return;
-            object newValue = Grid.EditingControl is ComboBox combo ? combo.SelectedValue : cell.EditedFormattedValue;
-            if (editor != null && editor.RaiseEditValueChanging(this, cell.Value, newValue)) { Grid.CancelEdit(); Grid.RefreshEdit(); return; }
-            Grid.CommitEdit(DataGridViewDataErrorContexts.Commit);
-            editor?.RaiseEditValueChanged(this);
+            if (Grid.CurrentCell is DataGridViewCheckBoxCell && Grid.IsCurrentCellDirty) Grid.CommitEdit(DataGridViewDataErrorContexts.Commit);
+        }
+
+        /// <summary>The items of a look-up editor's list with their values and display texts.</summary>
+        private static List<(object value, string text)> LookUpItems(RepositoryItemLookUpEditBase editor)
+        {
+            string Member(object item, string name) => TypeDescriptor.GetProperties(item)[name ?? ""]?.GetValue(item)?.ToString();
+            var list = editor.DataSource == null ? new List<object>() : ListBindingHelper.GetList(editor.DataSource) is IEnumerable items ? items.Cast<object>().ToList() : new List<object>();
+            return list.Select(item => ((object)TypeDescriptor.GetProperties(item)[editor.ValueMember ?? ""]?.GetValue(item), Member(item, editor.DisplayMember))).ToList();
+        }
+
+        private static string LookUpText(RepositoryItemLookUpEditBase editor, object value)
+        {
+            var items = LookUpItems(editor);
+            var values = editor is RepositoryItemCheckedComboBoxEdit ? (value?.ToString() ?? "").Split(',').Select(v => v.Trim()).Where(v => v != "") : new[] { value?.ToString() ?? "" };
+            return string.Join(", ", values.Select(v => items.FirstOrDefault(i => (i.value is DBNull ? "" : i.value?.ToString() ?? "") == v).text ?? v));
+        }
+
+        /// <summary>A click on a look-up cell opens its list; the chosen item's value goes into the row.</summary>
+        private void Grid_CellClick(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.RowIndex < 0 || e.ColumnIndex < 0 || !Editable) return;
+            var column = (GridColumn)Grid.Columns[e.ColumnIndex].Tag;
+            var editor = CellEditor(e.RowIndex, column);
+            if (!(editor is RepositoryItemLookUpEditBase lookUp) || editor.ReadOnly || !column.OptionsColumn.AllowEdit || column.OptionsColumn.ReadOnly) return;
+            if (lookUp is RepositoryItemCheckedComboBoxEdit checkedCombo) { PickChecked(e.RowIndex, column, checkedCombo); return; }
+            var menu = new ContextMenuStrip();
+            foreach (var item in LookUpItems(lookUp))
+            {
+                var value = item.value is DBNull ? null : item.value;
+                menu.Items.Add(item.text ?? "").Click += (s, a) =>
+                {
+                    if (editor.RaiseEditValueChanging(this, GetRowCellValue(e.RowIndex, column), value)) return;
+                    SetRowCellValue(e.RowIndex, column, value);
+                    editor.RaiseEditValueChanged(this);
+                };
+            }
+            var cell = Grid.GetCellDisplayRectangle(e.ColumnIndex, e.RowIndex, false);
+            menu.Show(Grid, new Point(cell.Left, cell.Bottom));
         }
 
         private void Grid_CellContentClick(object sender, DataGridViewCellEventArgs e)
@@ -308,7 +318,7 @@ namespace DevExpress.XtraGrid.Views.Base
             if (e.RowIndex < 0 || e.ColumnIndex < 0) return;
             var column = (GridColumn)Grid.Columns[e.ColumnIndex].Tag;
             var editor = CellEditor(e.RowIndex, column);
-            if (editor is RepositoryItemCheckedComboBoxEdit checkedCombo) { PickChecked(e.RowIndex, column, checkedCombo); return; }
+            if (editor is RepositoryItemLookUpEditBase) return;
             editor?.RaiseClick(this);
             (editor as RepositoryItemButtonEdit)?.RaiseButtonClick(this);
         }
@@ -316,18 +326,16 @@ namespace DevExpress.XtraGrid.Views.Base
         /// <summary>Lets the user tick items of the list; the value is the ticked values joined by ", ".</summary>
         private void PickChecked(int row, GridColumn column, RepositoryItemCheckedComboBoxEdit editor)
         {
-            if (Grid.Columns[column.FieldName]?.ReadOnly == true) return;
-            var items = ((IEnumerable)editor.DataSource).Cast<object>().ToList();
-            string Member(object item, string name) => TypeDescriptor.GetProperties(item)[name]?.GetValue(item)?.ToString();
+            var items = LookUpItems(editor);
             var current = (GetRowCellValue(row, column)?.ToString() ?? "").Split(',').Select(v => v.Trim()).ToList();
             using (var form = new Form { Text = column.Caption ?? column.FieldName, Size = new Size(350, 420), StartPosition = FormStartPosition.CenterParent })
             {
                 var list = new CheckedListBox { Dock = DockStyle.Fill, CheckOnClick = true };
-                foreach (var item in items) list.Items.Add(Member(item, editor.DisplayMember), current.Contains(Member(item, editor.ValueMember)));
+                foreach (var item in items) list.Items.Add(item.text ?? "", current.Contains(item.value?.ToString()));
                 var ok = new Button { Text = "OK", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
                 form.Controls.Add(list); form.Controls.Add(ok); form.AcceptButton = ok;
                 if (form.ShowDialog(Grid) != DialogResult.OK) return;
-                SetRowCellValue(row, column, string.Join(", ", list.CheckedIndices.Cast<int>().Select(i => Member(items[i], editor.ValueMember))));
+                SetRowCellValue(row, column, string.Join(", ", list.CheckedIndices.Cast<int>().Select(i => items[i].value)));
             }
         }
 
@@ -336,6 +344,11 @@ namespace DevExpress.XtraGrid.Views.Base
             if (e.RowIndex < 0 || e.ColumnIndex < 0) return;
             var column = (GridColumn)Grid.Columns[e.ColumnIndex].Tag;
             if (itemsAreValues) { e.Value = GetRow(e.RowIndex); e.FormattingApplied = true; }
+            if (CellEditor(e.RowIndex, column) is RepositoryItemLookUpEditBase lookUp && lookUp.DataSource != null)
+            {
+                e.Value = LookUpText(lookUp, GetRowCellValue(e.RowIndex, column));
+                e.FormattingApplied = true;
+            }
             if (Grid.Columns[e.ColumnIndex] is DataGridViewButtonColumn && e.Value == null)
             {
                 e.Value = (column.ColumnEdit as RepositoryItemButtonEdit)?.Buttons.FirstOrDefault()?.Caption ?? "...";
