@@ -32,7 +32,7 @@ namespace TrackIS.Service.Communication
                 pairingRequest.rfid,
                 pairingRequest.workplace,
                 torPairingResponse.Result.WorkOrderCode,
-                JsonConvert.SerializeObject(torPairingResponse)
+                JsonConvert.SerializeObject(torPairingResponse.Result)
             );
 
             return torPairingResponse.Result;
