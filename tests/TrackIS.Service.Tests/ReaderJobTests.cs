@@ -81,7 +81,14 @@ namespace TrackIS.Service.Tests
         }
     }
 
-    public class ReaderJobTests : IClassFixture<RunningReader>
+    /// <summary>Tests that need the reader simulator share one RunningReader, since its port is fixed.</summary>
+    [CollectionDefinition("reader simulator")]
+    public class ReaderSimulatorCollection : ICollectionFixture<RunningReader>
+    {
+    }
+
+    [Collection("reader simulator")]
+    public class ReaderJobTests
     {
         private readonly RunningReader running;
         private readonly RunningService service;
