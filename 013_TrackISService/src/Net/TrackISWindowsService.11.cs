@@ -267,7 +267,7 @@ namespace TrackIS.Service.Net
                 id_event_input = inputEvent.id_event_input,
                 name = inputEvent.event_input.name,
                 event_input_name = inputEvent.event_input.name,
-                negative_event = !inputEvent.event_input.trigger_rfid_reading,
+                negative_event = inputEvent.negative_event,
                 condition = condition
             };
         }

@@ -292,23 +292,24 @@ namespace TrackIS.SharedMethods.Domain.Siemens
 		/// <summary>
 		/// Creates the connection on first use and opens it if it is not connected. Logs and
 		/// returns false on any failure. The address may carry a port as "ip:port" or "ip,port";
-		/// the default is 102. The cache is keyed by host only.
+		/// the default is 102. The cache is keyed by the address as given, as the callers look it up.
 		/// </summary>
 		public static bool SafeOpen(CpuType cpuType, string siemensIP, short siemensRack, short siemensSlot)
 		{
 			try
 			{
 				int tcpPort = 102;
+				string host = siemensIP;
 				var splitted = siemensIP.Split(":,".ToCharArray());
 				if (splitted.Length > 1)
 				{
-					siemensIP = splitted[0];
+					host = splitted[0];
 					tcpPort = int.Parse(splitted[1]);
 				}
 
 				if (!SiemensConnections.Instance.ContainsKey(siemensIP))
 				{
-					SiemensConnections.Instance.Add(siemensIP, new S7.Net.Plc(cpuType, siemensIP, tcpPort, siemensRack, siemensSlot));
+					SiemensConnections.Instance.Add(siemensIP, new S7.Net.Plc(cpuType, host, tcpPort, siemensRack, siemensSlot));
 					// Read and write timeouts of 500 ms apply to every operation on this
 					// connection.
 					SiemensConnections.Instance[siemensIP].ReadTimeout = 500;
