@@ -1,3 +1,5 @@
+using System.Data.SqlClient;
+using System.Reflection;
 using System.Text;
 using System.Text.Json;
 using Serilog.Events;
@@ -61,13 +63,46 @@ namespace TrackIS.Service.Net
     }
 
     /// <summary>
-    /// Output kinds whose senders this build does not have: each logs the event it could not send.
+    /// Runs a DATABASE output: its query on its connection once per result, each @parameter bound,
+    /// in the order of the query, to the TAGAnalyseResult property whose id db_values holds at that
+    /// position. A failure is logged; the other outputs still run.
     /// </summary>
     public static class TCPUDPPortMessageSender
     {
-        public static void SendTCPUDPPortMessage(event_output outputEvent, List<TAGAnalyseResult> results) => OutputNotAvailable.Log("TCP/UDP", outputEvent);
+        public static void SendTCPUDPPortMessage(event_output outputEvent, List<TAGAnalyseResult> results, List<AnaylseResultProperties> properties)
+        {
+            try
+            {
+                List<string> parameters = outputEvent.db_query.Split(' ').Select(p => p.Trim(',', '(', ')', ';', ':')).Where(word => word.StartsWith("@")).ToList();
+                string[] propertyIds = (outputEvent.db_values ?? "").Split(',');
+                using SqlConnection connection = new SqlConnection(outputEvent.db_connection_string);
+                using SqlCommand command = new SqlCommand(outputEvent.db_query, connection);
+                connection.Open();
+                foreach (TAGAnalyseResult result in results ?? new List<TAGAnalyseResult>())
+                {
+                    command.Parameters.Clear();
+                    for (int i = 0; i < parameters.Count; i++)
+                    {
+                        int propertyId = Convert.ToInt32(propertyIds[i]);
+                        PropertyInfo property = typeof(TAGAnalyseResult).GetProperty(properties.First(p => p.PropertyId == propertyId).PropertyName);
+                        object value = property.GetValue(result);
+                        // A list (the JSON transformations) is stored as JSON.
+                        command.Parameters.AddWithValue(parameters[i], property.PropertyType.IsGenericType && property.PropertyType.GetGenericTypeDefinition() == typeof(List<>) ? JsonSerializer.Serialize(value) : value ?? DBNull.Value);
+                    }
+                    command.ExecuteNonQuery();
+                }
+                SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), $"Output event {outputEvent.name}: query run for {results?.Count ?? 0} result(s)", CommonVariables.Instance.ProgramVersion, LogEventLevel.Information);
+            }
+            catch (Exception ex)
+            {
+                SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), $"Output event {outputEvent.name}: database output failed: {ex.Message}", CommonVariables.Instance.ProgramVersion, LogEventLevel.Error, ex);
+            }
+        }
     }
 
+    /// <summary>
+    /// Output kinds whose senders this build does not have: each logs the event it could not send.
+    /// </summary>
     public static class MqttMessageSender
     {
         public static void SendMqttMessage(event_output outputEvent, List<TAGAnalyseResult> results) => OutputNotAvailable.Log("MQTT", outputEvent);

@@ -176,7 +176,7 @@ namespace TrackIS.Service.Net
                     }
 
                     //1. TCP and UDP port events
-                    if (!webEventOnly) foundOutputEvents.Where(_event => _event.db_connection_string != null && _event.db_query != null).ToList().ForEach(_event => TCPUDPPortMessageSender.SendTCPUDPPortMessage(_event, results));
+                    if (!webEventOnly) foundOutputEvents.Where(_event => _event.db_connection_string != null && _event.db_query != null).ToList().ForEach(_event => TCPUDPPortMessageSender.SendTCPUDPPortMessage(_event, results, ListOfTagAnalyseResultClassProperties));
 
                     //2. Web service
                     if (!webEventOnly) foundOutputEvents.Where(_event => _event.web_service_address != null).ToList().ForEach(_event => WebServiceMessageSender.SendWebServiceMessage(_event, results, AvailabilityStatusEnum.NA, null));
