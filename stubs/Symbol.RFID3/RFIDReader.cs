@@ -141,7 +141,7 @@ namespace Symbol.RFID3
                         bool high = p[2] == "1";
                         if (port >= 1 && port <= Config.GPI.Length)
                         {
-                            Config.GPI[port].State = high ? GPIs.GPI_PORT_STATE.GPI_PORT_STATE_HIGH : GPIs.GPI_PORT_STATE.GPI_PORT_STATE_LOW;
+                            Config.GPI[port].PortState = high ? GPIs.GPI_PORT_STATE.GPI_PORT_STATE_HIGH : GPIs.GPI_PORT_STATE.GPI_PORT_STATE_LOW;
                             if (Config.GPI[port].Enable)
                             {
                                 Events.RaiseGpi(port, high);

@@ -193,7 +193,7 @@ namespace Symbol.RFID3
         public class InputPort
         {
             public bool Enable { get; set; }
-            public GPI_PORT_STATE State { get; internal set; } = GPI_PORT_STATE.GPI_PORT_STATE_UNKNOWN;
+            public GPI_PORT_STATE PortState { get; internal set; } = GPI_PORT_STATE.GPI_PORT_STATE_UNKNOWN;
         }
     }
 

@@ -27,6 +27,7 @@ namespace TrackIS.Service.Net
         public static DatabaseEventInputStorage DatabaseInputEventStorageObject = new DatabaseEventInputStorage();
         public static EventHandler<TagAnalysisEventArgs> AnalyseResultEvent;
         public static EventHandler<TagHitCountEventArgs> HitCountEvent;
+        public static EventHandler<ReaderGPIStateEventArgs> GPIStatusEvent;
         private static CancellationTokenSource _cancellationTokenSourceDelayStoppingTrigger;
 
         private AggregatorState aggregatorState = new AggregatorState();
@@ -98,6 +99,7 @@ namespace TrackIS.Service.Net
 
                 AnalyseResultEvent += Event_AnalyseResultReceived;
                 HitCountEvent += Event_HitCountResultReceived;
+                GPIStatusEvent += Event_GPIStatusReceived;
 
                 SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), $"{CommonVariables.Instance.ProgramVersion} started on {CommonVariables.Instance.AggregatorHostName}", CommonVariables.Instance.ProgramVersion, LogEventLevel.Information);
 
@@ -129,6 +131,7 @@ namespace TrackIS.Service.Net
             }
             AnalyseResultEvent -= Event_AnalyseResultReceived;
             HitCountEvent -= Event_HitCountResultReceived;
+            GPIStatusEvent -= Event_GPIStatusReceived;
             await base.StopAsync(cancellationToken);
         }
 

@@ -21,8 +21,10 @@ using TrackIS.Connector.Jalrofen.BRISALIO.Net;
 using TrackIS.Connector.BRISALIO.Pralnica.In.Prese.Net;
 using TrackIS.Connector.Qualenix.Gate;
 using TrackIS.DataModel;
+using TrackIS.Service.CustomEventArgs;
 using TrackIS.Service.Domain;
 using TrackIS.SharedMethods;
+using TrackIS.SharedMethods.Domain.Siemens;
 
 namespace TrackIS.Service.Net
 {
@@ -206,6 +208,13 @@ namespace TrackIS.Service.Net
                 // is a GPI input change.
                 if (e.StatusEventData.GPIEventData.PortNumber != 0) //not disconnect...
                 {
+                    // The managers get the reader's address with the states of all its inputs.
+                    RFIDReader gpiReader = RFIDReaders.FirstOrDefault(rdr => rdr.HostName == ((Events)sender).HostName);
+                    if (gpiReader != null)
+                    {
+                        GPIStatusEvent?.Invoke(this, new ReaderGPIStateEventArgs(gpiReader.HostName, Enumerable.Range(1, gpiReader.Config.GPI.Length).Select(port => new GPIPortState() { PortId = port, PortState = gpiReader.Config.GPI[port].PortState }).ToList()));
+                    }
+
                     if (aggregatorState.isRunning)
                     {
                         using (var context = new TrackIS_Entities())
