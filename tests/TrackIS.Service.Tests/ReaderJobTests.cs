@@ -81,6 +81,7 @@ namespace TrackIS.Service.Tests
         }
     }
 
+    [Collection("reader simulator")]
     public class ReaderJobTests : IClassFixture<RunningReader>
     {
         private readonly RunningReader running;
