@@ -15,7 +15,7 @@ namespace TrackIS.Service.Tests
     /// stand-in on the port the connector posts to.
     /// </summary>
     [Collection("reader simulator")]
-    public class QualenixGateTests
+    public class QualenixGateTests : IClassFixture<RunningReader>
     {
         private readonly RunningService service;
         private readonly ReaderSimulator reader;

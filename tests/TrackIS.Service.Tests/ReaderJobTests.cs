@@ -81,14 +81,8 @@ namespace TrackIS.Service.Tests
         }
     }
 
-    /// <summary>Tests that need the reader simulator share one RunningReader, since its port is fixed.</summary>
-    [CollectionDefinition("reader simulator")]
-    public class ReaderSimulatorCollection : ICollectionFixture<RunningReader>
-    {
-    }
-
     [Collection("reader simulator")]
-    public class ReaderJobTests
+    public class ReaderJobTests : IClassFixture<RunningReader>
     {
         private readonly RunningReader running;
         private readonly RunningService service;
