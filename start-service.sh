@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Starts TrackIS Service here: the SQL Server stand-in on 127.0.0.1 (database file data/TrackIS.sqlite,
 # created from 010_TrackISDataModel/TrackIS.sql when new), writes TrackIS.Service.Config.xml pointing at it
-# where there is none, then runs the service (Kestrel on DefaultServiceIP:DefaultServiceCommandPort).
+# where there is none and sets the ports of this run in it, then runs the service (Kestrel on
+# DefaultServiceIP:DefaultServiceCommandPort).
 set -euo pipefail
 root=$(cd "$(dirname "$0")" && pwd)
 sqlport=${TRACKIS_SQL_PORT:-14330}
@@ -29,5 +30,7 @@ if [ ! -f "$config" ]; then
 </Settings>
 XML
 fi
+sed -i -e "s|Server=127\.0\.0\.1,[0-9]*;|Server=127.0.0.1,$sqlport;|" \
+  -e "s|<DefaultServiceCommandPort>[0-9]*<|<DefaultServiceCommandPort>${TRACKIS_PORT:-8090}<|" "$config"
 cd "$out"
 dotnet TrackIS.Service.dll "$@"

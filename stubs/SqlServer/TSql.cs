@@ -379,7 +379,7 @@ namespace SqlServerStandIn
                         i = Match(t, i + 1);
                         continue;
                     }
-                    else if (w == "AS" && next != null && next.IsName && castHint.Remove(depth, out string hint)) { Hints[next.Text] = hint; }
+                    else if (w == "AS" && next != null && next.IsName && castHint.Remove(depth, out string hint)) { Hints.TryAdd(next.Text, hint); }
                     else if (w == "SELECT" || w == "FROM") { castHint.Remove(depth); }
                 }
                 else if (x.Kind == K.Var && x.Text.StartsWith("@@")) { s = SystemVariable(x.Text); }
