@@ -225,8 +225,13 @@ namespace TrackIS.Service.Net
                 pollingThreads.Add(new Thread(readerInitializer.RunDatabasePolling) { IsBackground = true });
                 pollingThreads.ForEach(thread => thread.Start());
 
-                readerWatchdogTokenSource = new CancellationTokenSource();
-                _ = StartReaderStatusTasks(readerWatchdogTokenSource);
+                // The watchdog disposes its token source when its reader tasks end, at once when there
+                // are no RFID readers (cameras only), so it runs only with readers.
+                readerWatchdogTokenSource = RFIDReaders.Count > 0 ? new CancellationTokenSource() : null;
+                if (readerWatchdogTokenSource != null)
+                {
+                    _ = StartReaderStatusTasks(readerWatchdogTokenSource);
+                }
 
                 NotifyClientsAboutAggregatorState(aggregatorState);
 
