@@ -1,5 +1,5 @@
 // Stand-in for a MOXA ioLogik E1200: console front end of IoLogikSimulator.
-// Usage: dotnet IoLogikSimulator.dll [port=502]; then type lines (see "help").
+// Usage: dotnet IoLogikSimulator.dll [port] (default 502); then type lines (see "help").
 using System;
 using System.Threading;
 

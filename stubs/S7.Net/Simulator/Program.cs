@@ -1,5 +1,5 @@
 // Stand-in for a Siemens S7 PLC: console front end of PlcSimulator.
-// Usage: dotnet PlcSimulator.dll [port=102]; then type lines (see "help").
+// Usage: dotnet PlcSimulator.dll [port] (default 102); then type lines (see "help").
 using System;
 using System.Threading;
 

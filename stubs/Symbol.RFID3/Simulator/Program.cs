@@ -1,5 +1,5 @@
 // Stand-in for a Zebra FX fixed RFID reader: console front end of ReaderSimulator.
-// Usage: dotnet ReaderSimulator.dll [port=5084] [antennas=4] [gpis=4] [gpos=4]; then type lines (see "help").
+// Usage: dotnet ReaderSimulator.dll [port [antennas [gpis [gpos]]]] (defaults 5084 4 4 4); then type lines (see "help").
 using System;
 using System.Threading;
 

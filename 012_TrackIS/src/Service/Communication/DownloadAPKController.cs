@@ -1,16 +1,14 @@
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Web.Http;
+using Microsoft.AspNetCore.Mvc;
 
 namespace TrackIS.Service.Communication
 {
-    public class DownloadAPKController : ApiController
+    [Route("TrackIS_Service/[controller]")]
+    public class DownloadAPKController : ControllerBase
     {
         [HttpGet]
-        public HttpResponseMessage GetFile()
+        public IActionResult GetFile()
         {
             // The folder is resolved against the process working directory, not the application
             // base, so it moves with how the host is started.
@@ -23,9 +21,7 @@ namespace TrackIS.Service.Communication
             {
                 // A missing folder returns 409 with the full server path in the body, unlike a
                 // missing file, which returns a bare 404.
-                var notFoundResponse = new HttpResponseMessage(HttpStatusCode.Conflict);
-                notFoundResponse.Content = new StringContent("Folder not found: " + folderPath);
-                return notFoundResponse;
+                return Conflict("Folder not found: " + folderPath);
             }
 
             DirectoryInfo di = new DirectoryInfo(folderPath);
@@ -34,23 +30,15 @@ namespace TrackIS.Service.Communication
             FileInfo file = di.GetFiles().FirstOrDefault();
             string filePath = file?.FullName;
 
-            if (filePath == null || !File.Exists(filePath))
+            if (filePath == null || !System.IO.File.Exists(filePath))
             {
-                return new HttpResponseMessage(HttpStatusCode.NotFound);
+                return NotFound();
             }
 
             // The whole package is loaded into memory before sending.
-            byte[] fileBytes = File.ReadAllBytes(filePath);
-            var response = new HttpResponseMessage(HttpStatusCode.OK)
-            {
-                Content = new ByteArrayContent(fileBytes)
-            };
-            response.Content.Headers.ContentDisposition = new ContentDispositionHeaderValue("attachment");
+            byte[] fileBytes = System.IO.File.ReadAllBytes(filePath);
             // Clients always receive the name WMS.apk regardless of the stored file name.
-            response.Content.Headers.ContentDisposition.FileName = "WMS.apk";
-            response.Content.Headers.ContentType = new MediaTypeHeaderValue("application/vnd.android.package-archive");
-            response.Content.Headers.ContentLength = fileBytes.Length;
-            return response;
+            return File(fileBytes, "application/vnd.android.package-archive", "WMS.apk");
         }
     }
 }
