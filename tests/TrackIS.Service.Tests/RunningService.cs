@@ -44,7 +44,7 @@ namespace TrackIS.Service.Tests
         /// Copies the service to its own folder with a TrackIS.Service.Config.xml and runs it until its
         /// start sequence has logged that it started (or the process ended).
         /// </summary>
-        public Process StartService(string waitFor = "started on")
+        public Process StartService(string waitFor = "started on", bool logClientMessages = false)
         {
             string serviceFolder = Path.Combine(Folder, "service");
             foreach (string file in Directory.GetFiles(Path.Combine(RepoRoot, "013_TrackISService", "bin", Configuration, "net10.0"), "*", SearchOption.AllDirectories))
@@ -60,7 +60,7 @@ namespace TrackIS.Service.Tests
   <DefaultServiceIP>127.0.0.1</DefaultServiceIP>
   <DefaultServiceCommandPort>{port}</DefaultServiceCommandPort>
   <AutomaticProcessStart>false</AutomaticProcessStart>
-  <LogClientMessages>false</LogClientMessages>
+  <LogClientMessages>{logClientMessages.ToString().ToLowerInvariant()}</LogClientMessages>
   <RunInProduction>false</RunInProduction>
   <TPVKTLSettings />
   <SAPSettings />
