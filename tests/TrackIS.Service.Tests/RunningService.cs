@@ -46,7 +46,7 @@ namespace TrackIS.Service.Tests
         /// start sequence has logged that it started (or the process ended). settings are the config's elements
         /// from RunInProduction on; a sapPort points appsettings.json's SAP endpoints at a SAP stand-in there.
         /// </summary>
-        public Process StartService(string waitFor = "started on", string settings = "<RunInProduction>false</RunInProduction><TPVKTLSettings /><SAPSettings />", int sapPort = 0)
+        public Process StartService(string waitFor = "started on", string settings = "<RunInProduction>false</RunInProduction><TPVKTLSettings /><SAPSettings />", int sapPort = 0, bool logClientMessages = false)
         {
             string serviceFolder = Path.Combine(Folder, "service");
             foreach (string file in Directory.GetFiles(Path.Combine(RepoRoot, "013_TrackISService", "bin", Configuration, "net10.0"), "*", SearchOption.AllDirectories))
@@ -62,7 +62,7 @@ namespace TrackIS.Service.Tests
   <DefaultServiceIP>127.0.0.1</DefaultServiceIP>
   <DefaultServiceCommandPort>{port}</DefaultServiceCommandPort>
   <AutomaticProcessStart>false</AutomaticProcessStart>
-  <LogClientMessages>false</LogClientMessages>
+  <LogClientMessages>{logClientMessages.ToString().ToLowerInvariant()}</LogClientMessages>
   {settings}
   <SwaggerSettings />
 </Settings>");
