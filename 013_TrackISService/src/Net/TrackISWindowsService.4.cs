@@ -195,8 +195,8 @@ namespace TrackIS.Service.Net
 
             try
             {
-                // Cancellation ends all reader tasks here. The token source is left to
-                // StopProcessLoop, which cancels it also when there were no reader tasks.
+                // Cancellation ends all reader tasks here. The token source is disposed
+                // afterwards, so the caller must not reuse it.
                 await Task.WhenAll(readerStateTasks);
             }
             catch (OperationCanceledException exQuitTask)
@@ -204,6 +204,10 @@ namespace TrackIS.Service.Net
                 SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(),
                     $"TrackIS Manager client unresponsive! (StartReaderStatusTasks) {exQuitTask.Message} {DateTime.Now} {Dns.GetHostName()} {CommonVariables.Instance.ServicePort}  ",
                     CommonVariables.Instance.ProgramVersion, LogEventLevel.Information, exQuitTask);
+            }
+            finally
+            {
+                tokenSource.Dispose();
             }
         }
 
