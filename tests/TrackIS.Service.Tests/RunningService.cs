@@ -13,7 +13,7 @@ namespace TrackIS.Service.Tests
     public sealed class RunningService : IDisposable
     {
         public static readonly string RepoRoot = FindRepoRoot();
-        private static readonly string Configuration = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)).Parent.Name;
+        internal static readonly string Configuration = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)).Parent.Name;
 
         private readonly List<Process> processes = new List<Process>();
         public readonly string Folder = Directory.CreateTempSubdirectory("trackis-").FullName;
@@ -63,7 +63,7 @@ namespace TrackIS.Service.Tests
   <LogClientMessages>false</LogClientMessages>
   <RunInProduction>false</RunInProduction>
   <TPVKTLSettings />
-  <SAPSettings />
+  <SAPSettings><sapUsername>trackis</sapUsername><sapPassword>trackis</sapPassword></SAPSettings>
   <SwaggerSettings />
 </Settings>");
             Http.BaseAddress = new Uri($"http://127.0.0.1:{port}/");
