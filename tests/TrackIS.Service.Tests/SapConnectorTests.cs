@@ -128,16 +128,24 @@ namespace TrackIS.Service.Tests
             return await service.Http.GetAsync(Route + action);
         }
 
-        /// <summary>The traffic light (coils 0-2) once the service's not awaited MOXA write has arrived.</summary>
-        private string Light(string expected)
+        /// <summary>
+        /// The value once it equals the expected one or 5 s have passed: the service sends the
+        /// traffic light (coils 0-2) and the HMI error reports without waiting for them.
+        /// </summary>
+        private static string Settled(Func<string> read, string expected)
         {
-            string light = "";
-            for (int i = 0; i < 50 && light != expected; i++)
+            string value = read();
+            for (int i = 0; i < 50 && value != expected; i++)
             {
                 Thread.Sleep(100);
-                light = string.Join(",", Enumerable.Range(0, 3).Select(coil => moxa.GetCoil(coil) ? 1 : 0));
+                value = read();
             }
-            return light;
+            return value;
+        }
+
+        private string Light(string expected)
+        {
+            return Settled(() => string.Join(",", Enumerable.Range(0, 3).Select(coil => moxa.GetCoil(coil) ? 1 : 0)), expected);
         }
 
         private int Queued(string roof, string process, string condition = "1 = 1")
@@ -165,8 +173,7 @@ namespace TrackIS.Service.Tests
             HttpResponseMessage response = await Call($"PressInput?workPlaceBarcode={workPlace}&binNumber=0&externalRoof=499999");
 
             Assert.Equal(501, (int)response.StatusCode);
-            Assert.Equal("True", plc.Get("DB991.DBX0.2"));
-            Assert.Equal("10", plc.Get("DB991.DBW2"));
+            Assert.Equal("True 10", Settled(() => $"{plc.Get("DB991.DBX0.2")} {plc.Get("DB991.DBW2")}", "True 10"));
             Assert.Equal("0", plc.Get("DB991.DBD128"));
             Assert.Equal("0,1,1", Light("0,1,1"));
         }
@@ -220,7 +227,7 @@ namespace TrackIS.Service.Tests
 
             Assert.Equal(400, (int)response.StatusCode);
             Assert.Contains("Camera error", await response.Content.ReadAsStringAsync());
-            Assert.Equal("1", plc.Get("DB995.DBW2"));
+            Assert.Equal("1", Settled(() => plc.Get("DB995.DBW2"), "1"));
             Assert.Equal("0,0,1", Light("0,0,1"));
         }
 
