@@ -14,7 +14,7 @@ namespace TrackIS.Service.Tests
     public sealed class RunningService : IDisposable
     {
         public static readonly string RepoRoot = FindRepoRoot();
-        private static readonly string Configuration = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)).Parent.Name;
+        internal static readonly string Configuration = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)).Parent.Name;
 
         private readonly List<Process> processes = new List<Process>();
         public readonly string Folder = Directory.CreateTempSubdirectory("trackis-").FullName;
@@ -46,7 +46,7 @@ namespace TrackIS.Service.Tests
         /// start sequence has logged that it started (or the process ended). settings are the config's elements
         /// from RunInProduction on; a sapPort points appsettings.json's SAP endpoints at a SAP stand-in there.
         /// </summary>
-        public Process StartService(string waitFor = "started on", string settings = "<RunInProduction>false</RunInProduction><TPVKTLSettings /><SAPSettings />", int sapPort = 0, bool logClientMessages = false)
+        public Process StartService(string waitFor = "started on", string settings = "<RunInProduction>false</RunInProduction><TPVKTLSettings /><SAPSettings><sapUsername>trackis</sapUsername><sapPassword>trackis</sapPassword></SAPSettings>", int sapPort = 0, bool logClientMessages = false)
         {
             string serviceFolder = Path.Combine(Folder, "service");
             foreach (string file in Directory.GetFiles(Path.Combine(RepoRoot, "013_TrackISService", "bin", Configuration, "net10.0"), "*", SearchOption.AllDirectories))
