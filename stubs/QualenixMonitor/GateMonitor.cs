@@ -3,7 +3,7 @@
 // http://<registered IP>:8080/api/QualenixHUData. It listens on 127.0.0.1:<port>, answers that POST
 // with 200, and prints what arrived: each unit with its state and read/unread items, and the tags
 // that belong to no unit. Other requests get 404.
-// Usage: dotnet QualenixMonitor.dll [port=8080]
+// Usage: dotnet QualenixMonitor.dll [port] (default 8080)
 using System.Net;
 using System.Text.Json;
 

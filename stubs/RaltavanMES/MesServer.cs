@@ -8,7 +8,7 @@
 // POST /NotifyPalletePresentAtGate {rfid}: answers {ResultMessage} OK for a paired pallet,
 //   RfidNotLinked for an unknown one.
 // A missing parameter is answered with MissingParameter-<name>. Every request and answer is printed.
-// Usage: dotnet RaltavanMES.dll [port=8097] [workorders.json]
+// Usage: dotnet RaltavanMES.dll [port [workorders.json]] (default 8097)
 using System.Net;
 using System.Text;
 using System.Text.Json;
