@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Starts TrackIS Service here: the SQL Server stand-in on 127.0.0.1 (database file data/TrackIS.sqlite,
 # created from 010_TrackISDataModel/TrackIS.sql when new), writes TrackIS.Service.Config.xml pointing at it
-# where there is none and sets the ports of this run in it, then runs the service (Kestrel on
+# where there is none and sets the ports of this run in it (SQL, service, MiroNor, PLC), then runs the service (Kestrel on
 # DefaultServiceIP:DefaultServiceCommandPort).
 set -euo pipefail
 root=$(cd "$(dirname "$0")" && pwd)
@@ -36,6 +36,8 @@ if [ ! -f "$config" ]; then
 XML
 fi
 sed -i -e "s|Server=127\.0\.0\.1,[0-9]*;|Server=127.0.0.1,$sqlport;|" \
-  -e "s|<DefaultServiceCommandPort>[0-9]*<|<DefaultServiceCommandPort>${TRACKIS_PORT:-8090}<|" "$config"
+  -e "s|<DefaultServiceCommandPort>[0-9]*<|<DefaultServiceCommandPort>${TRACKIS_PORT:-8090}<|" \
+  -e "s|<miroNorConnectionString>.*</|<miroNorConnectionString>$mironor</|" \
+  -e "s|<RobotPLCIP>127\.0\.0\.1:[0-9]*<|<RobotPLCIP>127.0.0.1:${TRACKIS_PLC_PORT:-102}<|" "$config"
 cd "$out"
 dotnet TrackIS.Service.dll "$@"
