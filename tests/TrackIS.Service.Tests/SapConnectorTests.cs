@@ -2,6 +2,7 @@ using System.Text.Json;
 using MOXA_CSharp_MXIO.Simulator;
 using S7.Net.Simulator;
 using Xunit;
+using ZebraFSCamera.Simulator;
 
 namespace TrackIS.Service.Tests
 {
@@ -94,7 +95,7 @@ namespace TrackIS.Service.Tests
 
     /// <summary>
     /// The BRISALIOPralnicaInPrese routes against the SAP stand-in, a PLC simulator and an ioLogik
-    /// simulator configured as the devices of a work place (camera at a port where nothing answers).
+    /// simulator configured as the devices of a work place (camera at 127.0.0.1, on the port 107 the code calls).
     /// </summary>
     [Collection("running service")]
     public class PralnicaInPreseTests : IDisposable
@@ -119,7 +120,7 @@ namespace TrackIS.Service.Tests
             service.Execute("INSERT INTO work_place (description, barcode) VALUES ('Press', @b)", ("@b", workPlace));
             service.Execute(@"INSERT INTO work_place_devices (id_work_place, device_ip, output_pins_csv, id_device_type)
                 SELECT id, @plc, NULL, 0 FROM work_place WHERE barcode = @b UNION ALL SELECT id, @moxa, '0,1,2', 1 FROM work_place WHERE barcode = @b
-                UNION ALL SELECT id, @camera, NULL, 2 FROM work_place WHERE barcode = @b", ("@b", workPlace), ("@plc", $"127.0.0.1:{plc.Port}"), ("@moxa", $"127.0.0.1:{moxa.Port}"), ("@camera", $"127.0.0.1:{RunningService.FreePort()}"));
+                UNION ALL SELECT id, @camera, NULL, 2 FROM work_place WHERE barcode = @b", ("@b", workPlace), ("@plc", $"127.0.0.1:{plc.Port}"), ("@moxa", $"127.0.0.1:{moxa.Port}"), ("@camera", "127.0.0.1"));
             service.Execute("INSERT INTO work_place_bin (id_work_place, barcode, bin_number) SELECT id, @bin, 1 FROM work_place WHERE barcode = @b", ("@b", workPlace), ("@bin", workPlace + "-B1"));
         }
 
@@ -218,8 +219,9 @@ namespace TrackIS.Service.Tests
         }
 
         [Fact]
-        public async Task AutomaticOutput_CameraNotAnswering_ReportsItToThePress()
+        public async Task AutomaticOutput_ReportsACameraNotAnswering_AndQueuesTheBinUnderTheRoofTheCameraReads()
         {
+            plc.SetString("DB995.DBB900", "B3");
             plc.SetString("DB995.DBB1000", "5300");
             plc.Set("DB995.DBD1020", "4");
 
@@ -229,6 +231,13 @@ namespace TrackIS.Service.Tests
             Assert.Contains("Camera error", await response.Content.ReadAsStringAsync());
             Assert.Equal("1", Settled(() => plc.Get("DB995.DBW2"), "1"));
             Assert.Equal("0,0,1", Light("0,0,1"));
+
+            using CameraSimulator camera = CameraSimulator.Start(107);
+            camera.Read("410100");
+            Assert.True((await Call($"PressOutputAutomaticProcessBinRequest?workPlaceBarcode={workPlace}&binNumber=2&workcenter=1280")).IsSuccessStatusCode);
+            Assert.Equal(1, Queued("410100", "1280_128100_HUMOUT_01", "ident = '5300' AND amount = 4 AND workcenter = '1280' AND microlocationTo = 'B3'"));
+            Assert.Equal("True", plc.Get("DB995.DBX922.1"));
+            Assert.Equal("1,0,0", Light("1,0,0"));
         }
 
         public void Dispose()
