@@ -44,16 +44,15 @@ namespace TrackIS.Manager
             this.tpLayout.SuspendLayout();
             this.SuspendLayout();
             // 
-            // child binding sources follow the focused parent row
+            // binding sources: the child lists are set when the focused parent row changes
             // 
-            this.read_pointBindingSource.DataSource = this.readerBindingSource;
-            this.read_pointBindingSource.DataMember = "read_point";
-            this.reader_ioBindingSource.DataSource = this.readerBindingSource;
-            this.reader_ioBindingSource.DataMember = "reader_io";
-            this.antennaBindingSource.DataSource = this.read_pointBindingSource;
-            this.antennaBindingSource.DataMember = "antenna";
-            this.read_point_eventsBindingSource.DataSource = this.read_pointBindingSource;
-            this.read_point_eventsBindingSource.DataMember = "read_point_events";
+            this.readerBindingSource.DataSource = typeof(TrackIS.DataModel.reader);
+            this.readerBindingSource.CurrentChanged += new System.EventHandler(this.readerBindingSource_CurrentChanged);
+            this.read_pointBindingSource.DataSource = typeof(TrackIS.DataModel.read_point);
+            this.read_pointBindingSource.CurrentChanged += new System.EventHandler(this.read_pointBindingSource_CurrentChanged);
+            this.reader_ioBindingSource.DataSource = typeof(TrackIS.DataModel.reader_io);
+            this.antennaBindingSource.DataSource = typeof(TrackIS.DataModel.antenna);
+            this.read_point_eventsBindingSource.DataSource = typeof(TrackIS.DataModel.read_point_events);
             // 
             // bindingNavigator
             // 

@@ -25,8 +25,7 @@ namespace TrackIS.Manager
             dbContext = new TrackIS_Entities();
             dbContext.Database.Connection.ConnectionString = CommonVariables.Instance.ConnectionString;
 
-            // Loading every set fills the navigation collections, so the child grids follow the
-            // focused reader and read point through their binding sources' DataMember.
+            // Loading every set fills the navigation collections the child grids show.
             dbContext.reader.Load();
             dbContext.read_point.Load();
             dbContext.antenna.Load();
@@ -58,6 +57,24 @@ namespace TrackIS.Manager
             gcAntenna.Enter += (s, e) => bindingNavigator.BindingSource = antennaBindingSource;
             gcReaderIo.Enter += (s, e) => bindingNavigator.BindingSource = reader_ioBindingSource;
             gcReadPointEvents.Enter += (s, e) => bindingNavigator.BindingSource = read_point_eventsBindingSource;
+        }
+
+        /// <summary>
+        /// The read point and IO grids show the focused reader's collections. The binding lists
+        /// are backed by those collections, so rows added there belong to the reader.
+        /// </summary>
+        private void readerBindingSource_CurrentChanged(object sender, EventArgs e)
+        {
+            reader reader = readerBindingSource.Current as reader;
+            read_pointBindingSource.DataSource = reader == null ? (object)typeof(read_point) : reader.read_point.ToBindingList();
+            reader_ioBindingSource.DataSource = reader == null ? (object)typeof(reader_io) : reader.reader_io.ToBindingList();
+        }
+
+        private void read_pointBindingSource_CurrentChanged(object sender, EventArgs e)
+        {
+            read_point readPoint = read_pointBindingSource.Current as read_point;
+            antennaBindingSource.DataSource = readPoint == null ? (object)typeof(antenna) : readPoint.antenna.ToBindingList();
+            read_point_eventsBindingSource.DataSource = readPoint == null ? (object)typeof(read_point_events) : readPoint.read_point_events.ToBindingList();
         }
 
         private static RepositoryItemLookUpEdit LookUp(object dataSource)

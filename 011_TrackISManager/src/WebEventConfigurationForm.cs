@@ -16,10 +16,10 @@ namespace TrackIS.Manager
     public class WebEventConfigurationForm : Form
     {
         private readonly WebEvent webEvent;
-        private readonly DataTable urlItems;
-        private readonly DataTable queryItems;
-        private readonly DataTable jsonItems;
-        private readonly DataTable headerItems;
+        private readonly DataGridView urlItems;
+        private readonly DataGridView queryItems;
+        private readonly DataGridView jsonItems;
+        private readonly DataGridView headerItems;
 
         public WebEventConfigurationForm(WebEvent webEvent)
         {
@@ -50,22 +50,23 @@ namespace TrackIS.Manager
                 Keys(jsonItems), Values(jsonItems), Keys(headerItems), Values(headerItems));
         }
 
-        private static IEnumerable<DataRow> Pairs(DataTable items)
+        /// <summary>The rows the grid shows (typed-in ones too) that have a key.</summary>
+        private static IEnumerable<DataGridViewRow> Pairs(DataGridView items)
         {
-            return items.Rows.Cast<DataRow>().Where(r => r.RowState != DataRowState.Deleted && !string.IsNullOrWhiteSpace(r["Key"] as string));
+            return items.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow && !string.IsNullOrWhiteSpace(r.Cells["Key"].Value as string));
         }
 
-        private static string Keys(DataTable items)
+        private static string Keys(DataGridView items)
         {
-            return string.Join(",", Pairs(items).Select(r => ((string)r["Key"]).Trim()));
+            return string.Join(",", Pairs(items).Select(r => ((string)r.Cells["Key"].Value).Trim()));
         }
 
-        private static string Values(DataTable items)
+        private static string Values(DataGridView items)
         {
-            return string.Join(",", Pairs(items).Select(r => "{" + r["Value"] + "}"));
+            return string.Join(",", Pairs(items).Select(r => "{" + r.Cells["Value"].Value + "}"));
         }
 
-        private DataTable AddItemsGrid(int column, int row, string caption, string keys, string values)
+        private DataGridView AddItemsGrid(int column, int row, string caption, string keys, string values)
         {
             DataTable items = new DataTable();
             items.Columns.Add("Key", typeof(string));
@@ -76,7 +77,7 @@ namespace TrackIS.Manager
             var group = new DevExpress.XtraEditors.GroupControl { Dock = DockStyle.Fill, Text = caption };
             group.Controls.Add(grid);
             tpItems.Controls.Add(group, column, row);
-            return items;
+            return grid;
         }
 
         private System.ComponentModel.IContainer components = null;

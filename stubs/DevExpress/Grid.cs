@@ -146,7 +146,7 @@ namespace DevExpress.XtraGrid.Views.Base
             RowHeadersWidth = 24, AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.DisplayedCells,
         };
         private readonly BindingSource binding = new BindingSource();
-        private bool generated, building, rowDirty;
+        private bool generated, building, rowDirty, focusing;
         /// <summary>Set when the items are plain values (strings): the one column shows the item itself.</summary>
         private bool itemsAreValues;
 
@@ -154,7 +154,14 @@ namespace DevExpress.XtraGrid.Views.Base
         {
             Columns = new GridColumnCollection(this);
             Grid.DataError += (s, e) => e.ThrowException = false;
-            Grid.SelectionChanged += (s, e) => { if (!building) OnSelectionChanged(); };
+            // The selection that binding makes (while a form loads) is told once the form's
+            // Load has run; the user's (the grid has focus) and FocusedRowHandle's at once.
+            Grid.SelectionChanged += (s, e) =>
+            {
+                if (building) return;
+                if (focusing || Grid.ContainsFocus || !Grid.IsHandleCreated) OnSelectionChanged();
+                else Grid.BeginInvoke((Action)OnSelectionChanged);
+            };
             Grid.CellFormatting += Grid_CellFormatting;
             Grid.CurrentCellDirtyStateChanged += Grid_CurrentCellDirtyStateChanged;
             Grid.CellValueChanged += (s, e) =>
@@ -186,7 +193,9 @@ namespace DevExpress.XtraGrid.Views.Base
             set
             {
                 var column = Grid.Columns.Cast<DataGridViewColumn>().FirstOrDefault(c => c.Visible);
-                if (value >= 0 && value < Grid.Rows.Count && column != null) Grid.CurrentCell = Grid[column.Index, value];
+                focusing = true;
+                try { if (value >= 0 && value < Grid.Rows.Count && column != null) Grid.CurrentCell = Grid[column.Index, value]; }
+                finally { focusing = false; }
             }
         }
 

@@ -32,8 +32,9 @@ namespace TrackIS.Manager.SubForms
             // 
             // mobile_setting_valueBindingSource follows the focused setting
             // 
-            this.mobile_setting_valueBindingSource.DataSource = this.mobile_settingBindingSource;
-            this.mobile_setting_valueBindingSource.DataMember = "mobile_setting_value";
+            this.mobile_settingBindingSource.DataSource = typeof(TrackIS.DataModel.mobile_setting);
+            this.mobile_settingBindingSource.CurrentChanged += new System.EventHandler(this.mobile_settingBindingSource_CurrentChanged);
+            this.mobile_setting_valueBindingSource.DataSource = typeof(TrackIS.DataModel.mobile_setting_value);
             // 
             // bindingNavigator
             // 

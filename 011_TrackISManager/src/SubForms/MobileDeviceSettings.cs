@@ -48,6 +48,15 @@ namespace TrackIS.Manager.SubForms
             gcMobileSettingValue.Enter += (s, e) => bindingNavigator.BindingSource = mobile_setting_valueBindingSource;
         }
 
+        /// <summary>
+        /// The value grid shows the focused setting's values; rows added there belong to it.
+        /// </summary>
+        private void mobile_settingBindingSource_CurrentChanged(object sender, EventArgs e)
+        {
+            mobile_setting setting = mobile_settingBindingSource.Current as mobile_setting;
+            mobile_setting_valueBindingSource.DataSource = setting == null ? (object)typeof(mobile_setting_value) : setting.mobile_setting_value.ToBindingList();
+        }
+
         private void bindingNavigatorDeleteItem_Click(object sender, EventArgs e)
         {
             BindingSource source = bindingNavigator.BindingSource;
