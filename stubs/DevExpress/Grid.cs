@@ -212,6 +212,8 @@ namespace DevExpress.XtraGrid.Views.Base
             {
                 Grid.DataSource = null;
                 binding.DataSource = source is BindingSource bs ? (object)bs : source;
+                // Mono clears a relation DataMember when the parent binding source is set after it.
+                if (source is BindingSource member) member.DataMemberChanged += (s, e) => { if (!string.IsNullOrEmpty(member.DataMember)) relationName = member.DataMember; };
                 var itemType = ListBindingHelper.GetListItemType(source);
                 itemsAreValues = itemType == typeof(string) || (itemType != null && itemType.IsPrimitive);
                 if (source != null && (generated || !Columns.Any()))
@@ -233,6 +235,7 @@ namespace DevExpress.XtraGrid.Views.Base
         internal void Rebuild()
         {
             if (building) return;
+            FollowRelation();
             building = true;
             try
             {
@@ -251,6 +254,32 @@ namespace DevExpress.XtraGrid.Views.Base
             finally { building = false; }
             Layout();
             for (int i = 0; i < Grid.Rows.Count; i++) ApplyCellEditors(i);
+        }
+
+        private bool followsRelation;
+        private string relationName;
+
+        /// <summary>
+        /// Mono's BindingSource does not follow a DataRelation of a parent binding source (its
+        /// DataMember naming the relation gives the parent's rows): the child binding source is
+        /// pointed at the focused parent row's child rows instead, whenever the parent moves.
+        /// </summary>
+        private void FollowRelation()
+        {
+            if (followsRelation || !(binding.DataSource is BindingSource child) || !(child.DataSource is BindingSource parent)
+                || !(parent.List is DataView parentView)) return;
+            string member = string.IsNullOrEmpty(child.DataMember) ? relationName : child.DataMember;
+            DataRelation relation = string.IsNullOrEmpty(member) ? null : parentView.Table.ChildRelations[member];
+            if (relation == null) return;
+            followsRelation = true;
+            EventHandler follow = (s, e) =>
+            {
+                child.DataMember = "";
+                child.DataSource = (parent.Current as DataRowView)?.CreateChildView(relation) ?? new DataView(relation.ChildTable, "1 = 0", null, DataViewRowState.CurrentRows);
+                Rebuild();
+            };
+            parent.CurrentChanged += follow;
+            follow(null, EventArgs.Empty);
         }
 
         private static DataGridViewColumn CreateColumn(RepositoryItem editor, Type type)
@@ -382,10 +411,11 @@ namespace DevExpress.XtraGrid.Views.Base
                 value = target == typeof(object) ? value : Convert.ChangeType(value, target);
             }
             property.SetValue(row, value ?? (property.PropertyType == typeof(object) ? DBNull.Value : null));
-            Grid.InvalidateRow(rowHandle);
+            if (rowHandle >= 0 && rowHandle < Grid.Rows.Count) Grid.InvalidateRow(rowHandle);
             CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(rowHandle, Columns[fieldName], value));
         }
-        public void SetRowCellValue(int rowHandle, GridColumn column, object value) => SetRowCellValue(rowHandle, column.FieldName, value);
+        /// <summary>A column the view doesn't have (null) sets nothing, as in DevExpress.</summary>
+        public void SetRowCellValue(int rowHandle, GridColumn column, object value) { if (column != null) SetRowCellValue(rowHandle, column.FieldName, value); }
         public object GetFocusedRowCellValue(string fieldName) => GetRowCellValue(FocusedRowHandle, fieldName);
         public object GetFocusedRowCellValue(GridColumn column) => GetRowCellValue(FocusedRowHandle, column);
         public void SetFocusedRowCellValue(string fieldName, object value) => SetRowCellValue(FocusedRowHandle, fieldName, value);
@@ -405,7 +435,8 @@ namespace DevExpress.XtraGrid.Views.Base
         public void RefreshRow(int rowHandle) { if (rowHandle >= 0 && rowHandle < Grid.Rows.Count) Grid.InvalidateRow(rowHandle); }
         public void RefreshData() { Source.ResetBindings(false); Grid.Invalidate(); }
         public void BestFitColumns() => Grid.AutoResizeColumns();
-        public override void EndInit() => Layout();
+        /// <summary>The designer sets the columns' field names after adding them: the columns are made here.</summary>
+        public override void EndInit() => Rebuild();
     }
 }
 

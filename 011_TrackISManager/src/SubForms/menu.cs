@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Linq;
 
 namespace TrackIS.Manager
 {
@@ -38,24 +40,45 @@ namespace TrackIS.Manager
 namespace TrackIS.Manager.menuTableAdapters
 {
     /// <summary>
-    /// Reads and writes one table of <see cref="menu"/> at the connection string in the settings.
+    /// Reads and writes one table of <see cref="menu"/> at the connection string in the settings,
+    /// with the plain SELECT, INSERT, UPDATE and DELETE statements of its columns.
     /// </summary>
     public abstract class TableAdapter
     {
         private readonly string table;
-        protected TableAdapter(string table) { this.table = table; }
+        private readonly string[] columns;
+        protected TableAdapter(string table, params string[] columns) { this.table = table; this.columns = columns; }
         public bool ClearBeforeFill { get; set; } = true;
 
         protected SqlConnection Connection() => new SqlConnection(Properties.Settings.Default.TrackIS_ConnectionString);
 
         private SqlDataAdapter Adapter(SqlConnection connection)
         {
-            var adapter = new SqlDataAdapter($"SELECT * FROM [{table}]", connection);
-            var builder = new SqlCommandBuilder(adapter);
-            adapter.InsertCommand = builder.GetInsertCommand();
-            adapter.InsertCommand.CommandText += "; SELECT * FROM [" + table + "] WHERE id = SCOPE_IDENTITY()";
+            string list = string.Join(", ", columns);
+            string select = $"SELECT id, {list} FROM [{table}]";
+            var adapter = new SqlDataAdapter(select, connection);
+            adapter.InsertCommand = Command($"INSERT INTO [{table}] ({list}) VALUES (@{string.Join(", @", columns)}); {select} WHERE id = SCOPE_IDENTITY()", connection, columns);
             adapter.InsertCommand.UpdatedRowSource = UpdateRowSource.FirstReturnedRecord;
+            adapter.UpdateCommand = Command($"UPDATE [{table}] SET {string.Join(", ", columns.Select(c => c + " = @" + c))} WHERE id = @id", connection, columns.Concat(new[] { "id" }));
+            adapter.DeleteCommand = Command($"DELETE FROM [{table}] WHERE id = @id", connection, new[] { "id" });
+            // A row the screen has already deleted in the database (workerTableAdapter.DeleteQuery,
+            // with its actions) is gone: its delete is done.
+            adapter.RowUpdated += (s, e) =>
+            {
+                if (e.StatementType == StatementType.Delete && e.RecordsAffected == 0)
+                {
+                    e.Row.AcceptChanges();
+                    e.Status = UpdateStatus.SkipCurrentRow;
+                }
+            };
             return adapter;
+        }
+
+        private static SqlCommand Command(string text, SqlConnection connection, IEnumerable<string> parameters)
+        {
+            var command = new SqlCommand(text, connection);
+            foreach (string name in parameters) command.Parameters.Add(new SqlParameter { ParameterName = "@" + name, SourceColumn = name });
+            return command;
         }
 
         public int Fill(DataTable dataTable)
@@ -72,12 +95,13 @@ namespace TrackIS.Manager.menuTableAdapters
 
     public class workerTableAdapter : TableAdapter
     {
-        public workerTableAdapter() : base("worker") { }
+        public workerTableAdapter() : base("worker", "pin", "full_name") { }
 
+        /// <summary>Deletes the worker and the menu actions given to it.</summary>
         public int DeleteQuery(int? id)
         {
             using (var connection = Connection())
-            using (var command = new SqlCommand("DELETE FROM [worker] WHERE id = @id", connection))
+            using (var command = new SqlCommand("DELETE FROM [menu_action] WHERE id_worker = @id; DELETE FROM [worker] WHERE id = @id", connection))
             {
                 command.Parameters.AddWithValue("@id", (object)id ?? System.DBNull.Value);
                 connection.Open();
@@ -86,9 +110,9 @@ namespace TrackIS.Manager.menuTableAdapters
         }
     }
 
-    public class menu_actionTableAdapter : TableAdapter { public menu_actionTableAdapter() : base("menu_action") { } }
+    public class menu_actionTableAdapter : TableAdapter { public menu_actionTableAdapter() : base("menu_action", "action_title", "id_menu_action_type", "id_worker") { } }
 
-    public class menu_action_typeTableAdapter : TableAdapter { public menu_action_typeTableAdapter() : base("menu_action_type") { } }
+    public class menu_action_typeTableAdapter : TableAdapter { public menu_action_typeTableAdapter() : base("menu_action_type", "action_description") { } }
 
     public class TableAdapterManager
     {
