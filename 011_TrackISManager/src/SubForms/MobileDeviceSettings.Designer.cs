@@ -66,7 +66,8 @@ namespace TrackIS.Manager.SubForms
             this.splitContainer.Dock = System.Windows.Forms.DockStyle.Fill;
             this.splitContainer.Panel1.Controls.Add(this.gcMobileSetting);
             this.splitContainer.Panel2.Controls.Add(this.gcMobileSettingValue);
-            this.splitContainer.SplitterDistance = 300;
+            this.splitContainer.Size = new System.Drawing.Size(1000, 575);
+            this.splitContainer.SplitterDistance = 400;
             // 
             // MobileSettings
             // 
