@@ -50,20 +50,22 @@ namespace TrackIS.Manager
                 Keys(jsonItems), Values(jsonItems), Keys(headerItems), Values(headerItems));
         }
 
-        /// <summary>The rows the grid shows (typed-in ones too) that have a key.</summary>
-        private static IEnumerable<DataGridViewRow> Pairs(DataGridView items)
+        /// <summary>The grid's rows that have a key, the one still being typed in too.</summary>
+        private static IEnumerable<DataRow> Pairs(DataGridView items)
         {
-            return items.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow && !string.IsNullOrWhiteSpace(r.Cells["Key"].Value as string));
+            items.EndEdit();
+            ((CurrencyManager)items.BindingContext[items.DataSource]).EndCurrentEdit();
+            return ((DataTable)items.DataSource).Rows.Cast<DataRow>().Where(r => r.RowState != DataRowState.Deleted && !string.IsNullOrWhiteSpace(r["Key"] as string));
         }
 
         private static string Keys(DataGridView items)
         {
-            return string.Join(",", Pairs(items).Select(r => ((string)r.Cells["Key"].Value).Trim()));
+            return string.Join(",", Pairs(items).Select(r => ((string)r["Key"]).Trim()));
         }
 
         private static string Values(DataGridView items)
         {
-            return string.Join(",", Pairs(items).Select(r => "{" + r.Cells["Value"].Value + "}"));
+            return string.Join(",", Pairs(items).Select(r => "{" + r["Value"] + "}"));
         }
 
         private DataGridView AddItemsGrid(int column, int row, string caption, string keys, string values)

@@ -22,7 +22,7 @@ namespace TrackIS.Manager.Tests
     /// </summary>
     public sealed class ManagerSession : IDisposable
     {
-        private static readonly string RepoRoot = FindRepoRoot();
+        internal static readonly string RepoRoot = FindRepoRoot();
         private readonly List<Process> processes = new List<Process>();
         private readonly string folder = Path.Combine(Path.GetTempPath(), "trackis-manager-" + Guid.NewGuid().ToString("N"));
         public readonly string ConnectionString;
@@ -164,7 +164,7 @@ namespace TrackIS.Manager.Tests
             Assert.True(WaitFor(() => { lock (output) return output.Any(line => line.Contains(waitFor)); }, 60000), $"{arguments} did not start");
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

@@ -50,8 +50,9 @@ namespace TrackIS.Manager.SubForms
         private async Task<bool> ServiceRequest(string name)
         {
             var managerSettings = ((MainForm)MdiParent).managerSettings;
-            HttpResponseMessage response = await httpClient.GetAsync("http://" + managerSettings.IP + ":" + managerSettings.port.ToString() + "/TrackIS_Service/" + name);
-            return response.IsSuccessStatusCode && await response.Content.ReadAsAsync<bool>();
+            // Not continued on the UI thread, so closing the window can wait for the stop.
+            HttpResponseMessage response = await httpClient.GetAsync("http://" + managerSettings.IP + ":" + managerSettings.port.ToString() + "/TrackIS_Service/" + name).ConfigureAwait(false);
+            return response.IsSuccessStatusCode && await response.Content.ReadAsAsync<bool>().ConfigureAwait(false);
         }
 
         private async void btnStartDiagnostics_Click(object sender, EventArgs e)
