@@ -55,14 +55,14 @@ namespace TrackIS.Manager
 
         private void multiGpioBindingSource_AddingNew(object sender, AddingNewEventArgs e)
         {
-            // A new condition belongs to this input event and comes last in the sequence.
-            e.NewObject = new multi_gpio_event
-            {
-                event_input_id = eventInputId,
-                sequence_number = dbContext.multi_gpio_event.Local.Select(m => m.sequence_number).DefaultIfEmpty(0).Max() + 1,
-                port = 1,
-                value = "1"
-            };
+            // A new condition belongs to this input event and comes last in the sequence. It is
+            // made by the context, so it is of the loaded conditions' (proxy) type.
+            multi_gpio_event condition = dbContext.multi_gpio_event.Create();
+            condition.event_input_id = eventInputId;
+            condition.sequence_number = dbContext.multi_gpio_event.Local.Select(m => m.sequence_number).DefaultIfEmpty(0).Max() + 1;
+            condition.port = 1;
+            condition.value = "1";
+            e.NewObject = condition;
         }
 
         private void bindingNavigatorDeleteItem_Click(object sender, EventArgs e)
