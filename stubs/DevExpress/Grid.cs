@@ -146,7 +146,7 @@ namespace DevExpress.XtraGrid.Views.Base
             RowHeadersWidth = 24, AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.DisplayedCells,
         };
         private readonly BindingSource binding = new BindingSource();
-        private bool generated, building, rowDirty;
+        private bool generated, building, rowDirty, focusing;
         /// <summary>Set when the items are plain values (strings): the one column shows the item itself.</summary>
         private bool itemsAreValues;
 
@@ -154,7 +154,14 @@ namespace DevExpress.XtraGrid.Views.Base
         {
             Columns = new GridColumnCollection(this);
             Grid.DataError += (s, e) => e.ThrowException = false;
-            Grid.SelectionChanged += (s, e) => { if (!building) OnSelectionChanged(); };
+            // The selection that binding makes (while a form loads) is told once the form's
+            // Load has run; the user's (the grid has focus) and FocusedRowHandle's at once.
+            Grid.SelectionChanged += (s, e) =>
+            {
+                if (building) return;
+                if (focusing || Grid.ContainsFocus || !Grid.IsHandleCreated) OnSelectionChanged();
+                else Grid.BeginInvoke((Action)OnSelectionChanged);
+            };
             Grid.CellFormatting += Grid_CellFormatting;
             Grid.CurrentCellDirtyStateChanged += Grid_CurrentCellDirtyStateChanged;
             Grid.CellValueChanged += (s, e) =>
@@ -185,7 +192,9 @@ namespace DevExpress.XtraGrid.Views.Base
             set
             {
                 var column = Grid.Columns.Cast<DataGridViewColumn>().FirstOrDefault(c => c.Visible);
-                if (value >= 0 && value < Grid.Rows.Count && column != null) Grid.CurrentCell = Grid[column.Index, value];
+                focusing = true;
+                try { if (value >= 0 && value < Grid.Rows.Count && column != null) Grid.CurrentCell = Grid[column.Index, value]; }
+                finally { focusing = false; }
             }
         }
 
@@ -202,6 +211,8 @@ namespace DevExpress.XtraGrid.Views.Base
             {
                 Grid.DataSource = null;
                 binding.DataSource = source is BindingSource bs ? (object)bs : source;
+                // Mono clears a relation DataMember when the parent binding source is set after it.
+                if (source is BindingSource member) member.DataMemberChanged += (s, e) => { if (!string.IsNullOrEmpty(member.DataMember)) relationName = member.DataMember; };
                 var itemType = ListBindingHelper.GetListItemType(source);
                 itemsAreValues = itemType == typeof(string) || (itemType != null && itemType.IsPrimitive);
                 if (source != null && (generated || !Columns.Any()))
@@ -223,6 +234,7 @@ namespace DevExpress.XtraGrid.Views.Base
         internal void Rebuild()
         {
             if (building) return;
+            FollowRelation();
             building = true;
             try
             {
@@ -240,6 +252,32 @@ namespace DevExpress.XtraGrid.Views.Base
             }
             finally { building = false; }
             Layout();
+        }
+
+        private bool followsRelation;
+        private string relationName;
+
+        /// <summary>
+        /// Mono's BindingSource does not follow a DataRelation of a parent binding source (its
+        /// DataMember naming the relation gives the parent's rows): the child binding source is
+        /// pointed at the focused parent row's child rows instead, whenever the parent moves.
+        /// </summary>
+        private void FollowRelation()
+        {
+            if (followsRelation || !(binding.DataSource is BindingSource child) || !(child.DataSource is BindingSource parent)
+                || !(parent.List is DataView parentView)) return;
+            string member = string.IsNullOrEmpty(child.DataMember) ? relationName : child.DataMember;
+            DataRelation relation = string.IsNullOrEmpty(member) ? null : parentView.Table.ChildRelations[member];
+            if (relation == null) return;
+            followsRelation = true;
+            EventHandler follow = (s, e) =>
+            {
+                child.DataMember = "";
+                child.DataSource = (parent.Current as DataRowView)?.CreateChildView(relation) ?? new DataView(relation.ChildTable, "1 = 0", null, DataViewRowState.CurrentRows);
+                Rebuild();
+            };
+            parent.CurrentChanged += follow;
+            follow(null, EventArgs.Empty);
         }
 
         private static DataGridViewColumn CreateColumn(RepositoryItem editor, Type type)
@@ -386,10 +424,11 @@ namespace DevExpress.XtraGrid.Views.Base
                 value = target == typeof(object) ? value : Convert.ChangeType(value, target);
             }
             property.SetValue(row, value ?? (property.PropertyType == typeof(object) ? DBNull.Value : null));
-            Grid.InvalidateRow(rowHandle);
+            if (rowHandle >= 0 && rowHandle < Grid.Rows.Count) Grid.InvalidateRow(rowHandle);
             CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(rowHandle, Columns[fieldName], value));
         }
-        public void SetRowCellValue(int rowHandle, GridColumn column, object value) => SetRowCellValue(rowHandle, column.FieldName, value);
+        /// <summary>A column the view doesn't have (null) sets nothing, as in DevExpress.</summary>
+        public void SetRowCellValue(int rowHandle, GridColumn column, object value) { if (column != null) SetRowCellValue(rowHandle, column.FieldName, value); }
         public object GetFocusedRowCellValue(string fieldName) => GetRowCellValue(FocusedRowHandle, fieldName);
         public object GetFocusedRowCellValue(GridColumn column) => GetRowCellValue(FocusedRowHandle, column);
         public void SetFocusedRowCellValue(string fieldName, object value) => SetRowCellValue(FocusedRowHandle, fieldName, value);
@@ -409,7 +448,8 @@ namespace DevExpress.XtraGrid.Views.Base
         public void RefreshRow(int rowHandle) { if (rowHandle >= 0 && rowHandle < Grid.Rows.Count) Grid.InvalidateRow(rowHandle); }
         public void RefreshData() { Source.ResetBindings(false); Grid.Invalidate(); }
         public void BestFitColumns() => Grid.AutoResizeColumns();
-        public override void EndInit() => Layout();
+        /// <summary>The designer sets the columns' field names after adding them: the columns are made here.</summary>
+        public override void EndInit() => Rebuild();
     }
 }
 
