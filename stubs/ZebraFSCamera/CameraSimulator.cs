@@ -12,30 +12,21 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using TrackIS.Stubs;
 
 namespace ZebraFSCamera.Simulator
 {
-    public sealed class CameraSimulator : IDisposable
+    public sealed class CameraSimulator : TcpSimulator
     {
         public const string NoRead = "NOREAD";
-        private readonly TcpListener listener;
-        private readonly List<TcpClient> clients = new List<TcpClient>();
-        private readonly TextWriter output;
         private string code = NoRead;
 
-        private CameraSimulator(int port, TextWriter output)
+        private CameraSimulator(int port, TextWriter output) : base(port, output)
         {
-            this.output = output ?? TextWriter.Null;
-            listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            new Thread(AcceptLoop) { IsBackground = true, Name = "CameraSimulator accept" }.Start();
         }
 
         /// <summary>Starts a camera on 127.0.0.1:port (0 = a free port, see Port).</summary>
         public static CameraSimulator Start(int port, TextWriter output = null) => new CameraSimulator(port, output);
-
-        public int Port { get; }
 
         /// <summary>The camera reads a code: it is sent to every connected client and answers later triggers; returns how many clients got it.</summary>
         public int Read(string newCode)
@@ -72,31 +63,7 @@ namespace ZebraFSCamera.Simulator
             }
         }
 
-        public void Dispose()
-        {
-            listener.Stop();
-            lock (clients) clients.ForEach(c => c.Dispose());
-        }
-
-        private void AcceptLoop()
-        {
-            while (true)
-            {
-                TcpClient tcp;
-                try
-                {
-                    tcp = listener.AcceptTcpClient();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                lock (clients) clients.Add(tcp);
-                new Thread(() => Serve(tcp)) { IsBackground = true }.Start();
-            }
-        }
-
-        private void Serve(TcpClient tcp)
+        protected override void Serve(TcpClient tcp)
         {
             string endPoint = tcp.Client.RemoteEndPoint.ToString();
             Print($"client {endPoint} connected");
@@ -126,8 +93,6 @@ namespace ZebraFSCamera.Simulator
             {
                 // Connection closed.
             }
-            lock (clients) clients.Remove(tcp);
-            tcp.Dispose();
             Print($"client {endPoint} disconnected");
         }
 
@@ -143,11 +108,6 @@ namespace ZebraFSCamera.Simulator
             {
                 return false;
             }
-        }
-
-        private void Print(string text)
-        {
-            lock (output) output.WriteLine(text);
         }
     }
 }

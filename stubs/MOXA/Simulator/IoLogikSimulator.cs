@@ -9,30 +9,21 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using TrackIS.Stubs;
 
 namespace MOXA_CSharp_MXIO.Simulator
 {
-    public sealed class IoLogikSimulator : IDisposable
+    public sealed class IoLogikSimulator : TcpSimulator
     {
         public const int CoilCount = 8;
-        private readonly TcpListener listener;
         private readonly bool[] coils = new bool[CoilCount];
-        private readonly List<TcpClient> clients = new List<TcpClient>();
-        private readonly TextWriter output;
 
-        private IoLogikSimulator(int port, TextWriter output)
+        private IoLogikSimulator(int port, TextWriter output) : base(port, output)
         {
-            this.output = output ?? TextWriter.Null;
-            listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            new Thread(AcceptLoop) { IsBackground = true, Name = "IoLogikSimulator accept" }.Start();
         }
 
         /// <summary>Starts a module on 127.0.0.1:port (0 = a free port, see Port).</summary>
         public static IoLogikSimulator Start(int port, TextWriter output = null) => new IoLogikSimulator(port, output);
-
-        public int Port { get; }
 
         public bool GetCoil(int coil) { lock (coils) return coils[coil]; }
 
@@ -72,59 +63,26 @@ namespace MOXA_CSharp_MXIO.Simulator
             }
         }
 
-        public void Dispose()
-        {
-            listener.Stop();
-            lock (clients) clients.ForEach(c => c.Dispose());
-        }
-
         private string State()
         {
             lock (coils) return "DO0..7: " + string.Join(" ", coils.Select(c => c ? "1" : "0"));
         }
 
-        private void AcceptLoop()
+        protected override void Serve(TcpClient tcp)
         {
+            NetworkStream stream = tcp.GetStream();
             while (true)
             {
-                TcpClient tcp;
-                try
-                {
-                    tcp = listener.AcceptTcpClient();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                lock (clients) clients.Add(tcp);
-                new Thread(() => Serve(tcp)) { IsBackground = true }.Start();
+                byte[] header = ReadExactly(stream, 7);
+                byte[] pdu = ReadExactly(stream, ((header[4] << 8) | header[5]) - 1);
+                byte[] answer = Answer(pdu);
+                byte[] frame = new byte[7 + answer.Length];
+                Array.Copy(header, frame, 7);
+                frame[4] = (byte)((answer.Length + 1) >> 8);
+                frame[5] = (byte)(answer.Length + 1);
+                Array.Copy(answer, 0, frame, 7, answer.Length);
+                stream.Write(frame, 0, frame.Length);
             }
-        }
-
-        private void Serve(TcpClient tcp)
-        {
-            try
-            {
-                NetworkStream stream = tcp.GetStream();
-                while (true)
-                {
-                    byte[] header = ReadExactly(stream, 7);
-                    byte[] pdu = ReadExactly(stream, ((header[4] << 8) | header[5]) - 1);
-                    byte[] answer = Answer(pdu);
-                    byte[] frame = new byte[7 + answer.Length];
-                    Array.Copy(header, frame, 7);
-                    frame[4] = (byte)((answer.Length + 1) >> 8);
-                    frame[5] = (byte)(answer.Length + 1);
-                    Array.Copy(answer, 0, frame, 7, answer.Length);
-                    stream.Write(frame, 0, frame.Length);
-                }
-            }
-            catch (Exception)
-            {
-                // Connection closed.
-            }
-            lock (clients) clients.Remove(tcp);
-            tcp.Dispose();
         }
 
         private byte[] Answer(byte[] pdu)
@@ -174,11 +132,6 @@ namespace MOXA_CSharp_MXIO.Simulator
                 read += n;
             }
             return buffer;
-        }
-
-        private void Print(string text)
-        {
-            lock (output) output.WriteLine(text);
         }
     }
 }

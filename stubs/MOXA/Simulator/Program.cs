@@ -1,7 +1,7 @@
 // Stand-in for a MOXA ioLogik E1200: console front end of IoLogikSimulator.
 // Usage: dotnet IoLogikSimulator.dll [port] (default 502); then type lines (see "help").
 using System;
-using System.Threading;
+using TrackIS.Stubs;
 
 namespace MOXA_CSharp_MXIO.Simulator
 {
@@ -11,17 +11,7 @@ namespace MOXA_CSharp_MXIO.Simulator
         {
             using (IoLogikSimulator simulator = IoLogikSimulator.Start(args.Length > 0 ? int.Parse(args[0]) : 502, Console.Out))
             {
-                simulator.HandleInput("help");
-                string line;
-                while ((line = Console.ReadLine()) != null)
-                {
-                    if (!simulator.HandleInput(line))
-                    {
-                        return;
-                    }
-                }
-                // No console input (started in the background): keep serving.
-                Thread.Sleep(Timeout.Infinite);
+                TcpSimulator.RunConsole(simulator.HandleInput);
             }
         }
     }

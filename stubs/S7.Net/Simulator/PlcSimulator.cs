@@ -10,30 +10,21 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using TrackIS.Stubs;
 
 namespace S7.Net.Simulator
 {
-    public sealed class PlcSimulator : IDisposable
+    public sealed class PlcSimulator : TcpSimulator
     {
-        private readonly TcpListener listener;
         private readonly Dictionary<int, byte[]> blocks = new Dictionary<int, byte[]>();
         private readonly List<string> writes = new List<string>();
-        private readonly List<TcpClient> clients = new List<TcpClient>();
-        private readonly TextWriter output;
 
-        private PlcSimulator(int port, TextWriter output)
+        private PlcSimulator(int port, TextWriter output) : base(port, output)
         {
-            this.output = output ?? TextWriter.Null;
-            listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            new Thread(AcceptLoop) { IsBackground = true, Name = "PlcSimulator accept" }.Start();
         }
 
         /// <summary>Starts a PLC on 127.0.0.1:port (0 = a free port, see Port).</summary>
         public static PlcSimulator Start(int port, TextWriter output = null) => new PlcSimulator(port, output);
-
-        public int Port { get; }
 
         /// <summary>Every WRITE received from clients, as "address hex".</summary>
         public IReadOnlyList<string> Writes { get { lock (blocks) return writes.ToList(); } }
@@ -108,55 +99,22 @@ namespace S7.Net.Simulator
             }
         }
 
-        public void Dispose()
-        {
-            listener.Stop();
-            lock (clients) clients.ForEach(c => c.Dispose());
-        }
-
         private string Describe(string address)
         {
             S7Address a = S7Address.Parse(address);
             return a.Describe(Load(a.Db, a.Byte, a.Size));
         }
 
-        private void AcceptLoop()
+        protected override void Serve(TcpClient tcp)
         {
-            while (true)
+            Print($"connection from {tcp.Client.RemoteEndPoint}");
+            var reader = new StreamReader(tcp.GetStream(), Encoding.ASCII);
+            var writer = new StreamWriter(tcp.GetStream(), Encoding.ASCII) { NewLine = "\n", AutoFlush = true };
+            string line;
+            while ((line = reader.ReadLine()) != null)
             {
-                TcpClient tcp;
-                try
-                {
-                    tcp = listener.AcceptTcpClient();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                lock (clients) clients.Add(tcp);
-                Print($"connection from {tcp.Client.RemoteEndPoint}");
-                new Thread(() => Serve(tcp)) { IsBackground = true }.Start();
+                writer.WriteLine(Answer(line));
             }
-        }
-
-        private void Serve(TcpClient tcp)
-        {
-            try
-            {
-                var reader = new StreamReader(tcp.GetStream(), Encoding.ASCII);
-                var writer = new StreamWriter(tcp.GetStream(), Encoding.ASCII) { NewLine = "\n", AutoFlush = true };
-                string line;
-                while ((line = reader.ReadLine()) != null)
-                {
-                    writer.WriteLine(Answer(line));
-                }
-            }
-            catch (Exception)
-            {
-                // Connection closed.
-            }
-            lock (clients) clients.Remove(tcp);
-            tcp.Dispose();
         }
 
         private string Answer(string line)
@@ -219,11 +177,6 @@ namespace S7.Net.Simulator
                 blocks[db] = block;
             }
             return block;
-        }
-
-        private void Print(string text)
-        {
-            lock (output) output.WriteLine(text);
         }
     }
 }

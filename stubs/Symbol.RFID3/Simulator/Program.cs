@@ -1,7 +1,7 @@
 // Stand-in for a Zebra FX fixed RFID reader: console front end of ReaderSimulator.
 // Usage: dotnet ReaderSimulator.dll [port [antennas [gpis [gpos]]]] (defaults 5084 4 4 4); then type lines (see "help").
 using System;
-using System.Threading;
+using TrackIS.Stubs;
 
 namespace Symbol.RFID3.Simulator
 {
@@ -12,17 +12,7 @@ namespace Symbol.RFID3.Simulator
             int Arg(int i, int fallback) => args.Length > i ? int.Parse(args[i]) : fallback;
             using (ReaderSimulator simulator = ReaderSimulator.Start(Arg(0, 5084), Arg(1, 4), Arg(2, 4), Arg(3, 4), Console.Out))
             {
-                simulator.HandleInput("help");
-                string line;
-                while ((line = Console.ReadLine()) != null)
-                {
-                    if (!simulator.HandleInput(line))
-                    {
-                        return;
-                    }
-                }
-                // No console input (started in the background): keep serving.
-                Thread.Sleep(Timeout.Infinite);
+                TcpSimulator.RunConsole(simulator.HandleInput);
             }
         }
     }
