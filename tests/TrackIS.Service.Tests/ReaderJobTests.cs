@@ -14,8 +14,7 @@ namespace TrackIS.Service.Tests
     {
         public readonly ReaderSimulator Reader = ReaderSimulator.Start(5084);
         public readonly RunningService Service = new RunningService();
-        private readonly HttpListener listener = new HttpListener();
-        private readonly List<string> calls = new List<string>();
+        private readonly CallRecorder recorder;
 
         public RunningReader()
         {
@@ -35,14 +34,47 @@ namespace TrackIS.Service.Tests
                 INSERT INTO read_point_events (id_read_point, id_event_input, id_event_output, output_event_execution_order) VALUES (3, 4, 1, 0);",
                 ("@address", $"http://127.0.0.1:{outputPort}/erp"), ("@connection", Service.ConnectionString));
 
-            using JsonDocument designated = JsonDocument.Parse(Service.Get("TrackIS_Service/GetDesignatedWCFPort").Result);
+            recorder = new CallRecorder(Service, outputPort);
+
+            Assert.Equal("true", Service.Get("TrackIS_Service/StartProcess").Result);
+            Assert.True(WaitFor(() => Reader.InventoryRunning), "inventory did not start");
+        }
+
+        public List<string> Calls(string path) => recorder.Calls(path);
+
+        public static bool WaitFor(Func<bool> condition, int timeoutMs = 15000)
+        {
+            for (int waited = 0; waited < timeoutMs && !condition(); waited += 100)
+            {
+                Thread.Sleep(100);
+            }
+            return condition();
+        }
+
+        public void Dispose()
+        {
+            Service.Dispose();
+            Reader.Dispose();
+            recorder.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// This test as a manager registered with the service (on the port the service designates) and as the
+    /// web service outputs' address: it records every call it receives.
+    /// </summary>
+    public sealed class CallRecorder : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+        private readonly List<string> calls = new List<string>();
+
+        public CallRecorder(RunningService service, int outputPort)
+        {
+            using JsonDocument designated = JsonDocument.Parse(service.Get("TrackIS_Service/GetDesignatedWCFPort").Result);
             listener.Prefixes.Add($"http://127.0.0.1:{designated.RootElement.GetProperty("port").GetInt32()}/");
             listener.Prefixes.Add($"http://127.0.0.1:{outputPort}/");
             listener.Start();
             _ = Task.Run(Record);
-
-            Assert.Equal("true", Service.Get("TrackIS_Service/StartProcess").Result);
-            Assert.True(WaitFor(() => Reader.InventoryRunning), "inventory did not start");
         }
 
         private async Task Record()
@@ -64,19 +96,8 @@ namespace TrackIS.Service.Tests
             lock (calls) return calls.Where(call => call.Contains(path)).ToList();
         }
 
-        public static bool WaitFor(Func<bool> condition, int timeoutMs = 15000)
-        {
-            for (int waited = 0; waited < timeoutMs && !condition(); waited += 100)
-            {
-                Thread.Sleep(100);
-            }
-            return condition();
-        }
-
         public void Dispose()
         {
-            Service.Dispose();
-            Reader.Dispose();
             listener.Close();
         }
     }

@@ -21,8 +21,7 @@ namespace TrackIS.Service.Tests
         public readonly ReaderSimulator Reader = ReaderSimulator.Start(5084);
         public readonly PlcSimulator Plc = PlcSimulator.Start(0);
         public readonly RunningService Service = new RunningService();
-        private readonly HttpListener listener = new HttpListener();
-        private readonly List<string> calls = new List<string>();
+        private readonly CallRecorder recorder;
 
         public RunningPlc()
         {
@@ -43,11 +42,7 @@ namespace TrackIS.Service.Tests
                 INSERT INTO read_point_events (id_read_point, id_event_input, id_event_output, output_event_execution_order, negative_event) VALUES (1, 1, 1, 0, 0), (1, 1, 1, 0, 1), (2, 2, 1, 0, 0), (2, 2, 1, 0, 1), (2, 3, 1, 0, 0);",
                 ("@plc", $"127.0.0.1:{Plc.Port}"), ("@connection", Service.ConnectionString), ("@address", $"http://127.0.0.1:{outputPort}/erp"));
 
-            using JsonDocument designated = JsonDocument.Parse(Service.Get("TrackIS_Service/GetDesignatedWCFPort").Result);
-            listener.Prefixes.Add($"http://127.0.0.1:{designated.RootElement.GetProperty("port").GetInt32()}/");
-            listener.Prefixes.Add($"http://127.0.0.1:{outputPort}/");
-            listener.Start();
-            _ = Task.Run(Record);
+            recorder = new CallRecorder(Service, outputPort);
 
             Assert.Equal("true", Service.Get("TrackIS_Service/StartProcess").Result);
             Assert.True(RunningReader.WaitFor(() => Reader.InventoryRunning), "inventory did not start");
@@ -56,31 +51,14 @@ namespace TrackIS.Service.Tests
             Thread.Sleep(1500);
         }
 
-        private async Task Record()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context = await listener.GetContextAsync();
-                _ = Task.Run(() =>
-                {
-                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                    lock (calls) calls.Add(WebUtility.UrlDecode(context.Request.RawUrl) + " " + body);
-                    context.Response.Close();
-                });
-            }
-        }
-
-        public List<string> Calls(string path)
-        {
-            lock (calls) return calls.Where(call => call.Contains(path)).ToList();
-        }
+        public List<string> Calls(string path) => recorder.Calls(path);
 
         public void Dispose()
         {
             Service.Dispose();
             Plc.Dispose();
             Reader.Dispose();
-            listener.Close();
+            recorder.Dispose();
         }
     }
 
