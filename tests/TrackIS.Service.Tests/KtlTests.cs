@@ -59,7 +59,7 @@ namespace TrackIS.Service.Tests
 
         public async Task<JsonElement> LatestMiroNorRow() => JsonDocument.Parse(await Get("GetLatestPostGreSQLInserts?topN=1")).RootElement.EnumerateArray().Single();
 
-        /// <summary>What the robot's PLC holds after loading a caldan: roof A with its SAP data, B and C empty unless given.</summary>
+        /// <summary>What the robot's PLC holds after loading a caldan: roof A with its SAP data, B empty unless given, C empty (no units).</summary>
         public void LoadCaldan(string roofA, string roofB = "0")
         {
             foreach (string line in new[] { "DB12.DBD700 500100", $"DB12.DBD704 {roofA}", "DB12.DBD708 4711", "DB12.DBD712 130.5", "DB12.DBD724 12.5", "DB12.DBD736 0",
@@ -67,7 +67,7 @@ namespace TrackIS.Service.Tests
             {
                 Plc.Set(line.Split(' ')[0], line.Split(' ')[1]);
             }
-            foreach (int slot in new[] { 700, 736, 772 })
+            foreach (int slot in new[] { 700, 736 })
             {
                 Plc.SetString($"DB12.DBB{slot + 16}", "kg");
                 Plc.SetString($"DB12.DBB{slot + 28}", "m2");
@@ -135,10 +135,10 @@ namespace TrackIS.Service.Tests
             Assert.Equal(new[] { "500100", Roof, "4711", "True", "20", "180", "1" }, new[] { "DB12.DBD400", "DB12.DBD404", "DB12.DBD408", "DB12.DBX508.0", "DB12.DBW510", "DB12.DBW514", "DB12.DBW54" }.Select(line.Plc.Get));
             Assert.Equal("OK", line.Service.Scalar("SELECT _E_RESULT_STR FROM KTL_roof_info_Q WHERE id_read_point = 7"));
 
-            line.LoadCaldan(Roof);
+            line.LoadCaldan(Roof, "100200301");
             Assert.Equal("", await line.Post("KTLRobotFinishedCaldanLoadingAction"));
             Assert.Equal("1", line.Plc.Get("DB12.DBW58"));
-            Assert.Equal("1280_128300_KTLIN_01", line.Service.Scalar($"SELECT sub_process FROM SAPBookingRequest_Q WHERE roof = '{Roof}' AND process = 'HUMMOVE_01' AND microlocationTo = '128200_IN'"));
+            Assert.Equal("1280_128300_KTLIN_01", line.Service.Scalar("SELECT sub_process FROM SAPBookingRequest_Q WHERE roof = @roof AND process = @process AND microlocationTo = @to", ("@roof", Roof), ("@process", "HUMMOVE_01"), ("@to", "128200_IN")));
 
             Assert.Equal("", await line.Post("KTLPaintProcessEntryAction", Roof));
             JsonElement row = await line.LatestMiroNorRow();
@@ -234,8 +234,9 @@ namespace TrackIS.Service.Tests
             Assert.Equal("", await line.Post("KTLRobotFinishedCaldanLoadingAction"));
 
             Assert.True(Wait(() => Convert.ToInt32(line.Service.Scalar("SELECT COUNT(*) FROM SAPBookingRequest_P WHERE roof = '999' AND retryCount = 3")) == 1));
-            Assert.Equal(1, Convert.ToInt32(line.Service.Scalar($"SELECT success FROM SAPBookingRequest_P WHERE roof = '{KtlLine.Roof}'")));
+            Assert.Equal(1, Convert.ToInt32(line.Service.Scalar("SELECT success FROM SAPBookingRequest_P WHERE roof = @roof", ("@roof", KtlLine.Roof))));
             Assert.Contains("\"Location\": \"128200_IN\"", File.ReadAllText(line.SapData));
+            Assert.Contains("\"1280_128300_KTLIN_01\"", File.ReadAllText(line.SapData));
             Assert.Contains("HU 999 does not exist", await line.Service.Get("TrackIS_Service/BRISALIOPralnicaInPrese/GetFailedSAPRequests"));
             Assert.True(line.Service.WaitForOutput("/sapp/prcss_sf_process_01"));
             Assert.True(Wait(() => line.Plc.Writes.Contains("DB12.DBW90 0001")));

@@ -106,7 +106,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
                                 SharedMethods.SharedFunctions.LogEvent(SharedMethods.SharedFunctions.GetCurrentMethod(), $"Izvajam SAP akcijo: roof {sapRequest.roof}  process: {sapRequest.process}, locTo: {sapRequest.microlocationTo}, subproces: {sapRequest.sub_process}", SharedMethods.CommonVariables.Instance.ProgramVersion, LogEventLevel.Information);
                                 // The result is logged and stored only after this call returns, so
                                 // a request whose call throws gets no stored result on this pass.
-                                SAPMoveResponse result = await sapCommunication.RunSAPMoveProcess(sapRequest.roof, sapRequest.process, sapRequest.microlocationTo);
+                                SAPMoveResponse result = await sapCommunication.RunSAPMoveProcess(sapRequest.roof, sapRequest.process, sapRequest.microlocationTo, sapRequest.sub_process);
                                 SharedMethods.SharedFunctions.LogEvent(SharedMethods.SharedFunctions.GetCurrentMethod(), $"Rezultat SAP akcije: STR: {result.E_RESULT_STR} NUM: {result.E_RESULT_NUM}", SharedMethods.CommonVariables.Instance.ProgramVersion, LogEventLevel.Information);
                                 //Shrani rezultat v bazo.
                                 KTLSQLFunctions.UpdateSAPBookingRequestStatus(sapRequest, result, trackISSQLConnectionString, runInProduction);
