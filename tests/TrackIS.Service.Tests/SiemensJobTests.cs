@@ -112,15 +112,17 @@ namespace TrackIS.Service.Tests
             string plc = $"127.0.0.1:{running.Plc.Port}";
             running.Plc.Set("DB5.DBD10", "12.5");
             running.Plc.SetString("DB5.DBB20", "HELLO");
+            running.Plc.Set("DB5.DBW30", "-12");
+            running.Plc.Set("DB5.DBD32", "-5");
 
             HttpResponseMessage written = await running.Service.Http.PostAsJsonAsync(Url("WriteToPLC", plc), new[] { new { address = "DB7.DBW4", varType = 2, value = "42" }, new { address = "DB7.DBX0.3", varType = 0, value = "true" } });
-            HttpResponseMessage read = await running.Service.Http.PostAsJsonAsync(Url("ReadFromPLC", plc), new[] { new { address = "DB5.DBD10", varType = 6 }, new { address = "DB5.DBB20", varType = 7 } });
+            HttpResponseMessage read = await running.Service.Http.PostAsJsonAsync(Url("ReadFromPLC", plc), new[] { new { address = "DB5.DBD10", varType = 6 }, new { address = "DB5.DBB20", varType = 7 }, new { address = "DB5.DBW30", varType = 4 }, new { address = "DB5.DBD32", varType = 5 } });
             HttpResponseMessage readMissing = await running.Service.Http.PostAsJsonAsync(Url("ReadFromPLC", "127.0.0.1:1"), new[] { new { address = "DB5.DBW0", varType = 2 } });
             HttpResponseMessage writtenMissing = await running.Service.Http.PostAsJsonAsync(Url("WriteToPLC", "127.0.0.1:1"), new[] { new { address = "DB5.DBW0", varType = 2, value = "1" } });
 
             Assert.Equal("", await written.Content.ReadAsStringAsync());
             Assert.Equal(("42", "True"), (running.Plc.Get("DB7.DBW4"), running.Plc.Get("DB7.DBX0.3")));
-            Assert.Equal("{\"DB5.DBD10\":\"12.5\",\"DB5.DBB20\":\"HELLO\"}", await read.Content.ReadAsStringAsync());
+            Assert.Equal("{\"DB5.DBD10\":\"12.5\",\"DB5.DBB20\":\"HELLO\",\"DB5.DBW30\":\"-12\",\"DB5.DBD32\":\"-5\"}", await read.Content.ReadAsStringAsync());
             Assert.Equal(HttpStatusCode.InternalServerError, readMissing.StatusCode);
             Assert.Equal("PLC 127.0.0.1:1 failed to open - see log", await writtenMissing.Content.ReadAsStringAsync());
             string status = await running.Service.Get("TrackIS_Service/SiemensS7/ShowAllPLCsStatus");

@@ -194,7 +194,7 @@ namespace TrackIS.SharedMethods.Domain.Siemens
 								object charRead = null;
 								// One read per character, each at the next byte address. A length
 								// of 0 gives "".
-								for (int index = 0; index < (newRead.optionalStringLength > 0 ? newRead.optionalStringLength : (byte)length); index++)
+								for (int index = 0; index < (byte)length; index++)
 								{
 									try
 									{
@@ -233,14 +233,18 @@ namespace TrackIS.SharedMethods.Domain.Siemens
 										response.Add(newRead.address, byte.Parse(read.ToString()).ToString());
 										break;
 									case VarType.Int:
-										response.Add(newRead.address, Int16.Parse(read.ToString()).ToString());
+										// The PLC hands words back unsigned; an Int is the same 16 bits read as signed.
+										response.Add(newRead.address, unchecked((short)UInt16.Parse(read.ToString())).ToString());
 										break;
 									case VarType.Word:
 										response.Add(newRead.address, UInt16.Parse(read.ToString()).ToString());
 										break;
 									case VarType.DInt:
+										// Double words come back unsigned; a DInt is the same 32 bits read as signed.
+										response.Add(newRead.address, unchecked((int)UInt32.Parse(read.ToString())).ToString());
+										break;
 									case VarType.DWord:
-										// DInt and DWord are both formatted through Double.
+										// A DWord is formatted through Double.
 										response.Add(newRead.address, Double.Parse(read.ToString()).ToString());
 										break;
 									case VarType.Real:
