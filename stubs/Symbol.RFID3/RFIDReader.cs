@@ -1,7 +1,7 @@
 // Stand-in for the Zebra (Symbol) RFID3 SDK's RFIDReader (Symbol.RFID3.dll). Connect() opens a TCP
 // connection to HostName:Port (HostName may be "host:port"), where Simulator/ReaderSimulator plays
 // the reader. Text lines, one command or report per line:
-//   reader -> SDK:  HELLO antennas=1,2,3,4 gpi=4 gpo=4 | TAG <epc> <antenna> <rssi> | GPI <port> <0|1>
+//   reader -> SDK:  HELLO antennas=1,2,3,4 gpi=0,1,0,0 gpo=4 (GPI levels) | TAG <epc> <antenna> <rssi> | GPI <port> <0|1>
 //                   | OK <id> | ERR <id> <message>
 //   SDK -> reader:  INVENTORY START <antennas|*> | INVENTORY STOP | PURGE | PREFILTER CLEAR
 //                   | PREFILTER ADD <bank> <bitOffset> <bitCount> <hex> <action> | GPO <port> <0|1>
@@ -111,13 +111,14 @@ namespace Symbol.RFID3
         private void ApplyHello(string hello)
         {
             ushort[] antennas = new ushort[0];
-            int gpi = 0, gpo = 0;
+            bool[] gpi = new bool[0];
+            int gpo = 0;
             foreach (string part in hello.Split(' ').Skip(1))
             {
                 string[] kv = part.Split('=');
                 if (kv.Length != 2) continue;
                 if (kv[0] == "antennas") antennas = kv[1].Split(',').Where(s => s.Length > 0).Select(ushort.Parse).ToArray();
-                if (kv[0] == "gpi") gpi = int.Parse(kv[1]);
+                if (kv[0] == "gpi") gpi = kv[1].Split(',').Where(s => s.Length > 0).Select(s => s == "1").ToArray();
                 if (kv[0] == "gpo") gpo = int.Parse(kv[1]);
             }
             Config.Reset(antennas, gpi, gpo);
@@ -242,14 +243,14 @@ namespace Symbol.RFID3
             internal ReaderConfig(RFIDReader reader)
             {
                 this.reader = reader;
-                Reset(new ushort[0], 0, 0);
+                Reset(new ushort[0], new bool[0], 0);
             }
 
             public Antennas Antennas { get; private set; }
             public GPIs GPI { get; private set; }
             public GPOs GPO { get; private set; }
 
-            internal void Reset(ushort[] antennas, int gpi, int gpo)
+            internal void Reset(ushort[] antennas, bool[] gpi, int gpo)
             {
                 Antennas = new Antennas(antennas);
                 GPI = new GPIs(gpi);

@@ -179,9 +179,9 @@ namespace Symbol.RFID3
     {
         private readonly InputPort[] ports;
 
-        internal GPIs(int count)
+        internal GPIs(bool[] levels)
         {
-            ports = Enumerable.Range(1, count).Select(n => new InputPort()).ToArray();
+            ports = levels.Select(high => new InputPort { PortState = high ? GPI_PORT_STATE.GPI_PORT_STATE_HIGH : GPI_PORT_STATE.GPI_PORT_STATE_LOW }).ToArray();
         }
 
         public enum GPI_PORT_STATE { GPI_PORT_STATE_LOW = 0, GPI_PORT_STATE_HIGH = 1, GPI_PORT_STATE_UNKNOWN = 2 }
@@ -193,7 +193,7 @@ namespace Symbol.RFID3
         public class InputPort
         {
             public bool Enable { get; set; }
-            public GPI_PORT_STATE PortState { get; internal set; } = GPI_PORT_STATE.GPI_PORT_STATE_UNKNOWN;
+            public GPI_PORT_STATE PortState { get; internal set; }
         }
     }
 

@@ -47,7 +47,7 @@ namespace TrackIS.Service.Tests
         {
             running.Reader.SetGpi(2, true);
 
-            Assert.True(RunningReader.WaitFor(() => running.Calls("SendGPIStatusToManager").Any(call => call.Contains("{\"PortId\":2,\"PortState\":1}"))), "no GPI state");
+            Assert.True(RunningReader.WaitFor(() => running.Calls("SendGPIStatusToManager").Any(call => call.Contains("[{\"PortId\":1,\"PortState\":0},{\"PortId\":2,\"PortState\":1},{\"PortId\":3,\"PortState\":0},{\"PortId\":4,\"PortState\":0}]"))), "no GPI state");
             Assert.Contains("\"ReaderIP\":\"127.0.0.1\"", running.Calls("SendGPIStatusToManager").Last());
         }
     }

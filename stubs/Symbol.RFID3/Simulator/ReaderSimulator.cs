@@ -1,5 +1,5 @@
 // Stand-in for a Zebra FX fixed RFID reader, the device the Symbol.RFID3 SDK stand-in connects to.
-// It listens on 127.0.0.1:<port>, greets each connection with its antennas and GPIO counts, keeps
+// It listens on 127.0.0.1:<port>, greets each connection with its antennas, GPI levels and GPO count, keeps
 // each connection's inventory state and prefilters, and prints every command it receives
 // (inventory start/stop, purge, prefilters, GPO writes, tag memory writes). Tag reads and GPI
 // changes come from the user (HandleInput) or a test (SendTag, SetGpi). The line protocol is
@@ -185,7 +185,7 @@ namespace Symbol.RFID3.Simulator
                 lock (clients)
                 {
                     clients.Add(client);
-                    Send(client, $"HELLO antennas={string.Join(",", antennas)} gpi={gpi.Length} gpo={gpo.Length}");
+                    Send(client, $"HELLO antennas={string.Join(",", antennas)} gpi={string.Join(",", gpi.Select(high => high ? 1 : 0))} gpo={gpo.Length}");
                 }
                 Print($"connection {client.Number} from {tcp.Client.RemoteEndPoint}");
                 new Thread(() => Serve(client)) { IsBackground = true, Name = "ReaderSimulator " + client.Number }.Start();
