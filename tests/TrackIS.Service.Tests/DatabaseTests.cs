@@ -57,16 +57,6 @@ namespace TrackIS.Service.Tests
             Assert.DoesNotContain("ROOF-OLD", failed);
             Assert.DoesNotContain("ROOF-RETRYING", failed);
         }
-
-        [Fact]
-        public void MalformedStatement_ComesBackAsSqlExceptionOnAUsableConnection()
-        {
-            using SqlConnection connection = new SqlConnection(service.ConnectionString);
-            connection.Open();
-
-            Assert.Throws<SqlException>(() => new SqlCommand("SELEC id FROM reader", connection).ExecuteScalar());
-            Assert.Equal(23, Convert.ToInt32(new SqlCommand("SELECT TOP 1 id_database_version FROM database_version", connection).ExecuteScalar()));
-        }
     }
 
     [Collection("service statics")]

@@ -201,7 +201,7 @@ namespace TrackIS.Service.Tests
             return await response.Content.ReadAsStringAsync();
         }
 
-        private int Queued(string roof) => Convert.ToInt32(service.Scalar($"SELECT COUNT(*) FROM SAPBookingRequest_Q WHERE roof = '{roof}' AND process = '1210_121615_WASHOUT' AND id_read_point = 7 AND success = 0"));
+        private int Queued(string roof) => Convert.ToInt32(service.Scalar("SELECT COUNT(*) FROM SAPBookingRequest_Q WHERE roof = @roof AND process = @process AND id_read_point = @readPoint AND success = 0", ("@roof", roof), ("@process", "1210_121615_WASHOUT"), ("@readPoint", 7)));
 
         [Fact]
         public async Task WashOut_QueuesTheBestScoringRoof()

@@ -75,7 +75,11 @@ namespace TrackIS.Service.Tests
             return Start("dotnet", "TrackIS.Service.dll", serviceFolder, waitFor);
         }
 
-        public int Execute(string sql, params (string name, object value)[] parameters)
+        public int Execute(string sql, params (string name, object value)[] parameters) => Run(sql, parameters, command => command.ExecuteNonQuery());
+
+        public object Scalar(string sql, params (string name, object value)[] parameters) => Run(sql, parameters, command => command.ExecuteScalar());
+
+        private T Run<T>(string sql, (string name, object value)[] parameters, Func<SqlCommand, T> run)
         {
             using SqlConnection connection = new SqlConnection(ConnectionString);
             connection.Open();
@@ -84,15 +88,7 @@ namespace TrackIS.Service.Tests
             {
                 command.Parameters.AddWithValue(name, value ?? DBNull.Value);
             }
-            return command.ExecuteNonQuery();
-        }
-
-        public object Scalar(string sql)
-        {
-            using SqlConnection connection = new SqlConnection(ConnectionString);
-            connection.Open();
-            using SqlCommand command = new SqlCommand(sql, connection);
-            return command.ExecuteScalar();
+            return run(command);
         }
 
         public async Task<string> Get(string path)

@@ -149,9 +149,11 @@ namespace TrackIS.Service.Tests
             return Settled(() => string.Join(",", Enumerable.Range(0, 3).Select(coil => moxa.GetCoil(coil) ? 1 : 0)), expected);
         }
 
-        private int Queued(string roof, string process, string condition = "1 = 1")
+        private int Queued(string roof, string process, params (string column, object value)[] where)
         {
-            return Convert.ToInt32(service.Scalar($"SELECT COUNT(*) FROM SAPBookingRequest_Q WHERE roof = '{roof}' AND process = '{process}' AND {condition}"));
+            string condition = string.Concat(where.Select((w, i) => $" AND {w.column} = @v{i}"));
+            return Convert.ToInt32(service.Scalar("SELECT COUNT(*) FROM SAPBookingRequest_Q WHERE roof = @roof AND process = @process" + condition,
+                where.Select((w, i) => ($"@v{i}", w.value)).Append(("@roof", roof)).Append(("@process", process)).ToArray()));
         }
 
         [Fact]
@@ -196,9 +198,9 @@ namespace TrackIS.Service.Tests
             Assert.True((await Call($"PressStackerOnInputDeactivate?workPlaceBarcode={workPlace}&binNumber=0&workcenter=128100")).IsSuccessStatusCode);
             Assert.True((await Call($"PressOutputHandheld?roof=410100&binBarcode={workPlace}-B1")).IsSuccessStatusCode);
 
-            Assert.Equal(1, Queued("410100", "1280_128100_STACKERIN_01", "workcenter = '128100'"));
-            Assert.Equal(1, Queued("410100", "1280_128100_STACKERCONS_01", "ident = '5100' AND amount = 9 AND humnumberin = '810001'"));
-            Assert.Equal(1, Queued("410100", "1280_128100_HUMOUT_01", "ident = '5300' AND amount = 4 AND workcenter = '1280' AND microlocationTo = 'B1'"));
+            Assert.Equal(1, Queued("410100", "1280_128100_STACKERIN_01", ("workcenter", "128100")));
+            Assert.Equal(1, Queued("410100", "1280_128100_STACKERCONS_01", ("ident", "5100"), ("amount", 9), ("humnumberin", "810001")));
+            Assert.Equal(1, Queued("410100", "1280_128100_HUMOUT_01", ("ident", "5300"), ("amount", 4), ("workcenter", "1280"), ("microlocationTo", "B1")));
             Assert.Equal("True True", $"{plc.Get("DB991.DBX122.1")} {plc.Get("DB995.DBX522.1")}");
         }
 
@@ -210,8 +212,8 @@ namespace TrackIS.Service.Tests
             Assert.True((await Call($"ProcessWashIn?roof=410200&workPlaceBarcode={workPlace}")).IsSuccessStatusCode);
             HttpResponseMessage unknown = await Call($"ProcessWashIn?roof=499999&workPlaceBarcode={workPlace}");
 
-            Assert.Equal(1, Queued("410100", "HUMMOVE_01", "microlocationTo = '128150_IN'"));
-            Assert.Equal(1, Queued("410100", "1280_128150_PRANJEIN_01", "dependentId = (SELECT id FROM SAPBookingRequest_Q WHERE roof = '410100' AND process = 'HUMMOVE_01')"));
+            Assert.Equal(1, Queued("410100", "HUMMOVE_01", ("microlocationTo", "128150_IN")));
+            Assert.Equal(1, Queued("410100", "1280_128150_PRANJEIN_01", ("dependentId", service.Scalar("SELECT id FROM SAPBookingRequest_Q WHERE roof = @roof AND process = @process", ("@roof", "410100"), ("@process", "HUMMOVE_01")))));
             Assert.Equal(1, Queued("410100", "1280_128150_PRANJEOUT_01"));
             Assert.Equal(0, Queued("410200", "HUMMOVE_01") + Queued("499999", "HUMMOVE_01"));
             Assert.Equal(400, (int)unknown.StatusCode);
@@ -235,7 +237,7 @@ namespace TrackIS.Service.Tests
             using CameraSimulator camera = CameraSimulator.Start(107);
             camera.Read("410100");
             Assert.True((await Call($"PressOutputAutomaticProcessBinRequest?workPlaceBarcode={workPlace}&binNumber=2&workcenter=1280")).IsSuccessStatusCode);
-            Assert.Equal(1, Queued("410100", "1280_128100_HUMOUT_01", "ident = '5300' AND amount = 4 AND workcenter = '1280' AND microlocationTo = 'B3'"));
+            Assert.Equal(1, Queued("410100", "1280_128100_HUMOUT_01", ("ident", "5300"), ("amount", 4), ("workcenter", "1280"), ("microlocationTo", "B3")));
             Assert.Equal("True", plc.Get("DB995.DBX922.1"));
             Assert.Equal("1,0,0", Light("1,0,0"));
         }
