@@ -315,7 +315,7 @@ namespace TrackIS.Manager
                         aggregatorState = await GetAggregatorState();
                         if (
                             aggregatorState.prestartCheckSuccessul == false
-                            || !string.IsNullOrEmpty(aggregatorState.RFIDReadersConnectErrorsString)
+                            || !aggregatorState.RFIDReadersConnectErrorsString.IsNullOrEmpty()
                         )
                         {
                             ResetManagerState();

@@ -29,8 +29,18 @@ namespace TrackIS.Manager.Tests
             // The status bar names the service's address (until Aggregator settings words it anew).
             Assert.Contains($"IP: 127.0.0.1, port", session.Caption("barStaticItemAggregatorIPAndPort"));
             Assert.EndsWith($" {session.ServicePort})", session.Caption("barStaticItemAggregatorIPAndPort"));
-            // The service's callback URLs carry a double slash.
-            Assert.Equal("true", session.Http.GetStringAsync(session.ManagerUrl + "/TrackIS_Manager/CheckServiceAvailability").Result);
+            // The start leaves the callbacks unhosted when the licence count doesn't decrypt; Start process hosts them.
+            StartProcess();
+            try
+            {
+                // The service's callback URLs carry a double slash.
+                Assert.Equal("true", session.Http.GetStringAsync(session.ManagerUrl + "/TrackIS_Manager/CheckServiceAvailability").Result);
+            }
+            finally
+            {
+                session.Click("btnStopProcess");
+                Assert.True(ManagerSession.WaitFor(() => session.ServiceState().Contains("\"isRunning\":false")));
+            }
         }
 
         [Fact]

@@ -274,8 +274,7 @@ namespace TrackIS.Service.Net
                                         context.Database.Connection.ConnectionString = CommonVariables.Instance.ConnectionString;
 
                                         // Unlike the start pass, the stop pass checks all
-                                        // conditions, ended ones included. A null condition value
-                                        // throws on the cast.
+                                        // conditions, ended ones included.
                                         if (_events.event_input.multi_gpio_event.All(_multiConditionEvent =>
                                         {
                                             bool ioValue = Convert.ToInt32(_multiConditionEvent.value) == 1;
