@@ -107,8 +107,10 @@ namespace DevExpress.XtraGrid.Views.Base
     {
         public string Name { get; set; }
         public GridControl GridControl { get; set; }
-        public void BeginInit() { }
-        public virtual void EndInit() { }
+        /// <summary>Between the designer's BeginInit and EndInit: its columns are still to come.</summary>
+        internal bool Initializing;
+        public void BeginInit() => Initializing = true;
+        public virtual void EndInit() => Initializing = false;
     }
 
     public delegate void RowObjectEventHandler(object sender, RowObjectEventArgs e);
@@ -171,7 +173,11 @@ namespace DevExpress.XtraGrid.Views.Base
                 var column = (GridColumn)Grid.Columns[e.ColumnIndex].Tag;
                 CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(e.RowIndex, column, GetRowCellValue(e.RowIndex, column)));
             };
-            Grid.RowValidated += (s, e) => { if (rowDirty && !building) { rowDirty = false; RowUpdated?.Invoke(this, new RowObjectEventArgs(e.RowIndex, GetRow(e.RowIndex))); } };
+            Grid.RowValidated += (s, e) =>
+            {
+                EndNew(e.RowIndex);
+                if (rowDirty && !building) { rowDirty = false; RowUpdated?.Invoke(this, new RowObjectEventArgs(e.RowIndex, GetRow(e.RowIndex))); }
+            };
             Grid.CellContentClick += Grid_CellContentClick;
             Grid.CellClick += Grid_CellClick;
         }
@@ -210,12 +216,13 @@ namespace DevExpress.XtraGrid.Views.Base
             try
             {
                 Grid.DataSource = null;
+                DescribeAsDeclared(source);
                 binding.DataSource = source is BindingSource bs ? (object)bs : source;
                 // Mono clears a relation DataMember when the parent binding source is set after it.
                 if (source is BindingSource member) member.DataMemberChanged += (s, e) => { if (!string.IsNullOrEmpty(member.DataMember)) relationName = member.DataMember; };
                 var itemType = ListBindingHelper.GetListItemType(source);
                 itemsAreValues = itemType == typeof(string) || (itemType != null && itemType.IsPrimitive);
-                if (source != null && (generated || !Columns.Any()))
+                if (source != null && !Initializing && (generated || !Columns.Any()))
                 {
                     Columns.Clear();
                     generated = true;
@@ -228,6 +235,28 @@ namespace DevExpress.XtraGrid.Views.Base
             }
             finally { building = false; }
             Rebuild();
+        }
+
+        private static readonly HashSet<Type> describedTypes = new HashSet<Type>();
+
+        /// <summary>
+        /// Mono describes a list by the type of its first item, and the DataGridView finds a column's property by its
+        /// index there. An EF proxy orders its properties otherwise than its entity type, and a new plain entity beside
+        /// proxies doesn't match theirs: the declared item type's subclasses are described as that type.
+        /// </summary>
+        private static void DescribeAsDeclared(object source)
+        {
+            var list = (source as BindingSource)?.List ?? ListBindingHelper.GetList(source);
+            var type = list is ITypedList ? null : list?.GetType().GetProperty("Item", new[] { typeof(int) })?.PropertyType;
+            if (type == null || type.IsSealed || type.IsValueType || type == typeof(object) || !describedTypes.Add(type)) return;
+            TypeDescriptor.AddProvider(new DeclaredTypeDescriptionProvider(type), type);
+        }
+
+        private sealed class DeclaredTypeDescriptionProvider : TypeDescriptionProvider
+        {
+            private readonly Type declared;
+            public DeclaredTypeDescriptionProvider(Type declared) : base(TypeDescriptor.GetProvider(declared)) { this.declared = declared; }
+            public override ICustomTypeDescriptor GetTypeDescriptor(Type objectType, object instance) => base.GetTypeDescriptor(declared, null);
         }
 
         /// <summary>Makes the DataGridView's columns anew from the grid columns.</summary>
@@ -444,12 +473,21 @@ namespace DevExpress.XtraGrid.Views.Base
 
         public void AddNewRow() { Source.AddNew(); FocusedRowHandle = Source.Count - 1; }
         public void CloseEditor() => Grid.EndEdit();
-        public void UpdateCurrentRow() { Grid.EndEdit(); Source.EndEdit(); }
+        public void UpdateCurrentRow() { Grid.EndEdit(); Source.EndEdit(); EndNew(FocusedRowHandle); }
+        /// <summary>A committed row that the list's AddNew made is ended there, so the list keeps it (Mono's BindingSource doesn't).</summary>
+        private void EndNew(int rowHandle) { if (rowHandle >= 0) (Source.List as ICancelAddNew)?.EndNew(rowHandle); }
         public void RefreshRow(int rowHandle) { if (rowHandle >= 0 && rowHandle < Grid.Rows.Count) Grid.InvalidateRow(rowHandle); }
         public void RefreshData() { Source.ResetBindings(false); Grid.Invalidate(); }
         public void BestFitColumns() => Grid.AutoResizeColumns();
-        /// <summary>The designer sets the columns' field names after adding them: the columns are made here.</summary>
-        public override void EndInit() => Rebuild();
+        /// <summary>The designer sets the columns' field names after adding them: the columns are made here, from the bound type when it gave none.
+        /// Outside the designer's BeginInit it changes nothing.</summary>
+        public override void EndInit()
+        {
+            if (!Initializing) return;
+            base.EndInit();
+            if (Columns.Any()) Rebuild();
+            else Bind(GridControl?.DataSource);
+        }
     }
 }
 

@@ -30,7 +30,7 @@ namespace TrackIS.Manager.Tests
         }
 
         [Fact]
-        public void ReadPointConfigurationShowsTheReadersReadPointsAndSavesAnEdit()
+        public void ReadPointConfigurationShowsTheReadersReadPointsAndSavesOneAddedWithPlus()
         {
             session.Execute("INSERT INTO reader (name, enabled, id_reader_type, reader_IPv4, antenna_dwell_time) VALUES ('Screen reader', 0, 1, '127.0.0.1', 0)");
             session.Execute("INSERT INTO read_point (id_reader, name, continuous, trigger_autostop_in_ms, output_on_every_analyse_interval, output_on_trigger_stop, output_only_best_tag, validated_tags_only) SELECT id, 'Dock A', 0, 0, 0, 1, 0, 0 FROM reader WHERE name = 'Screen reader'");
@@ -45,14 +45,15 @@ namespace TrackIS.Manager.Tests
                     Assert.Equal("Dock A", ((read_point)((BindingSource)session.Field("read_pointBindingSource", form)).Current).name);
                     Assert.Equal("A1", ((antenna)((BindingSource)session.Field("antennaBindingSource", form)).Current).name);
 
-                    var view = (GridView)session.Field("gvReadPoint", form);
-                    view.FocusedRowHandle = 0;
-                    view.SetFocusedRowCellValue("name", "Dock B");
+                    // A new row is a plain read_point beside the loaded proxies.
+                    ((Control)session.Field("gcReadPoint", form)).Focus();
+                    Click(((BindingNavigator)session.Field("bindingNavigator", form)).AddNewItem);
+                    Type((GridView)session.Field("gvReadPoint", form), 1, "name", "Dock B");
                     Click(session.Field("bindingNavigatorSaveItem", form));
                     return 0;
                 });
 
-                Assert.Equal(1, session.Scalar("SELECT COUNT(*) FROM read_point WHERE name = 'Dock B'"));
+                Assert.Equal(1, session.Scalar("SELECT COUNT(*) FROM read_point JOIN reader ON reader.id = read_point.id_reader WHERE read_point.name = 'Dock B' AND reader.name = 'Screen reader'"));
             }
             finally
             {
@@ -73,17 +74,17 @@ namespace TrackIS.Manager.Tests
                 {
                     var view = (GridView)session.Field("gridViewEventInput", form);
                     view.FocusedRowHandle = Enumerable.Range(0, view.DataRowCount).First(i => ((event_input)view.GetRow(i)).name == "GPI3 and GPI4");
-                    ((GridView)session.Field("gvEvent_input_configuration", form)).FocusedRowHandle = 0;
                     return 0;
                 });
-                session.Post(() => form.GetType().GetMethod("repositoryItemButtonEditGPI_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty }));
+                session.Post(() => ClickButtonCell((GridView)session.Field("gvEvent_input_configuration", form), 0, "multi_gpio_event_event_id"));
                 var editor = session.WaitForDialog(f => f is MultiInputEventEditor);
                 session.OnUi(() =>
                 {
                     var conditions = (BindingSource)session.Field("multiGpioBindingSource", editor);
                     Assert.Equal(3, ((multi_gpio_event)conditions.Current).port);
-                    var added = (multi_gpio_event)conditions.AddNew();
-                    added.port = 4;
+                    Click(((BindingNavigator)session.Field("bindingNavigator", editor)).AddNewItem);
+                    // The new row comes last; the navigator leaves the position where it was.
+                    ((multi_gpio_event)conditions[conditions.Count - 1]).port = 4;
                     ((CheckBox)session.Field("cbSequenceMatters", editor)).Checked = true;
                     return 0;
                 });
@@ -102,6 +103,62 @@ namespace TrackIS.Manager.Tests
         }
 
         [Fact]
+        public void InputEventAddedWithPlusIsSaved()
+        {
+            var form = Open<InputEventConfiguration>("barButtonItemConfigureInputEvents");
+            try
+            {
+                session.OnUi(() =>
+                {
+                    var view = (GridView)session.Field("gridViewEventInput", form);
+                    Click(session.Field("bindingNavigatorAddNewItem", form));
+                    Type(view, view.DataRowCount - 1, "name", "GPI2 on");
+                    Click(session.Field("event_inputBindingNavigatorSaveItem", form));
+                    return 0;
+                });
+
+                Assert.Equal(1, session.Scalar("SELECT COUNT(*) FROM event_input WHERE name = 'GPI2 on'"));
+            }
+            finally
+            {
+                Close(form);
+                session.Execute("DELETE FROM event_input WHERE name = 'GPI2 on'");
+            }
+        }
+
+        [Fact]
+        public void OutputEventsLowerGridShowsTheStoredAddressAndSavesAnEditedOne()
+        {
+            session.Execute("INSERT INTO event_output (name, id_output_event_type, active, web_service_address, web_service_JSON_Keys, id_web_event_request_type) VALUES ('To MES', 3, 1, 'http://127.0.0.1:9/mes', 'station', 1)");
+            var form = Open<OutputEventConfiguration>("barButtonItemConfigureOutputEvents");
+            try
+            {
+                var configuration = (GridView)session.Field("gvEvent_output_configuration", form);
+                session.OnUi(() =>
+                {
+                    var view = (GridView)session.Field("gridViewEventOutput", form);
+                    view.FocusedRowHandle = Enumerable.Range(0, view.DataRowCount).First(i => ((event_output)view.GetRow(i)).name == "To MES");
+                    return 0;
+                });
+                Assert.True(ManagerSession.WaitFor(() => session.OnUi(() => "http://127.0.0.1:9/mes".Equals(Grid(configuration).Rows[0].Cells["web_service_address"].FormattedValue))));
+                Assert.Equal("station", session.OnUi(() => Grid(configuration).Rows[0].Cells["web_service_JSON_Keys"].FormattedValue));
+                session.OnUi(() =>
+                {
+                    Type(configuration, 0, "web_service_address", "http://127.0.0.1:9/mes2");
+                    Click(session.Field("event_outputBindingNavigatorSaveItem", form));
+                    return 0;
+                });
+
+                Assert.Equal("http://127.0.0.1:9/mes2", session.Scalar("SELECT web_service_address FROM event_output WHERE name = 'To MES'"));
+            }
+            finally
+            {
+                Close(form);
+                session.Execute("DELETE FROM event_output WHERE name = 'To MES'");
+            }
+        }
+
+        [Fact]
         public void WebEventEditorOfAnOutputEventSavesItsPairs()
         {
             session.Execute("INSERT INTO event_output (name, id_output_event_type, active, web_event_endpoint, id_web_event_request_type, web_event_JSON_keys, web_event_JSON_values) VALUES ('To ERP', 3, 1, 'http://127.0.0.1:9/erp', 1, 'station', '{Dock}')");
@@ -112,11 +169,11 @@ namespace TrackIS.Manager.Tests
                 {
                     var view = (GridView)session.Field("gridViewEventOutput", form);
                     view.FocusedRowHandle = Enumerable.Range(0, view.DataRowCount).First(i => ((event_output)view.GetRow(i)).name == "To ERP");
-                    // The lower grid now holds that output alone.
-                    ((GridView)session.Field("gvEvent_output_configuration", form)).FocusedRowHandle = 0;
                     return 0;
                 });
-                session.Post(() => form.GetType().GetMethod("webServiceButton_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty }));
+                // The lower grid holds that output alone, once the selection has been told.
+                Assert.True(ManagerSession.WaitFor(() => session.OnUi(() => ((GridView)session.Field("gvEvent_output_configuration", form)).DataRowCount == 1)));
+                session.Post(() => ClickButtonCell((GridView)session.Field("gvEvent_output_configuration", form), 0, "web_service_btn"));
                 var editor = session.WaitForDialog(f => f is WebEventConfigurationForm);
                 session.OnUi(() =>
                 {
@@ -186,7 +243,7 @@ namespace TrackIS.Manager.Tests
         }
 
         [Fact]
-        public void MobileSettingsSavesAnEditedValue()
+        public void MobileSettingsSavesAValueAddedWithPlus()
         {
             session.Execute("INSERT INTO mobile_setting (name) VALUES ('Terminal A')");
             session.Execute("INSERT INTO mobile_setting_value (mobile_setting_id, mobile_setting_option_id, setting_value) SELECT id, 1002, '0.7' FROM mobile_setting WHERE name = 'Terminal A'");
@@ -197,14 +254,16 @@ namespace TrackIS.Manager.Tests
                 {
                     var settings = (BindingSource)session.Field("mobile_settingBindingSource", form);
                     settings.Position = settings.List.Cast<mobile_setting>().ToList().FindIndex(s => s.name == "Terminal A");
+                    ((Control)session.Field("gcMobileSettingValue", form)).Focus();
+                    Click(((BindingNavigator)session.Field("bindingNavigator", form)).AddNewItem);
                     var view = (GridView)session.Field("gvMobileSettingValue", form);
-                    view.FocusedRowHandle = 0;
-                    view.SetFocusedRowCellValue("setting_value", "0.9");
+                    view.SetRowCellValue(1, "mobile_setting_option_id", 1005);
+                    Type(view, 1, "setting_value", "120");
                     Click(session.Field("bindingNavigatorSaveItem", form));
                     return 0;
                 });
 
-                Assert.Equal("0.9", session.Scalar("SELECT setting_value FROM mobile_setting_value WHERE mobile_setting_option_id = 1002"));
+                Assert.Equal("120", session.Scalar("SELECT setting_value FROM mobile_setting_value JOIN mobile_setting ON mobile_setting.id = mobile_setting_id WHERE mobile_setting_option_id = 1005 AND name = 'Terminal A'"));
             }
             finally
             {
@@ -306,7 +365,32 @@ namespace TrackIS.Manager.Tests
 
         private void Close(Form form) => session.OnUi(() => { form.Close(); return 0; });
 
-        private static void Click(object toolStripButton) => ((ToolStripButton)toolStripButton).PerformClick();
+        private static void Click(object toolStripButton) => ((ToolStripItem)toolStripButton).PerformClick();
+
+        private static DataGridView Grid(GridView view) => (DataGridView)view.GridControl.Controls[0];
+
+        /// <summary>Types into a cell as a user does: the grid's own editor, committed when the edit ends.</summary>
+        private static void Type(GridView view, int row, string fieldName, string text)
+        {
+            var grid = Grid(view);
+            grid.CurrentCell = grid.Rows[row].Cells[fieldName];
+            grid.BeginEdit(true);
+            grid.EditingControl.Text = text;
+            grid.EndEdit();
+        }
+
+        /// <summary>Clicks a cell's button as a user does, in the order Mono handles it: down, click, up.</summary>
+        private static void ClickButtonCell(GridView view, int row, string fieldName)
+        {
+            var grid = Grid(view);
+            var cell = Assert.IsType<DataGridViewButtonCell>(grid.Rows[row].Cells[fieldName]);
+            var bounds = grid.GetCellDisplayRectangle(cell.ColumnIndex, row, false);
+            var mouse = new MouseEventArgs(MouseButtons.Left, 1, bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2, 0);
+            foreach (string handler in new[] { "OnMouseDown", "OnMouseClick", "OnMouseUp" })
+            {
+                typeof(DataGridView).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { mouse });
+            }
+        }
 
         private static void FocusRow(GridView view, Func<DataRow, bool> match)
         {
