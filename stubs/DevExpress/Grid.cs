@@ -248,7 +248,7 @@ namespace DevExpress.XtraGrid.Views.Base
         {
             var list = (source as BindingSource)?.List ?? ListBindingHelper.GetList(source);
             var type = list is ITypedList ? null : list?.GetType().GetProperty("Item", new[] { typeof(int) })?.PropertyType;
-            if (type == null || type.IsSealed || type.IsValueType || type == typeof(object) || !describedTypes.Add(type)) return;
+            if (type == null || type.IsSealed || type == typeof(object) || !describedTypes.Add(type)) return;
             TypeDescriptor.AddProvider(new DeclaredTypeDescriptionProvider(type), type);
         }
 
