@@ -238,7 +238,7 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
             parent.Controls.Add(strip);
             // Docked right after the ribbon, so the tabs sit between it and the MDI area.
             parent.Load += (s, e) => parent.Controls.SetChildIndex(strip, parent.Controls.IndexOf(parent.Controls.OfType<Ribbon.RibbonControl>().FirstOrDefault()));
-            parent.MdiChildActivate += (s, e) =>
+            EventHandler showTabs = (s, e) =>
             {
                 strip.Items.Clear();
                 foreach (var child in parent.MdiChildren.Where(c => c.Visible))
@@ -249,6 +249,9 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
                     strip.Items.Add(tab);
                 }
             };
+            parent.MdiChildActivate += showTabs;
+            // A closing child is still among the MDI children when the activation moves off it; its removal shows the tabs anew.
+            parent.Controls.OfType<MdiClient>().First().ControlRemoved += (s, e) => showTabs(s, e);
         }
     }
 }
