@@ -44,12 +44,15 @@ namespace TrackIS.Manager
             this.tpLayout.SuspendLayout();
             this.SuspendLayout();
             // 
-            // binding sources: the child lists are set when the focused parent row changes
+            // binding sources: the child lists are set when the focused parent row changes (Mono tells a list
+            // that becomes empty or gets its first row by PositionChanged alone, at times before a row is current)
             // 
             this.readerBindingSource.DataSource = typeof(TrackIS.DataModel.reader);
             this.readerBindingSource.CurrentChanged += new System.EventHandler(this.readerBindingSource_CurrentChanged);
+            this.readerBindingSource.PositionChanged += new System.EventHandler(this.readerBindingSource_CurrentChanged);
             this.read_pointBindingSource.DataSource = typeof(TrackIS.DataModel.read_point);
             this.read_pointBindingSource.CurrentChanged += new System.EventHandler(this.read_pointBindingSource_CurrentChanged);
+            this.read_pointBindingSource.PositionChanged += new System.EventHandler(this.read_pointBindingSource_CurrentChanged);
             this.reader_ioBindingSource.DataSource = typeof(TrackIS.DataModel.reader_io);
             this.antennaBindingSource.DataSource = typeof(TrackIS.DataModel.antenna);
             this.read_point_eventsBindingSource.DataSource = typeof(TrackIS.DataModel.read_point_events);

@@ -65,14 +65,14 @@ namespace TrackIS.Manager
         /// </summary>
         private void readerBindingSource_CurrentChanged(object sender, EventArgs e)
         {
-            reader reader = readerBindingSource.Current as reader;
+            reader reader = readerBindingSource.Position < 0 ? null : readerBindingSource.Current as reader;
             read_pointBindingSource.DataSource = reader == null ? (object)typeof(read_point) : reader.read_point.ToBindingList();
             reader_ioBindingSource.DataSource = reader == null ? (object)typeof(reader_io) : reader.reader_io.ToBindingList();
         }
 
         private void read_pointBindingSource_CurrentChanged(object sender, EventArgs e)
         {
-            read_point readPoint = read_pointBindingSource.Current as read_point;
+            read_point readPoint = read_pointBindingSource.Position < 0 ? null : read_pointBindingSource.Current as read_point;
             antennaBindingSource.DataSource = readPoint == null ? (object)typeof(antenna) : readPoint.antenna.ToBindingList();
             read_point_eventsBindingSource.DataSource = readPoint == null ? (object)typeof(read_point_events) : readPoint.read_point_events.ToBindingList();
         }

@@ -32,23 +32,33 @@ namespace TrackIS.Manager.Tests
         [Fact]
         public void ReadPointConfigurationShowsTheReadersReadPointsAndSavesOneAddedWithPlus()
         {
-            session.Execute("INSERT INTO reader (name, enabled, id_reader_type, reader_IPv4, antenna_dwell_time) VALUES ('Screen reader', 0, 1, '127.0.0.1', 0)");
-            session.Execute("INSERT INTO read_point (id_reader, name, continuous, trigger_autostop_in_ms, output_on_every_analyse_interval, output_on_trigger_stop, output_only_best_tag, validated_tags_only) SELECT id, 'Dock A', 0, 0, 0, 1, 0, 0 FROM reader WHERE name = 'Screen reader'");
-            session.Execute("INSERT INTO antenna (id_read_point, power_level, name, physical_port_number, discrimination) SELECT id, 300, 'A1', 1, 0 FROM read_point WHERE name = 'Dock A'");
+            // On the empty reader table, the first reader, its first read point and its antenna are added with +.
             var form = Open<ReadPointConfiguration>("barButtonItemEditReadPoints");
             try
             {
                 session.OnUi(() =>
                 {
+                    AddWithPlus(form, "gcReader", "gvReader", 0, "Screen reader");
+                    AddWithPlus(form, "gcReadPoint", "gvReadPoint", 0, "Dock A");
+                    AddWithPlus(form, "gcAntenna", "gvAntenna", 0, "A1");
+                    Click(session.Field("bindingNavigatorSaveItem", form));
+                    return 0;
+                });
+                Close(form);
+                form = Open<ReadPointConfiguration>("barButtonItemEditReadPoints");
+                session.OnUi(() =>
+                {
                     var readers = (BindingSource)session.Field("readerBindingSource", form);
-                    readers.Position = readers.List.Cast<reader>().ToList().FindIndex(r => r.name == "Screen reader");
                     Assert.Equal("Dock A", ((read_point)((BindingSource)session.Field("read_pointBindingSource", form)).Current).name);
                     Assert.Equal("A1", ((antenna)((BindingSource)session.Field("antennaBindingSource", form)).Current).name);
 
+                    // A new reader's empty read point list empties the antenna grid.
+                    AddWithPlus(form, "gcReader", "gvReader", 1, "Reader 2");
+                    Assert.Equal(0, ((BindingSource)session.Field("antennaBindingSource", form)).Count);
+
                     // A new row is a plain read_point beside the loaded proxies.
-                    ((Control)session.Field("gcReadPoint", form)).Focus();
-                    Click(((BindingNavigator)session.Field("bindingNavigator", form)).AddNewItem);
-                    Type((GridView)session.Field("gvReadPoint", form), 1, "name", "Dock B");
+                    readers.Position = 0;
+                    AddWithPlus(form, "gcReadPoint", "gvReadPoint", 1, "Dock B");
                     Click(session.Field("bindingNavigatorSaveItem", form));
                     return 0;
                 });
@@ -58,7 +68,7 @@ namespace TrackIS.Manager.Tests
             finally
             {
                 Close(form);
-                session.Execute("DELETE FROM antenna WHERE name = 'A1'; DELETE FROM read_point WHERE name IN ('Dock A', 'Dock B'); DELETE FROM reader WHERE name = 'Screen reader'");
+                session.Execute("DELETE FROM antenna WHERE name = 'A1'; DELETE FROM read_point WHERE name IN ('Dock A', 'Dock B'); DELETE FROM reader WHERE name IN ('Screen reader', 'Reader 2')");
             }
         }
 
@@ -243,27 +253,32 @@ namespace TrackIS.Manager.Tests
         }
 
         [Fact]
-        public void MobileSettingsSavesAValueAddedWithPlus()
+        public void MobileSettingsOnAnEmptyTableSaveASettingAndItsValueAddedWithPlus()
         {
-            session.Execute("INSERT INTO mobile_setting (name) VALUES ('Terminal A')");
-            session.Execute("INSERT INTO mobile_setting_value (mobile_setting_id, mobile_setting_option_id, setting_value) SELECT id, 1002, '0.7' FROM mobile_setting WHERE name = 'Terminal A'");
             var form = Open<MobileSettings>("btnMobileDeviceSettings");
             try
             {
                 session.OnUi(() =>
                 {
-                    var settings = (BindingSource)session.Field("mobile_settingBindingSource", form);
-                    settings.Position = settings.List.Cast<mobile_setting>().ToList().FindIndex(s => s.name == "Terminal A");
+                    // The first + goes to the setting grid, before any grid is clicked.
+                    Click(((BindingNavigator)session.Field("bindingNavigator", form)).AddNewItem);
+                    Type((GridView)session.Field("gvMobileSetting", form), 0, "name", "Term A");
+                    Click(session.Field("bindingNavigatorSaveItem", form));
                     ((Control)session.Field("gcMobileSettingValue", form)).Focus();
                     Click(((BindingNavigator)session.Field("bindingNavigator", form)).AddNewItem);
                     var view = (GridView)session.Field("gvMobileSettingValue", form);
-                    view.SetRowCellValue(1, "mobile_setting_option_id", 1005);
-                    Type(view, 1, "setting_value", "120");
+                    view.SetRowCellValue(0, "mobile_setting_option_id", 1002);
+                    Type(view, 0, "setting_value", "0.9");
                     Click(session.Field("bindingNavigatorSaveItem", form));
                     return 0;
                 });
 
-                Assert.Equal("120", session.Scalar("SELECT setting_value FROM mobile_setting_value JOIN mobile_setting ON mobile_setting.id = mobile_setting_id WHERE mobile_setting_option_id = 1005 AND name = 'Terminal A'"));
+                Assert.Equal("0.9", session.Scalar("SELECT setting_value FROM mobile_setting_value JOIN mobile_setting ON mobile_setting.id = mobile_setting_id WHERE mobile_setting_option_id = 1002 AND name = 'Term A'"));
+
+                // Opened again, the stored setting shows with its value.
+                Close(form);
+                form = Open<MobileSettings>("btnMobileDeviceSettings");
+                Assert.Equal("0.9", session.OnUi(() => ((mobile_setting_value)((BindingSource)session.Field("mobile_setting_valueBindingSource", form)).Current).setting_value));
             }
             finally
             {
@@ -366,6 +381,14 @@ namespace TrackIS.Manager.Tests
         private void Close(Form form) => session.OnUi(() => { form.Close(); return 0; });
 
         private static void Click(object toolStripButton) => ((ToolStripItem)toolStripButton).PerformClick();
+
+        /// <summary>Enters a grid, clicks the navigator's + and types the new row's name, as a user does.</summary>
+        private void AddWithPlus(Form form, string grid, string view, int row, string name)
+        {
+            ((Control)session.Field(grid, form)).Focus();
+            Click(((BindingNavigator)session.Field("bindingNavigator", form)).AddNewItem);
+            Type((GridView)session.Field(view, form), row, "name", name);
+        }
 
         private static DataGridView Grid(GridView view) => (DataGridView)view.GridControl.Controls[0];
 

@@ -30,10 +30,12 @@ namespace TrackIS.Manager.SubForms
             this.splitContainer.SuspendLayout();
             this.SuspendLayout();
             // 
-            // mobile_setting_valueBindingSource follows the focused setting
+            // mobile_setting_valueBindingSource follows the focused setting (Mono tells a list that becomes
+            // empty or gets its first row by PositionChanged alone, at times before a row is current)
             // 
             this.mobile_settingBindingSource.DataSource = typeof(TrackIS.DataModel.mobile_setting);
             this.mobile_settingBindingSource.CurrentChanged += new System.EventHandler(this.mobile_settingBindingSource_CurrentChanged);
+            this.mobile_settingBindingSource.PositionChanged += new System.EventHandler(this.mobile_settingBindingSource_CurrentChanged);
             this.mobile_setting_valueBindingSource.DataSource = typeof(TrackIS.DataModel.mobile_setting_value);
             // 
             // bindingNavigator

@@ -43,9 +43,11 @@ namespace TrackIS.Manager.SubForms
             gvMobileSettingValue.Columns["mobile_setting"].Visible = false;
             gvMobileSettingValue.Columns["mobile_setting_option"].Visible = false;
 
-            // The navigator works on the grid that was entered last.
+            // The navigator works on the grid that was entered last. The setting grid is entered first, as the
+            // designer binds the navigator (Mono's SplitContainer would enter the value grid when the form shows).
             gcMobileSetting.Enter += (s, e) => bindingNavigator.BindingSource = mobile_settingBindingSource;
             gcMobileSettingValue.Enter += (s, e) => bindingNavigator.BindingSource = mobile_setting_valueBindingSource;
+            Load += (s, e) => ActiveControl = gcMobileSetting;
         }
 
         /// <summary>
@@ -53,7 +55,7 @@ namespace TrackIS.Manager.SubForms
         /// </summary>
         private void mobile_settingBindingSource_CurrentChanged(object sender, EventArgs e)
         {
-            mobile_setting setting = mobile_settingBindingSource.Current as mobile_setting;
+            mobile_setting setting = mobile_settingBindingSource.Position < 0 ? null : mobile_settingBindingSource.Current as mobile_setting;
             mobile_setting_valueBindingSource.DataSource = setting == null ? (object)typeof(mobile_setting_value) : setting.mobile_setting_value.ToBindingList();
         }
 
