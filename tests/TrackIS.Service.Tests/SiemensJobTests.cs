@@ -84,6 +84,8 @@ namespace TrackIS.Service.Tests
 
             running.Plc.Set("DB12.DBW90", "5");
             Assert.True(RunningReader.WaitFor(() => running.Calls(Start).Count > startsBefore), "no start");
+            // Held for a polling pass, so that the negative group, read after the positive one, sees the value too.
+            Thread.Sleep(1000);
             running.Plc.Set("DB12.DBW90", "0");
 
             Assert.True(RunningReader.WaitFor(() => running.Calls(Stop).Count > stopsBefore), "no stop");
@@ -100,6 +102,7 @@ namespace TrackIS.Service.Tests
             int startsWithOneCondition = running.Calls("SourceInput trigger id: 2").Count;
             running.Plc.Set("DB20.DBW2", "7");
             Assert.True(RunningReader.WaitFor(() => running.Calls("SourceInput trigger id: 2").Count > startsBefore), "no start");
+            Thread.Sleep(1000);
             running.Plc.Set("DB20.DBX0.0", "0");
 
             Assert.True(RunningReader.WaitFor(() => running.Calls("SourceInput trigger id: 2").Count > startsBefore + 1), "no stop");
