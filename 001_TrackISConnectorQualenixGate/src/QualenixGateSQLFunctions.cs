@@ -158,7 +158,11 @@ namespace TrackIS.Connector.Qualenix.Gate
                     cmd.Parameters.AddWithValue("@hu", NullSafe(hu));
                     using (SqlDataReader reader = cmd.ExecuteReader())
                     {
-                        reader.Read();
+                        if (!reader.Read())
+                        {
+                            result.Items = new List<string>();
+                            return result;
+                        }
                         result.ID = (int)reader["id"];
                         result.HU = reader["hu"].ToString();
                         result.InsertDateTime = (DateTime)reader["insert_datetime"];

@@ -83,7 +83,7 @@ namespace TrackIS.Service.Tests
             Assert.Equal("ERROR: there are no HUs detected", await unknown.Content.ReadAsStringAsync());
             Assert.Equal(HttpStatusCode.BadRequest, none.StatusCode);
             Assert.True(RunningReader.WaitFor(() => GpoOn(2) == yellowBefore + 2 && GpoOn(3) == redBefore + 2));
-            Assert.Equal(HttpStatusCode.BadRequest, (await service.Http.GetAsync("TrackIS_Service/QualenixGate/GetHUData?hu=HU-UNKNOWN")).StatusCode);
+            Assert.Contains("\"items\":[]", await service.Get("TrackIS_Service/QualenixGate/GetHUData?hu=HU-UNKNOWN"));
         }
 
         [Fact]
