@@ -196,10 +196,9 @@ namespace RenvoMex.Connector.BRISALIO.KTL.Alnoro
                     command.Parameters.AddWithValue("@ktl_oscilacija", NullSafe(tripletInfo._K_145_128300_OSCILACIJA));
                     command.Parameters.AddWithValue("@susenje_bypass", NullSafe(tripletInfo._K_154_128300_SUSENJE));
                     command.Parameters.AddWithValue("@susenje", NullSafe(tripletInfo._K_064_128300_TEMPERATURA));
-                    // Trim runs before NullSafe, so a null unit throws here. The insert then fails
-                    // and is logged with an empty SQL text.
-                    command.Parameters.AddWithValue("@enota_susenja", NullSafe(tripletInfo.oven_temperature_unit.Trim()));
-                    command.Parameters.AddWithValue("@rfid_reader_nr", 10);
+                    // A null unit skips Trim and is stored as SQL NULL through NullSafe.
+                    command.Parameters.AddWithValue("@enota_susenja", NullSafe(tripletInfo.oven_temperature_unit?.Trim()));
+                    command.Parameters.AddWithValue("@rfid_reader_nr", runInProduction ? rfid_reader_nr : 10);
 
                     // Built before execution so the catch block can log the exact statement that
                     // failed. Any parameter added after this line would be missing from the log.
