@@ -559,9 +559,8 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
                             // the database server clock, not the local machine clock.
                             myCommand.CommandText = "UPDATE " + (runInProduction ? "SAPBookingRequest_P" : "SAPBookingRequest_Q") + " SET retryCount = retryCount+1, lastRetryDateTime = GetDate(), lastErrorMessage = @lastErrorMessage WHERE id = @id and success = @success";
                             myCommand.Parameters.Clear();
-                            // If E_RESULT_STR is null, AddWithValue leaves the parameter without a
-                            // value and the update throws, which ends in the catch below.
-                            myCommand.Parameters.AddWithValue("@lastErrorMessage", response.E_RESULT_STR);
+                            // A null E_RESULT_STR goes through NullSafe and is stored as SQL NULL.
+                            myCommand.Parameters.AddWithValue("@lastErrorMessage", NullSafe(response.E_RESULT_STR));
                             myCommand.Parameters.AddWithValue("@id", sAPBookingRequest.id);
                             myCommand.Parameters.AddWithValue("@success", 0);
                             myCommand.ExecuteNonQuery();

@@ -609,7 +609,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
                             command.Parameters.Clear();
                             // The business system's error text replaces the previous one, so only
                             // the latest failure reason is kept.
-                            command.Parameters.AddWithValue("@lastErrorMessage", response.E_RESULT_STR);
+                            command.Parameters.AddWithValue("@lastErrorMessage", NullSafe(response.E_RESULT_STR));
                             command.Parameters.AddWithValue("@id", sAPBookingRequest.id);
                             command.Parameters.AddWithValue("@success", 0);
                             command.ExecuteNonQuery();
