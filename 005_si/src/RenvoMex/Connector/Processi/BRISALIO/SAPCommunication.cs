@@ -28,7 +28,7 @@ namespace TrackIS.Connector.Jalrofen.BRISALIO
             
             this.runInProduction = runInProduction;
 
-            var builder = new ConfigurationBuilder().SetBasePath(AppDomain.CurrentDomain.BaseDirectory).AddJsonFile("appsettings.json", optional: true, reloadOnChange: true);
+            var builder = new ConfigurationBuilder().SetBasePath(AppDomain.CurrentDomain.BaseDirectory).AddJsonFile("appsettings.json", optional: true, reloadOnChange: false);
             IConfigurationRoot configuration = builder.Build();
 
         }
@@ -36,7 +36,7 @@ namespace TrackIS.Connector.Jalrofen.BRISALIO
         public async Task<ZTPV_KTL_1280> GetRoofInfo(string roof)
         {
             ZTPV_KTL_1280 response_ztpv_ktl_1280 = new ZTPV_KTL_1280();
-            var builder = new ConfigurationBuilder().SetBasePath(AppDomain.CurrentDomain.BaseDirectory).AddJsonFile("appsettings.json", optional: true, reloadOnChange: true);
+            var builder = new ConfigurationBuilder().SetBasePath(AppDomain.CurrentDomain.BaseDirectory).AddJsonFile("appsettings.json", optional: true, reloadOnChange: false);
             IConfigurationRoot configuration = builder.Build();
 
             try
@@ -116,7 +116,7 @@ namespace TrackIS.Connector.Jalrofen.BRISALIO
 
             try
             {
-                var builder = new ConfigurationBuilder().SetBasePath(AppDomain.CurrentDomain.BaseDirectory).AddJsonFile("appsettings.json", optional: true, reloadOnChange: true);
+                var builder = new ConfigurationBuilder().SetBasePath(AppDomain.CurrentDomain.BaseDirectory).AddJsonFile("appsettings.json", optional: true, reloadOnChange: false);
                 IConfigurationRoot configuration = builder.Build();
 
                 BasicHttpBinding binding = new BasicHttpBinding();
