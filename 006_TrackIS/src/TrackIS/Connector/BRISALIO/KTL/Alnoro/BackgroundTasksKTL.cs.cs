@@ -98,11 +98,12 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
 
                         if (allUnprocessedSAPRequests.Count > 0)
                         {
-                            // An exception from one request ends the whole loop. The remaining
-                            // requests in this list are skipped for this pass and not reported
-                            // individually.
+                            // An exception from one request is logged for that request, and the
+                            // remaining requests in this list are still processed.
                             foreach (var sapRequest in allUnprocessedSAPRequests)
                             {
+                                try
+                                {
                                 SharedMethods.SharedFunctions.LogEvent(SharedMethods.SharedFunctions.GetCurrentMethod(), $"Izvajam SAP akcijo: roof {sapRequest.roof}  process: {sapRequest.process}, locTo: {sapRequest.microlocationTo}, subproces: {sapRequest.sub_process}", SharedMethods.CommonVariables.Instance.ProgramVersion, LogEventLevel.Information);
                                 // The result is logged and stored only after this call returns, so
                                 // a request whose call throws gets no stored result on this pass.
@@ -110,6 +111,11 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
                                 SharedMethods.SharedFunctions.LogEvent(SharedMethods.SharedFunctions.GetCurrentMethod(), $"Rezultat SAP akcije: STR: {result.E_RESULT_STR} NUM: {result.E_RESULT_NUM}", SharedMethods.CommonVariables.Instance.ProgramVersion, LogEventLevel.Information);
                                 //Shrani rezultat v bazo.
                                 KTLSQLFunctions.UpdateSAPBookingRequestStatus(sapRequest, result, trackISSQLConnectionString, runInProduction);
+                                }
+                                catch (Exception exRequest)
+                                {
+                                    SharedMethods.SharedFunctions.LogEvent(SharedMethods.SharedFunctions.GetCurrentMethod(), string.Format("ERROR:{0} STACK TRACE:{1} ( RunSAPMoveProcess roof {2} )", exRequest.Message, exRequest.StackTrace, sapRequest.roof), SharedMethods.CommonVariables.Instance.ProgramVersion, Serilog.Events.LogEventLevel.Error);
+                                }
                             }
                         }
                         allUnprocessedSAPRequests.Clear();
@@ -125,6 +131,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
                 catch (Exception exNapaka)
                 {
                     SharedMethods.SharedFunctions.LogEvent(SharedMethods.SharedFunctions.GetCurrentMethod(), string.Format("ERROR:{0} STACK TRACE:{1} ( RunSAPMoveProcess )", exNapaka.Message, exNapaka.StackTrace), SharedMethods.CommonVariables.Instance.ProgramVersion, Serilog.Events.LogEventLevel.Error);
+                    await Task.Delay(5000);
                 }
                 finally
                 {
