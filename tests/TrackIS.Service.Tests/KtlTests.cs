@@ -167,6 +167,15 @@ namespace TrackIS.Service.Tests
         }
 
         [Fact]
+        public async Task RobotEntry_WithNoRoofRead_TakesTheRoofThePlcReports()
+        {
+            line.Plc.Set("DB12.DBD316", Roof);
+
+            Assert.Equal("", await line.Post("KTLRobotEntryAction?readPointId=7"));
+            Assert.Equal((Roof, "1"), (line.Plc.Get("DB12.DBD404"), line.Plc.Get("DB12.DBW54")));
+        }
+
+        [Fact]
         public async Task BufferEntry_AnswersTheRequestTypeInDBW0_WithStatusInDBW50()
         {
             foreach (string slot in new[] { "DB12.DBD300", "DB12.DBD304", "DB12.DBD308", "DB12.DBD312", "DB12.DBD316" }) line.Plc.Set(slot, "0");

@@ -574,7 +574,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
                     }
 
                 }
-                else
+                else if (string.IsNullOrEmpty(roof))
                 {
                     try
                     {
@@ -932,7 +932,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
                     var maxTagScore = roofList.Max(tag => Convert.ToDecimal(tag.TagReadScore));
                     var elementWithMaxReadScore = roofList.FirstOrDefault(tag => Convert.ToDecimal(tag.TagReadScore) == maxTagScore);
 
-                    roof = elementWithMaxReadScore.TagName;
+                    roof = elementWithMaxReadScore.TagName ?? @"";
 
                     // A nonzero PLC roof takes precedence over a reader choice that differs from
                     // it.
@@ -943,6 +943,20 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro
                     } else if (robotReportedRoof == "0")
                     {
                         SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), "IZHOD: Robot poroča neustrezno vrednost roofa (" + robotReportedRoof + ")", _Level: LogEventLevel.Warning);
+                    }
+
+                    // The best-read tag has no roof name paired and the PLC gave no usable roof.
+                    if (string.IsNullOrEmpty(roof))
+                    {
+                        var writeRequest = new LinkedList<SiemensWriteRequestStructure>();
+                        writeRequest.AddLast(new SiemensWriteRequestStructure { varType = VarType.Word, address = @"DB12.DBW62", value = 10.ToString() });
+                        var resultSiemens = SiemensFunctions.WriteToPLC(CpuType.S71500, siemensIP, 0, 1, writeRequest);
+                        if (!resultSiemens.IsNullOrEmpty())
+                        {
+                            throw new Exception(@"Error writing PLC status Error (DB12.DBW62 - no roof)" + resultSiemens);
+                        }
+
+                        throw new Exception(string.Format(@"RFID tag on ROOF selected as the best at CALDAN UNLOADING is not paired. Number of results received is {0}, Selected tag EPC: {1}", roofList.Count, elementWithMaxReadScore.TagEPC));
                     }
 
                 }
