@@ -88,6 +88,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro {
                             // so an empty queue makes no ERP connection.
                             SAPCommunication sAPCommunication = new SAPCommunication(sapCredentials.username, sapCredentials.password, runInProduction);
                             foreach (var sapRequest in allUnprocessedSAPRequests) {
+                                try {
                                 SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), $"Izvajam SAP akcijo: roof {sapRequest.roof}  process: {sapRequest.process}, locTo: {sapRequest.microlocationTo}, subproces: {sapRequest.sub_process}", CommonVariables.Instance.ProgramVersion, LogEventLevel.Information);
                                 var result = await sAPCommunication.RunSAPMoveProcess(sapRequest.roof, sapRequest.process, sapRequest.microlocationTo, sapRequest.sub_process);
                                 
@@ -95,7 +96,9 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro {
                                 // The status is saved right after each send, so the bookings
                                 // already sent keep their results if a later one throws.
                                 KTLSQLFunctions.UpdateSAPBookingRequestStatus(sapRequest, result, trackISSQLConnectionString, runInProduction);
-
+                                } catch (Exception exRequest) {
+                                    SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), string.Format("ERROR:{0} STACK TRACE:{1} ( RunSAPMoveProcess roof {2} )", exRequest.Message, exRequest.StackTrace, sapRequest.roof), CommonVariables.Instance.ProgramVersion, LogEventLevel.Error);
+                                }
                             }
                         }
                         // The 5 second pause runs while the semaphore is still held, so any other
@@ -104,6 +107,7 @@ namespace TrackIS.Connector.BRISALIO.KTL.Alnoro {
                     }
                 } catch (Exception exNapaka) {
                     SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), string.Format("ERROR:{0} STACK TRACE:{1} ( RunSAPMoveProcess )", exNapaka.Message, exNapaka.StackTrace), CommonVariables.Instance.ProgramVersion, LogEventLevel.Error);
+                    await Task.Delay(5000);
                 } finally {
                     if (semaphoreAcquired) {
                         // The semaphore is released only when this pass acquired it, which keeps
