@@ -193,6 +193,10 @@ namespace TrackIS.Service.Tests
             plc.SetString("DB995.DBB500", "B1");
             plc.SetString("DB995.DBB600", "5300");
             plc.Set("DB995.DBD620", "4");
+            plc.Set("DB991.DBD128", "0");
+            Assert.False((await Call($"PressStackerOnInputDeactivate?workPlaceBarcode={workPlace}&binNumber=0&workcenter=128100")).IsSuccessStatusCode);
+            Assert.Equal("False", plc.Get("DB991.DBX122.1"));
+            plc.Set("DB991.DBD128", "410100");
 
             Assert.True((await Call($"PressStackerOnInputActivate?workPlaceBarcode={workPlace}&binNumber=0&workcenter=128100")).IsSuccessStatusCode);
             Assert.True((await Call($"PressStackerOnInputDeactivate?workPlaceBarcode={workPlace}&binNumber=0&workcenter=128100")).IsSuccessStatusCode);

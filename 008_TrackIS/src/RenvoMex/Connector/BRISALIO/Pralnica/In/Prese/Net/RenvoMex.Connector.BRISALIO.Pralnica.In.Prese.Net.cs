@@ -597,9 +597,9 @@ namespace TrackIS.Connector.BRISALIO.Pralnica.In.Prese.Net
 
                             if (plcTask.Wait(5000))
                             {
-                                // The read returns ROOF strings. On an exception it returns a
-                                // single entry holding the error text, so the count alone does not
-                                // tell success from failure.
+                                // The read returns ROOF strings. An exception in the read is
+                                // logged there and passed on, so it reaches the catch below
+                                // instead of appearing as a ROOF entry.
                                 plcReadResult = plcTask.Result ?? new List<string>();
                                 if (plcReadResult.Count == 0)
                                 {
@@ -741,6 +741,13 @@ namespace TrackIS.Connector.BRISALIO.Pralnica.In.Prese.Net
                             if (plcTask.Wait(5000))
                             {
                                 plcReadResult = plcTask.Result ?? new List<BinContentInput>();
+                                if (plcReadResult.Any(b => !string.IsNullOrEmpty(b.Error)))
+                                {
+                                    ReportErrorToTargetPLC_Input(PLCIP, HMIError.plcReportedError);
+                                    SetMOXAOutput(moxaIP, moxaOutputPins, "0,1,1");
+                                    SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), $"ERROR:PLC Read Error (PLC IP: {PLCIP}, BIN: {binNumber}): {plcReadResult.First(b => !string.IsNullOrEmpty(b.Error)).Error}", CommonVariables.Instance.ProgramVersion, LogEventLevel.Error);
+                                    return false;
+                                }
                                 if (plcReadResult.Count == 0)
                                 {
 									ReportErrorToTargetPLC_Input(PLCIP, HMIError.plcNoData);
@@ -1531,7 +1538,7 @@ namespace TrackIS.Connector.BRISALIO.Pralnica.In.Prese.Net
             {
                 // A null binNumber reads every mapped bin. A given number is looked up with the
                 // list indexer, so anything outside 0..3 throws ArgumentOutOfRangeException, which
-                // the catch below turns into the returned message.
+                // the catch below logs and passes on to the caller.
                 var binsToProcess = binNumber == null ? PLCBinToAddressMapInput.Bins.Select((b, i) => (i, b)).ToList() : new List<(int, PLCBinProductSetInput)> { ((int)binNumber, PLCBinToAddressMapInput.Bins[(int)binNumber]) };
 
                 foreach (var (index, plcMap) in binsToProcess)
@@ -1561,12 +1568,9 @@ namespace TrackIS.Connector.BRISALIO.Pralnica.In.Prese.Net
             catch (Exception ex)
             {
                 SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), $"ERROR:{ex.Message} STACK TRACE:{ex.StackTrace}", CommonVariables.Instance.ProgramVersion, LogEventLevel.Error);
-                // On any exception the list holds the exception text as its only entry. The result
-                // then has Count 1 rather than 0.
-                return new List<string>
-                {
-                    ex.Message + $"\r\nStackTrace:{ex.StackTrace}"
-                };
+                // On any exception the error is logged and passed on, so the caller never takes
+                // the exception text for a ROOF.
+                throw;
             }
         }
 
@@ -1673,8 +1677,7 @@ namespace TrackIS.Connector.BRISALIO.Pralnica.In.Prese.Net
             {
                 SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), $"ERROR:{ex.Message} STACK TRACE:{ex.StackTrace}", CommonVariables.Instance.ProgramVersion, LogEventLevel.Error);
                 // On failure the caller gets a single entry with Error set and an empty Products
-                // list. Such a list has Count 1, so callers that only check the count will not see
-                // the failure.
+                // list, which the caller checks before it confirms the bin.
                 return new List<BinContentInput>
                 {
                     new BinContentInput
