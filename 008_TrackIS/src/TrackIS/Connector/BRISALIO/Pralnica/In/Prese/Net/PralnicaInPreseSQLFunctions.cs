@@ -80,9 +80,8 @@ namespace TrackIS.Connector.BRISALIO.Pralnica.In.Prese.Net
                             cmd.Parameters.AddWithValue("@retryCount", 0);
                             cmd.Parameters.AddWithValue("@success", 0);
                             cmd.Parameters.AddWithValue("@id_read_point", idReadPoint);
-                            // humnumberin is passed as given; a null value here is not converted
-                            // to DBNull.
-                            cmd.Parameters.AddWithValue("@humnumberin", humnumberin);
+                            // humnumberin is passed as given; a null value is stored as NULL.
+                            cmd.Parameters.AddWithValue("@humnumberin", (object)humnumberin ?? DBNull.Value);
                             // dependentId is left NULL when no parent request is given.
                             cmd.Parameters.AddWithValue("@dependentId", dependentId.HasValue ? (object)dependentId.Value : DBNull.Value);
 
@@ -329,11 +328,12 @@ namespace TrackIS.Connector.BRISALIO.Pralnica.In.Prese.Net
                             // marked booked untouched.
                             cmd.CommandText = "UPDATE " + (runInProduction ? "SAPBookingRequest_P" : "SAPBookingRequest_Q") + " SET retryCount = retryCount+1, lastRetryDateTime = GetDate(), lastErrorMessage = @lastErrorMessage WHERE id = @id and success = @success";
                             cmd.Parameters.Clear();
-                            cmd.Parameters.AddWithValue("@lastErrorMessage", EResultStr);
+                            cmd.Parameters.AddWithValue("@lastErrorMessage", (object)EResultStr ?? DBNull.Value);
                             cmd.Parameters.AddWithValue("@id", sAPBookingRequest.id);
                             cmd.Parameters.AddWithValue("@success", 0);
                             cmd.ExecuteNonQuery();
                         }
+                        retVal = true;
                     }
                 }
             }
