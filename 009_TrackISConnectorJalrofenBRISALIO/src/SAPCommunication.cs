@@ -341,7 +341,7 @@ namespace TrackIS.Connector.Jalrofen.BRISALIO
                                         // value throws. The catch below then returns -1, and every
                                         // field assigned before this characteristic keeps its
                                         // value.
-                                        ztpv_ktl_1280.K_019_128300_POVRSINA = Double.Parse(charact.VALUE, CultureInfo.InvariantCulture);
+                                        ztpv_ktl_1280.K_019_128300_POVRSINA = Double.Parse(charact.VALUE, NumberStyles.Float, CultureInfo.InvariantCulture);
                                         break;
                                     case "K_028_128300_ROBOT":
                                         ztpv_ktl_1280.K_028_128300_ROBOT = charact.VALUE;
@@ -359,7 +359,7 @@ namespace TrackIS.Connector.Jalrofen.BRISALIO
                                         // Same invariant-culture rule as the surface value above.
                                         // A bad value aborts the rest of the loop, so
                                         // characteristics listed after this one stay unset.
-                                        ztpv_ktl_1280.K_064_128300_TEMPERATURA = Double.Parse(charact.VALUE, CultureInfo.InvariantCulture);
+                                        ztpv_ktl_1280.K_064_128300_TEMPERATURA = Double.Parse(charact.VALUE, NumberStyles.Float, CultureInfo.InvariantCulture);
                                         break;
                                     case "K_073_128300_ULTRAZVOK2":
                                         ztpv_ktl_1280.K_073_128300_ULTRAZVOK2 = charact.VALUE;
@@ -484,7 +484,7 @@ namespace TrackIS.Connector.Jalrofen.BRISALIO
                                         ztpv_ktl_1280.K_010_128300_DEBELINA = charact.VALUE;
                                         break;
                                     case "K_019_128300_POVRSINA":
-                                        ztpv_ktl_1280.K_019_128300_POVRSINA = Double.Parse(charact.VALUE, CultureInfo.InvariantCulture);
+                                        ztpv_ktl_1280.K_019_128300_POVRSINA = Double.Parse(charact.VALUE, NumberStyles.Float, CultureInfo.InvariantCulture);
                                         break;
                                     case "K_028_128300_ROBOT":
                                         ztpv_ktl_1280.K_028_128300_ROBOT = charact.VALUE;
@@ -499,7 +499,7 @@ namespace TrackIS.Connector.Jalrofen.BRISALIO
                                         ztpv_ktl_1280.K_055_128300_RAZMASCEVANJE2 = charact.VALUE;
                                         break;
                                     case "K_064_128300_TEMPERATURA":
-                                        ztpv_ktl_1280.K_064_128300_TEMPERATURA = Double.Parse(charact.VALUE, CultureInfo.InvariantCulture);
+                                        ztpv_ktl_1280.K_064_128300_TEMPERATURA = Double.Parse(charact.VALUE, NumberStyles.Float, CultureInfo.InvariantCulture);
                                         break;
                                     case "K_073_128300_ULTRAZVOK2":
                                         ztpv_ktl_1280.K_073_128300_ULTRAZVOK2 = charact.VALUE;

@@ -488,7 +488,7 @@ namespace TrackIS.Connector.Jalrofen.BRISALIO
                                         objReturn.K_055_128300_RAZMASCEVANJE2 = c1.VALUE;
                                         break;
                                     case "K_064_128300_TEMPERATURA":
-                                        objReturn.K_064_128300_TEMPERATURA = Double.Parse(c1.VALUE, System.Globalization.CultureInfo.InvariantCulture);
+                                        objReturn.K_064_128300_TEMPERATURA = Double.Parse(c1.VALUE, NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
                                         break;
                                     case "K_073_128300_ULTRAZVOK2":
                                         objReturn.K_073_128300_ULTRAZVOK2 = c1.VALUE;
@@ -524,7 +524,7 @@ namespace TrackIS.Connector.Jalrofen.BRISALIO
                                         objReturn.K_010_128300_DEBELINA = c1.VALUE;
                                         break;
                                     case "K_019_128300_POVRSINA":
-                                        objReturn.K_019_128300_POVRSINA = Double.Parse(c1.VALUE, System.Globalization.CultureInfo.InvariantCulture);
+                                        objReturn.K_019_128300_POVRSINA = Double.Parse(c1.VALUE, NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
                                         break;
                                     default:
                                         //ni značilnosti
@@ -630,7 +630,7 @@ namespace TrackIS.Connector.Jalrofen.BRISALIO
                                         objReturn.K_055_128300_RAZMASCEVANJE2 = c1.VALUE;
                                         break;
                                     case "K_064_128300_TEMPERATURA":
-                                        objReturn.K_064_128300_TEMPERATURA = Double.Parse(c1.VALUE, System.Globalization.CultureInfo.InvariantCulture);
+                                        objReturn.K_064_128300_TEMPERATURA = Double.Parse(c1.VALUE, NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
                                         break;
                                     case "K_073_128300_ULTRAZVOK2":
                                         objReturn.K_073_128300_ULTRAZVOK2 = c1.VALUE;
@@ -666,7 +666,7 @@ namespace TrackIS.Connector.Jalrofen.BRISALIO
                                         objReturn.K_010_128300_DEBELINA = c1.VALUE;
                                         break;
                                     case "K_019_128300_POVRSINA":
-                                        objReturn.K_019_128300_POVRSINA = Double.Parse(c1.VALUE, System.Globalization.CultureInfo.InvariantCulture);
+                                        objReturn.K_019_128300_POVRSINA = Double.Parse(c1.VALUE, NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
                                         break;
                                     default:
                                         //ni značilnosti
