@@ -178,6 +178,7 @@ namespace TrackIS.Manager.SubForms
 
                     if (analyseIntervalInms > 0)
                     {
+                        AnalyseTimer?.Dispose();
                         AnalyseTimer = new System.Timers.Timer(analyseIntervalInms);
                         AnalyseTimer.AutoReset = true;
                         AnalyseTimer.Enabled = true;
