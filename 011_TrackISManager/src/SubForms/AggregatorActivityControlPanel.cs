@@ -118,6 +118,8 @@ public class AggregatorActivityControlPanel : Form
 
         if (statistic is not null && statistic.TimelineData is not null)
         {
+            chartControlHitStatistics.Invoke(new Action(() =>
+            {
             //Update chart
             chartControlHitStatistics.Series.Clear();
 
@@ -149,6 +151,7 @@ public class AggregatorActivityControlPanel : Form
 
             // One series per tag, so the series count is the number of tags charted.
             UpdateLabelControlTextBox(labelControlChart, "TAG #: " + chartControlHitStatistics.Series.Count().ToString());
+            }));
         }
     }
 
