@@ -42,6 +42,8 @@ namespace TrackIS.Manager.SubForms
         private bool _inventoryRunning = false;
         public static readonly object _synchronization_locker = new object();
         private Stopwatch _stopwatch = new Stopwatch();
+        private EventHandler<TagAnalysisEventArgs> _analyseResultHandler;
+        private EventHandler<TagHitCountEventArgs> _hitCountHandler;
 
         public static Dictionary<string, string> validTAGS = new Dictionary<string, string>();
 
@@ -91,8 +93,15 @@ namespace TrackIS.Manager.SubForms
             {
                 using (var ping = new System.Net.NetworkInformation.Ping())
                 {
-                    var reply = ping.Send(teReaderIP.Text);
-                    if(reply.Status == System.Net.NetworkInformation.IPStatus.Success)
+                    System.Net.NetworkInformation.PingReply reply = null;
+                    try
+                    {
+                        reply = ping.Send(teReaderIP.Text);
+                    }
+                    catch (System.Net.NetworkInformation.PingException) { }
+                    catch (System.Net.Sockets.SocketException) { }
+                    catch (ArgumentException) { }
+                    if(reply != null && reply.Status == System.Net.NetworkInformation.IPStatus.Success)
                     {
                         btnPing.Appearance.BackColor = System.Drawing.Color.Green;
                         btnPing.Text = "SUCCESS";
@@ -249,8 +258,15 @@ namespace TrackIS.Manager.SubForms
                 {
                     // A connection is only tried after a successful ping. A failed ping leaves the
                     // form unchanged and shows no message.
-                    var reply = ping.Send(readerIP);
-                    if (reply.Status == NetworkInformation.IPStatus.Success)
+                    NetworkInformation.PingReply reply = null;
+                    try
+                    {
+                        reply = ping.Send(readerIP);
+                    }
+                    catch (NetworkInformation.PingException) { }
+                    catch (System.Net.Sockets.SocketException) { }
+                    catch (ArgumentException) { }
+                    if (reply != null && reply.Status == NetworkInformation.IPStatus.Success)
                     {
                         var connected = false;
                         try
@@ -347,7 +363,8 @@ namespace TrackIS.Manager.SubForms
             }
             else
             {
-                AnalyseResultEvent += (sender1, e1) =>
+                AnalyseResultEvent -= _analyseResultHandler;
+                _analyseResultHandler = (sender1, e1) =>
                 {
                     double t = _stopwatch.Elapsed.TotalSeconds;
                     _tagsRead++;
@@ -394,10 +411,13 @@ namespace TrackIS.Manager.SubForms
                     }));
 
                 };
+                AnalyseResultEvent += _analyseResultHandler;
 
-                HitCountEvent += (x, y) =>
+                HitCountEvent -= _hitCountHandler;
+                _hitCountHandler = (x, y) =>
                 {
                 };
+                HitCountEvent += _hitCountHandler;
 
                 // Timer and counter restart together so the rate covers only this run.
                 _stopwatch.Reset();
@@ -550,6 +570,8 @@ namespace TrackIS.Manager.SubForms
         /// </summary>
         private void DirectConnectToReaderForm_FormClosing(object sender, FormClosingEventArgs e)
         {
+            AnalyseResultEvent -= _analyseResultHandler;
+            HitCountEvent -= _hitCountHandler;
             _readerList.ForEach(reader =>
             {
                 reader.RFIDReader.Disconnect();
