@@ -668,8 +668,15 @@ namespace TrackIS.Manager.SubForms
                     {
                         // The database row is deleted here at once, without waiting for Save, and
                         // the current row is then removed from the bound list.
+                        DataRow deletedRow = ((System.Data.DataRowView)workerBindingSource.Current).Row;
                         this.workerTableAdapter.DeleteQuery(id);
                         this.workerBindingSource.RemoveCurrent();                        
+                        // The row is already gone from the database, so its deletion is accepted
+                        // locally and Update does not send it again.
+                        if (deletedRow.RowState == DataRowState.Deleted)
+                        {
+                            deletedRow.AcceptChanges();
+                        }
                     }
 
                 }

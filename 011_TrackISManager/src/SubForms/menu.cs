@@ -61,16 +61,6 @@ namespace TrackIS.Manager.menuTableAdapters
             adapter.InsertCommand.UpdatedRowSource = UpdateRowSource.FirstReturnedRecord;
             adapter.UpdateCommand = Command($"UPDATE [{table}] SET {string.Join(", ", columns.Select(c => c + " = @" + c))} WHERE id = @id", connection, columns.Concat(new[] { "id" }));
             adapter.DeleteCommand = Command($"DELETE FROM [{table}] WHERE id = @id", connection, new[] { "id" });
-            // A row the screen has already deleted in the database (workerTableAdapter.DeleteQuery,
-            // with its actions) is gone: its delete is done.
-            adapter.RowUpdated += (s, e) =>
-            {
-                if (e.StatementType == StatementType.Delete && e.RecordsAffected == 0)
-                {
-                    e.Row.AcceptChanges();
-                    e.Status = UpdateStatus.SkipCurrentRow;
-                }
-            };
             return adapter;
         }
 
