@@ -190,6 +190,8 @@ namespace TrackIS.Service.Domain
                     {
                         // Fires repeatedly every analyseIntervalInms until the trigger stops. Each
                         // run prunes, analyses and stores its results, all under the shared lock.
+                        this.AnalyseTimer?.Stop();
+                        this.AnalyseTimer?.Dispose();
                         this.AnalyseTimer = new System.Timers.Timer(this.analyseIntervalInms);
                         this.AnalyseTimer.AutoReset = true;
                         this.AnalyseTimer.Enabled = true;
