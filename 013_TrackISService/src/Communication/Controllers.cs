@@ -4,6 +4,7 @@ using Microsoft.Extensions.Primitives;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text.Json;
 using TrackIS.Service;
@@ -67,11 +68,12 @@ namespace TrackIS.Service.Communication
         public WCFIPAndPort GetValue()
         {
             string remoteIpAddress = HttpContext.Connection.RemoteIpAddress.ToString();
+            string remoteHost = HttpContext.Connection.RemoteIpAddress.AddressFamily == AddressFamily.InterNetworkV6 ? "[" + remoteIpAddress + "]" : remoteIpAddress;
 
             Uri existingConnection = null;
             foreach (Uri _connection in TrackISWindowsService.trackISManagerActiveRESTConnections)
             {
-                if(_connection.Host.Equals(remoteIpAddress))
+                if(_connection.Host.Equals(remoteHost))
                 {
                     SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), string.Format("REST povezava aggregatorja z Managerjem z naslovom {0} že obstaja, zato bo povezava odstranjena in narejena nova.", remoteIpAddress), CommonVariables.Instance.ProgramVersion, Serilog.Events.LogEventLevel.Information, null);
                     existingConnection = _connection;
@@ -89,7 +91,7 @@ namespace TrackIS.Service.Communication
 
             int port = Enumerable.Range(CommonVariables.Instance.ServicePort + 1, CommonVariables.Instance.ServicePort + 100).Where(i => !exclude.Contains(i)).First();
 
-            Uri destination = new Uri("http://" + remoteIpAddress + ":" + port.ToString());
+            Uri destination = new Uri("http://" + remoteHost + ":" + port.ToString());
             TrackISWindowsService.trackISManagerActiveRESTConnections.Add(destination);
 
             var wcfIPAndPort = new WCFIPAndPort { IP = remoteIpAddress, Port = port };
