@@ -26,7 +26,7 @@ namespace TrackIS.Service.Communication
                 {
                     if (dictionary != null)
                     {
-                        MOXACommunication.SetMultipleDOStatusAsync(moxaIP, dictionary);
+                        MOXACommunication.SetMultipleDOStatusAsync(moxaIP, dictionary).GetAwaiter().GetResult();
                     }
                 }
                 catch (Exception ex)

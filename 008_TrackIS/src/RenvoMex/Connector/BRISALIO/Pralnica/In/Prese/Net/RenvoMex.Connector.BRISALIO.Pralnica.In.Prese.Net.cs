@@ -1830,10 +1830,9 @@ namespace TrackIS.Connector.BRISALIO.Pralnica.In.Prese.Net
 					try
 					{
 						if(portValueDict != null){
-							// The returned task is not awaited. Only exceptions thrown before its
-							// first await reach the catch, and a later failure of the output
-							// module is not reported here.
-							MOXACommunication.SetMultipleDOStatusAsync(moxaIP, portValueDict);
+							// The outputs are set before this returns, so the lights set one after
+							// the other keep their order.
+							MOXACommunication.SetMultipleDOStatusAsync(moxaIP, portValueDict).GetAwaiter().GetResult();
                         }
 					}
 					catch (Exception ex)
