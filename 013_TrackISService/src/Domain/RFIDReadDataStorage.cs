@@ -155,9 +155,9 @@ namespace TrackIS.Service.Domain
 
                     if (triggerAutoStopInms > 0)
                     {
-                        // A new timer is made on every trigger-on and the old reference is
-                        // overwritten without being stopped or unsubscribed, so earlier timers can
-                        // still fire.
+                        // A new timer is made on every trigger-on; the earlier one is disposed
+                        // first so it no longer fires.
+                        AutoStopTimer?.Dispose();
                         AutoStopTimer = new System.Timers.Timer(triggerAutoStopInms);
                         AutoStopTimer.AutoReset = false;
                         AutoStopTimer.Enabled = true;
@@ -188,6 +188,7 @@ namespace TrackIS.Service.Domain
                         // Repeats every interval until stopped; each tick prunes, reanalyses and
                         // overwrites ResultOfAnalysis, which other read points read for cross-read
                         // checks.
+                        AnalyseTimer?.Dispose();
                         AnalyseTimer = new System.Timers.Timer(analyseIntervalInms);
                         AnalyseTimer.AutoReset = true;
                         AnalyseTimer.Enabled = true;

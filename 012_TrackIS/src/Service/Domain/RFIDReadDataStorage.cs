@@ -154,8 +154,9 @@ namespace TrackIS.Service.Domain
                     // timer, ki zaustavi trigger pri samodejnem vklopu
                     if (this.triggerAutoStopInms > 0)
                     {
-                        // A new timer is created on each start. The stop branch only stops the
-                        // timer currently referenced.
+                        // A new timer is created on each start; the earlier one is disposed
+                        // first so it no longer fires.
+                        this.AutoStopTimer?.Dispose();
                         this.AutoStopTimer = new System.Timers.Timer(this.triggerAutoStopInms);
                         this.AutoStopTimer.AutoReset = false;
                         this.AutoStopTimer.Enabled = true;

@@ -157,7 +157,7 @@ namespace TrackIS.Manager.SubForms
                     readValues.Clear();
                     if (triggerAutoStopInms > 0)
                     {
-
+                        AutoStopTimer?.Dispose();
                         AutoStopTimer = new System.Timers.Timer(triggerAutoStopInms);
                         AutoStopTimer.AutoReset = false;
                         AutoStopTimer.Enabled = true;
