@@ -154,15 +154,16 @@ namespace TrackIS.Service.Net.Domain
 
             private void StartMonitoringConnection()
             {
+                CancellationToken token = this.cancellationTokenSource.Token;
                 this.monitorTask = Task.Run(async () =>
                 {
-                    while (!this.cancellationTokenSource.Token.IsCancellationRequested)
+                    while (!token.IsCancellationRequested)
                     {
                         await Task.Delay(5000); // Send heartbeat every 5 seconds
 
                         // The token is checked again after the delay so that a deliberate
                         // disconnect made during the wait does not start a reconnect.
-                        if (!this.TestConnection() && !this.cancellationTokenSource.Token.IsCancellationRequested)
+                        if (!this.TestConnection() && !token.IsCancellationRequested)
                         {
                             SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), "Connection lost. Attempting to reconnect...", CommonVariables.Instance.ProgramVersion, Serilog.Events.LogEventLevel.Warning);
                             this.AttemptReconnect();
@@ -241,7 +242,7 @@ namespace TrackIS.Service.Net.Domain
                 {
                     // Waits outside the lock, because the read loop needs the lock to finish its
                     // current pass; the wait gives up after 5 seconds.
-                    Task.WaitAll(new[] { this.readTask, this.monitorTask }, TimeSpan.FromSeconds(5));
+                    Task.WaitAll(Array.FindAll(new[] { this.readTask, this.monitorTask }, t => t != null), TimeSpan.FromSeconds(5));
                 }
                 catch (AggregateException)
                 {
