@@ -168,8 +168,8 @@ namespace TrackIS.Service.Net
             {
                 // This writes the same timestamp the multi-GPIO path checks, so an emission here
                 // also starts that path's one-second hold-off.
-                RFIDReadDataStorageObject.storage[_inputEvent.id_read_point].LastGenerateOutputEventEmitTimestamp = DateTime.Now.Ticks;
-                Service.EventScope.Owner.GenerateOutputEvents(_inputEvent.id_read_point, _inputEvent.id_event_input, null, false, false, false);
+                RFIDReadDataStorageObject.storage[_outputEvent.id_read_point].LastGenerateOutputEventEmitTimestamp = DateTime.Now.Ticks;
+                Service.EventScope.Owner.GenerateOutputEvents(_outputEvent.id_read_point, _inputEvent.id_event_input, null, false, false, false);
             }
         }
 
