@@ -441,7 +441,7 @@ namespace TrackIS.Service.Net
                         {
                             StringContent aggregatorStateJsonSerialized = new StringContent(System.Text.Json.JsonSerializer.Serialize(aggregatorState), Encoding.UTF8, "application/json");
 
-                            FireForgetNotifyManager(clientUri, httpClient.PostAsync($"{clientUri}/TrackIS_Manager/SetAggregatorServiceState", aggregatorStateJsonSerialized));
+                            FireForgetNotifyManager(clientUri, httpClient.PostAsync($"{clientUri}/TrackIS_Manager/SetAggregatorServiceState", aggregatorStateJsonSerialized, GetManagerRequestToken(clientUri)));
                         }
                     }
                     catch (Exception e)
@@ -479,17 +479,19 @@ namespace TrackIS.Service.Net
         {
             if (unresponsiveClients.Count > 0)
             {
-                // Cancels every pending request on the shared HttpClient, to all clients and not
-                // only the removed ones. Those requests then complete as cancelled in
-                // FireForgetNotifyManager.
-                httpClient.CancelPendingRequests(); //cancel all waiting requests to client
-
+                // Cancels the pending requests of the removed clients only. Those requests then
+                // complete as cancelled in FireForgetNotifyManager.
                 lock (synchronization_locker_for_manager_clients) //trackISManagerActiveRESTConnections & unresponsiveClients should be protected always (in the same lock!)
                 {
                     foreach (Uri unresponsiveClientUri in unresponsiveClients)
                     {
                         try
                         {
+                            if (_managerRequestCancellation.TryRemove(unresponsiveClientUri, out var requestCancellation))
+                            {
+                                requestCancellation.Cancel(); //cancel all waiting requests to client
+                            }
+
                             if (trackISManagerActiveRESTConnections.Count > 0)
                             {
                                 if (trackISManagerActiveRESTConnections.Remove(unresponsiveClientUri))
@@ -516,6 +518,13 @@ namespace TrackIS.Service.Net
                     }
                 }
             }
+        }
+
+        private readonly ConcurrentDictionary<Uri, CancellationTokenSource> _managerRequestCancellation = new ConcurrentDictionary<Uri, CancellationTokenSource>();
+
+        private CancellationToken GetManagerRequestToken(Uri client)
+        {
+            return _managerRequestCancellation.GetOrAdd(client, _ => new CancellationTokenSource()).Token;
         }
 
         /// <summary>
@@ -590,7 +599,7 @@ namespace TrackIS.Service.Net
                                 // The message is inserted into the query string without encoding.
                                 // Characters such as '&' or '#' change how the receiving side
                                 // parses it.
-                                FireForgetNotifyManager(clientUri, httpClient.GetAsync($"{clientUri}/TrackIS_Manager/SendMessageToManager?message={message}"));
+                                FireForgetNotifyManager(clientUri, httpClient.GetAsync($"{clientUri}/TrackIS_Manager/SendMessageToManager?message={message}", GetManagerRequestToken(clientUri)));
 
                         }
                         }
