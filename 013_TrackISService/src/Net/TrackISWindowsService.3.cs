@@ -390,6 +390,7 @@ namespace TrackIS.Service.Net
                 db_context.Database.Connection.ConnectionString = CommonVariables.Instance.ConnectionString;
                 
                 //Trick to update this context even if the DB changes
+                HashSet<DatabaseEventInput> triggeredInputs = new HashSet<DatabaseEventInput>();
                 while (aggregatorState.isRunning)
                 {
                     ///Sleep is here to prevent potential DOS
@@ -424,10 +425,10 @@ namespace TrackIS.Service.Net
 
                                 dbConn.Close();
 
-                               // There is no edge detection here. While the value keeps matching,
+                               // While the value keeps matching,
                                // this branch runs on every 500 ms pass and sends the START
                                // messages each time, but collection is only started when it is not
-                               // already running.
+                               // already running, and output events only on the first matching pass.
                                if (dbQueryValue == databaseEventInput.db_trigger_value)
                                {
                                     SendMessageToManagers($" DATABASE TRIGGER {databaseEventInput.name} START VALUE");
@@ -449,6 +450,7 @@ namespace TrackIS.Service.Net
                                                                                                  }
                                                                                              });
 
+                                   if (triggeredInputs.Add(databaseEventInput))
                                    db_context.read_point_events.Where(_events => _events.event_input.id == databaseEventInput.id_event_input
                                                                                 && _events.event_input.trigger_rfid_reading == false
                                                                                 && _events.read_point.reader.enabled == true).ToList()
@@ -462,6 +464,7 @@ namespace TrackIS.Service.Net
                                }
                                else
                                {
+                                    triggeredInputs.Remove(databaseEventInput);
                                     // Any non-matching value, including an empty result from a
                                     // failed query, is treated as the stop condition. Read points
                                     // with an auto-stop time are left alone.
