@@ -89,16 +89,22 @@ namespace TrackIS.Service.Net
                         {
                             // A ping for this state is skipped while one is already listed as
                             // running.
-                            if (!currentPingList.Contains(readerState))
+                            bool startPing;
+                            lock (currentPingList)
                             {
-                                currentPingList.Add(readerState);
+                                startPing = !currentPingList.Contains(readerState);
+                                if (startPing) currentPingList.Add(readerState);
+                            }
+                            if (startPing)
+                            {
                                 PingReader(readerState);
-                                currentPingList.Remove(readerState);
+                                lock (currentPingList) { currentPingList.Remove(readerState); }
                             }
 
                             // First throws when no reader carries this HostName. Revival swaps in
                             // a new object with the same HostName, so the lookup keeps matching.
-                            RFIDReader ? RFIDreader = RFIDReaders.Where(rfidReader => rfidReader.HostName == readerState.hostName).First();
+                            RFIDReader ? RFIDreader;
+                            lock (RFIDReaders) { RFIDreader = RFIDReaders.Where(rfidReader => rfidReader.HostName == readerState.hostName).First(); }
 
                             // A reader object that reports itself not connected is treated as DEAD
                             // even if the ping succeeded.
@@ -109,16 +115,18 @@ namespace TrackIS.Service.Net
 
                             if (readerState.status == ReaderStateStatus.DEAD)
                             {
-                                if (!currentRevivalList.Contains(RFIDreader))
+                                bool inRevival;
+                                lock (currentRevivalList) { inRevival = currentRevivalList.Contains(RFIDreader); }
+                                if (!inRevival)
                                 {
                                     if (!ct.IsCancellationRequested)
                                     {
                                         SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), $"Reader {readerState.hostName} going into revival mode",
                                         CommonVariables.Instance.ProgramVersion, LogEventLevel.Warning);
 
-                                        currentRevivalList.Add(RFIDreader);
+                                        lock (currentRevivalList) { currentRevivalList.Add(RFIDreader); }
                                         ReviveReader(RFIDreader, readerState);
-                                        currentRevivalList.Remove(RFIDreader);
+                                        lock (currentRevivalList) { currentRevivalList.Remove(RFIDreader); }
                                     }
                                 }
                                 else
@@ -232,8 +240,9 @@ namespace TrackIS.Service.Net
 
                     if (reply.Status != IPStatus.Success)
                     {
+                        if (readerState.status != ReaderStateStatus.DEAD && readerState.status != ReaderStateStatus.DEREGISTERED)
+                            readerState.disconnectTime = DateTime.Now;
                         readerState.status = ReaderStateStatus.DEAD;
-                        readerState.disconnectTime = DateTime.Now;
 
                         SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), 
                             $"Reader {readerState.hostName} is disconnected! Ping failed {pingAttempts} times in row.", 
@@ -283,10 +292,11 @@ namespace TrackIS.Service.Net
 
                     if (reply.Status == IPStatus.Success)
                     {
+                        RFIDReader newReader = null;
                         try
                         {
 
-                            RFIDReader newReader = new RFIDReader();
+                            newReader = new RFIDReader();
                             bool result = false;
 
                             try
@@ -306,7 +316,8 @@ namespace TrackIS.Service.Net
                                     readerState.status = ReaderStateStatus.LIVE;
 
                                     //Restart read operation in case we lost connection for a while and switched to deregistered status running in background
-                                    var _oldReader = RFIDReaders.FirstOrDefault(r => r.HostName == readerState.hostName);
+                                    RFIDReader _oldReader;
+                                    lock (RFIDReaders) { _oldReader = RFIDReaders.FirstOrDefault(r => r.HostName == readerState.hostName); }
                                     // Reading restarts on the old reader only when settings were
                                     // cached by an earlier successful revival. On the first
                                     // revival of a host the cache has no entry, so only the state
@@ -429,8 +440,12 @@ namespace TrackIS.Service.Net
                                 // loops skip all work when it is empty, and other tasks look
                                 // readers up by HostName, so the same HostName is present at all
                                 // times.
-                                RFIDReaders.Add(newReader);
-                                RFIDReaders.Remove(reader);
+                                lock (RFIDReaders)
+                                {
+                                    RFIDReaders.Add(newReader);
+                                    RFIDReaders.Remove(reader);
+                                }
+                                newReader = null;
                                 // The replaced reader is disposed only after it has left the list,
                                 // so the lookup by HostName finds only the new object from here
                                 // on.
@@ -452,6 +467,10 @@ namespace TrackIS.Service.Net
                               CommonVariables.Instance.ProgramVersion,
                               LogEventLevel.Information,
                               ex);
+                        }
+                        finally
+                        {
+                            newReader?.Dispose();
                         }
                     }
                     else
