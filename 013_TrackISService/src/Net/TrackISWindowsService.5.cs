@@ -81,7 +81,7 @@ namespace TrackIS.Service.Net
                     context.read_point_events.Where(_readPointEvent => _readPointEvent.id_read_point == idReadPoint && (_readPointEvent.id_event_input == sourceInputEvent || foundReadPoint.continuous)).ToList().ForEach(_foundReadPointEvent =>
                     {
                         var queryResults = (from _eventOutput in context.event_output
-                                            where _eventOutput.id_read_point_event == _foundReadPointEvent.id && (_eventOutput.active == true)
+                                            where _eventOutput.id_read_point_event == _foundReadPointEvent.id && (_eventOutput.active == true) && _eventOutput.id_output_event_type != 6
                                             select _eventOutput).ToList();
 
                         foundOutputEvents.AddRange(queryResults);
@@ -103,6 +103,8 @@ namespace TrackIS.Service.Net
                         //lock plugins list
                         pluginFrameworkResults.ForEach(_pluginFrameworkEventOutput =>
                         {
+                            _pluginFrameworkEventOutput.TriggerSource = triggerSource;
+
                             //Add plugin ID to lock list
                             lock (CommonVariables.Instance.AllExclusivePluginIDFrameworkThreads)
                             {
