@@ -99,12 +99,12 @@ namespace TrackIS.Service.Net
                                             {
                                                 // Decimals use the invariant culture, so 12.5 is
                                                 // written "12.5" and not "12,5" on a machine with a
-                                                // comma culture. A null value on this branch throws,
-                                                // and the outer catch stops the whole event.
+                                                // comma culture. A null value on this branch is
+                                                // written as an empty string.
                                                 if(value is decimal)
                                                     restItem.Value = ((decimal)value).ToString(CultureInfo.InvariantCulture);
                                                 else
-                                                    restItem.Value = value.ToString();
+                                                    restItem.Value = value?.ToString() ?? "";
                                             }
                                         }
                                     }
@@ -239,8 +239,8 @@ namespace TrackIS.Service.Net
                             if (results != null && results.Count>0)
                             {
                                 // The request runs on a fire-and-forget task. The status check's
-                                // WebException is not seen by the catch blocks below and does not
-                                // reach the log.
+                                // WebException is not seen by the catch blocks below; a
+                                // continuation logs it.
                                 Task.Run(() =>
                                 {
                                     using (var httpClient = new HttpClient())
@@ -273,7 +273,7 @@ namespace TrackIS.Service.Net
                                             throw new System.Net.WebException(string.Format("Web request {1} result is NOT 200 (OK), but is {0}", response.StatusCode, _webServiceEvent.web_event_endpoint));
                                         }
                                     }
-                                });
+                                }).ContinueWith(t => LogEvent(string.Format("OUTPUT Napaka: {0} -> {1}", "Web EVENTS", nameof(ProcessOnWebEvents)), t.Exception, CommonVariables.Instance.ProgramVersion, LogEventLevel.Fatal), TaskContinuationOptions.OnlyOnFaulted);
                             }
                         }
                         catch (Exception ex)
@@ -315,9 +315,8 @@ namespace TrackIS.Service.Net
 
                                 int i = 0;
                                 // Keys split on any of , ; : or space, but values split on comma
-                                // only. Two spaces in a row make an empty key, and they also shift
-                                // the pairing.
-                                _webServiceEvent.web_service_JSON_Keys.Split(',', ';', ':', ' ').ToList().ForEach(_parameter =>
+                                // only. Empty keys between separators are dropped.
+                                _webServiceEvent.web_service_JSON_Keys.Split(new[] { ',', ';', ':', ' ' }, StringSplitOptions.RemoveEmptyEntries).ToList().ForEach(_parameter =>
                                 {
                                     // The value list is split again for every key. If there are
                                     // fewer values than keys, the index throws, and that drops
@@ -331,7 +330,7 @@ namespace TrackIS.Service.Net
                                     if (_analyseResult.GetType().GetProperty(propertyName).PropertyType.IsGenericType && _analyseResult.GetType().GetProperty(propertyName).PropertyType.GetGenericTypeDefinition() == typeof(List<>))
                                         data.Add(_parameter, JsonSerializer.Serialize(value));
                                     else
-                                        data.Add(_parameter, value.ToString());
+                                        data.Add(_parameter, value?.ToString() ?? "");
 
 
                                 });
@@ -353,7 +352,7 @@ namespace TrackIS.Service.Net
                                             throw new System.Net.WebException(string.Format("Web Service query result is NOT 200 (OK), but is {0}", response.StatusCode));
                                         }
                                     }
-                                });
+                                }).ContinueWith(t => LogEvent(string.Format("OUTPUT Napaka: {0} -> {1}", "WEB EVENTS", nameof(ProcessOnWebServices)), t.Exception, CommonVariables.Instance.ProgramVersion, LogEventLevel.Fatal), TaskContinuationOptions.OnlyOnFaulted);
                             });
                         }
                         catch (Exception ex)
@@ -381,10 +380,11 @@ namespace TrackIS.Service.Net
             List<EventOutputForDashboard> _eventOutputForDashboards = new List<EventOutputForDashboard>();
 
             // The first instance on this host that has an antenna port is taken as the read point.
-            // With none, foundReadPoint is null and the query throws.
+            // With none, the method returns.
             var foundReadPoint = ListOfInstances
                 .Where(r => r.hostName == readerHostName && r.antennaPhysicalPort != null)
                 .FirstOrDefault();
+            if (foundReadPoint == null) return;
 
 
             using (TrackIS_Entities context = new TrackIS_Entities(CommonVariables.Instance.ConnectionString))
@@ -492,6 +492,8 @@ namespace TrackIS.Service.Net
             /* WEB EVENTS */
                   _eventOutputForDashboards.ForEach(_eventOutputForDashboard =>
                         {
+                            try
+                            {
                             using (var httpClient = new HttpClient())
                             {
                                 var request = new HttpRequestMessage
@@ -507,7 +509,15 @@ namespace TrackIS.Service.Net
 
                                 HttpResponseMessage response = null;
                                 response = httpClient.SendAsync(request).Result;
-
+                                if (response.StatusCode != System.Net.HttpStatusCode.OK)
+                                {
+                                    throw new System.Net.WebException(string.Format("Web request {1} result is NOT 200 (OK), but is {0}", response.StatusCode, _eventOutputForDashboard._eventOutput.web_event_endpoint));
+                                }
+                            }
+                            }
+                            catch (Exception ex)
+                            {
+                                LogEvent(string.Format("OUTPUT Napaka: {0} -> {1}", "DASHBOARD EVENTS", GetCurrentMethod()), ex, CommonVariables.Instance.ProgramVersion, LogEventLevel.Fatal);
                             }
                         });
         }
