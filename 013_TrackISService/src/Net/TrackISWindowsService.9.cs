@@ -256,10 +256,8 @@ namespace TrackIS.Service.Net
 
                                     int passNumber = 0; //for each pass number do UNION and execute
 
-                                    // The index into db_values is shared by the KEY pass and the
-                                    // plain-parameter pass below, so every KEY word per result
-                                    // moves the position of the later plain parameters in
-                                    // db_values.
+                                    // The index into db_values restarts for each result in the KEY
+                                    // pass and again for the plain-parameter pass below.
                                     int i = 0;
                                     // Each result adds every KEY parameter twice, once plain and
                                     // once suffixed with its pass number, e.g. @BestEPCKEY and
@@ -267,6 +265,7 @@ namespace TrackIS.Service.Net
                                     results.ForEach(_analyseResult =>
                                     {
                                         ////Create and add Parameter with named values (e.g. @TagEPC, @TagRSSI, ...) for indexed keyword @KEY@
+                                        i = 0;
                                         string[] dbQueryList = _sqlEvent.db_query.Split('@');
                                         string singleUnionQuery = dbQueryList.Where(part => part.EndsWith("KEY")).FirstOrDefault();
                                         // Turns "@XKEY@" into "@XKEY" so the split below yields it
@@ -294,6 +293,7 @@ namespace TrackIS.Service.Net
                                                                 });
                                         passNumber += 1;
                                     });
+                                    i = 0;
 
                                     // // Get Parameter names from DB_QUERY /////
                                     //Get Parameter values from DB_VALUES and Analyse result class Tag object
