@@ -67,9 +67,14 @@ namespace TrackIS.Service.PollingThreadController
                     break;
                 }
 
-                // A job ending through its token is the normal shutdown path, so only cancellation
-                // is swallowed.
-                try { await taskInfo.Task; } catch (OperationCanceledException) { }
+                // A job ending through its token is the normal shutdown path; any other failure is
+                // logged so the remaining jobs are still stopped.
+                try { await taskInfo.Task; }
+                catch (OperationCanceledException) { }
+                catch (Exception ex)
+                {
+                    SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), $"Task {workerTaskName} ended with error: {ex.Message}", CommonVariables.Instance.ProgramVersion, LogEventLevel.Error);
+                }
                 runningTasks.Remove(workerTaskName);
                 taskInfo = default;
 
