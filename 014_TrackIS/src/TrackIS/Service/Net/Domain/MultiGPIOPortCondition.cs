@@ -22,8 +22,8 @@ namespace TrackIS.Service.Net.Domain
 
         public static bool EvaluateConditions(List<MultiGPIOPortCondition> conditions)
         {
-            // Starts true, so an empty list returns true; a leading OR never changes this, since
-            // true OR anything stays true.
+            // Starts true, so an empty list returns true; the first entry sets the result
+            // whatever its operator.
             bool result = true;
 
             // Loop through each condition
@@ -49,10 +49,14 @@ namespace TrackIS.Service.Net.Domain
                 }
 
                 // Apply logical condition (AND/OR)
-                if (condition.condition == LogicalCondition.AND)
+                if (i == 0)
                 {
-                    // The fold runs strictly left to right with no precedence. Entries with None
-                    // are ignored.
+                    result = conditionResult;
+                }
+                else if (condition.condition == LogicalCondition.AND)
+                {
+                    // The fold runs strictly left to right with no precedence. Later entries with
+                    // None are ignored.
                     result &= conditionResult;
                 }
                 else if (condition.condition == LogicalCondition.OR)
