@@ -1,5 +1,5 @@
 -- TrackIS base schema: the tables that the EF model (TrackIS.DataModel) and the service use but
--- that no region of the service's upgrade (TrackISWindowsService.6.cs, CheckDatabaseAndUpgrade)
+-- that no region of the service's upgrade (TrackISWindowsService.DatabaseUpgrade.cs, CheckDatabaseAndUpgrade)
 -- creates. Run it once on an empty database; the service then creates database_version and
 -- upgrades the schema from the start to version 23 when it starts. Columns that the upgrade adds
 -- (reader.port, read_point.exclude_static_tags, event_output.web_event_*, rfid.change_date ...)
