@@ -81,7 +81,7 @@ namespace TrackIS.Service.Net
                     context.read_point_events.Where(_readPointEvent => _readPointEvent.id_read_point == idReadPoint && (_readPointEvent.id_event_input == sourceInputEvent || foundReadPoint.continuous)).ToList().ForEach(_foundReadPointEvent =>
                     {
                         var queryResults = (from _eventOutput in context.event_output
-                                            where _eventOutput.id_read_point_event == _foundReadPointEvent.id && (_eventOutput.active == true) && _eventOutput.id_output_event_type != 6
+                                            where _eventOutput.id_read_point_event == _foundReadPointEvent.id && (_eventOutput.active == true) && _eventOutput.id_output_event_type != (int)OutputEventTypeEnum.Plugin
                                             select _eventOutput).ToList();
 
                         foundOutputEvents.AddRange(queryResults);
@@ -97,7 +97,7 @@ namespace TrackIS.Service.Net
 
                         //obtain all connected plugin events with current event, flag ProcessSingleExecution is inherited
                         var pluginFrameworkResults = (from _eventOutput in context.event_output
-                                                      where _eventOutput.id_read_point_event == _foundReadPointEvent.id && (_eventOutput.active == true) && _eventOutput.id_output_event_type == 6
+                                                      where _eventOutput.id_read_point_event == _foundReadPointEvent.id && (_eventOutput.active == true) && _eventOutput.id_output_event_type == (int)OutputEventTypeEnum.Plugin
                                                       select _eventOutput).AsNoTracking().ToList();
 
                         //lock plugins list
