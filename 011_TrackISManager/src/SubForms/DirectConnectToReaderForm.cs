@@ -375,28 +375,28 @@ namespace TrackIS.Manager.SubForms
                         // Scroll position and focus are saved before the list is rebuilt and
                         // restored afterwards, so the grid does not jump to the top on every
                         // analysis result.
-                        var focusedRowHandel = gvReadTags.TopRowIndex;
-                        var focusedRowHandel1 = gvReadTags.FocusedRowHandle;
+                        var topRowIndex = gvReadTags.TopRowIndex;
+                        var focusedRowHandle = gvReadTags.FocusedRowHandle;
                         _tagAnalyseResultList.Clear();
                         // Each result replaces the whole list with the latest analysis snapshot
                         // instead of merging into it.
                         e1.Results.ForEach(r => _tagAnalyseResultList.Add(r));
                         gcReadTags.RefreshDataSource();
                         lblUniqueTagCount.Text = "Unique tags: " + _tagDataList.Count.ToString();
-                        gvReadTags.TopRowIndex = focusedRowHandel;
-                        gvReadTags.FocusedRowHandle = focusedRowHandel1;
+                        gvReadTags.TopRowIndex = topRowIndex;
+                        gvReadTags.FocusedRowHandle = focusedRowHandle;
                     }));
 
                     gcStaticTags.Invoke((MethodInvoker)
                     (() =>
                     {
-                        var focusedRowHandel = gvStaticTags.TopRowIndex;
-                        var focusedRowHandel1 = gvStaticTags.FocusedRowHandle;
+                        var topRowIndex = gvStaticTags.TopRowIndex;
+                        var focusedRowHandle = gvStaticTags.FocusedRowHandle;
                         _staticTagList.Clear();
                         e1.StaticList.ForEach(s => _staticTagList.Add(s));
                         gcStaticTags.RefreshDataSource();
-                        gvStaticTags.TopRowIndex = focusedRowHandel;
-                        gvStaticTags.FocusedRowHandle = focusedRowHandel1;
+                        gvStaticTags.TopRowIndex = topRowIndex;
+                        gvStaticTags.FocusedRowHandle = focusedRowHandle;
                     }));
 
 
@@ -623,9 +623,7 @@ namespace TrackIS.Manager.SubForms
             // False sorts before true, so named tags come first and invalid ones last, each group
             // in alphabetical order. For example, "B", "Invalid:X", "A" becomes "A", "B",
             // "Invalid:X". A name that itself contains "Invalid" also sorts last.
-            var result1 = result.OrderBy(i => i.Contains("Invalid")).ThenBy(i => i).ToList();
-
-            return result1;
+            return result.OrderBy(i => i.Contains("Invalid")).ThenBy(i => i).ToList();
         }
 
     }

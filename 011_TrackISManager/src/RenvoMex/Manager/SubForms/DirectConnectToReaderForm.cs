@@ -492,8 +492,8 @@ namespace TrackIS.Manager.SubForms
 
                 if (staticQueue.Count > 0)
                 {
-                    var ticksToRemove2 = staticQueue.TakeWhile(item => item.TimeStampTick < cutoffStaticTick).ToList();
-                    for (int i = 0; i < ticksToRemove2.Count(); i++)
+                    var staticTicksToRemove = staticQueue.TakeWhile(item => item.TimeStampTick < cutoffStaticTick).ToList();
+                    for (int i = 0; i < staticTicksToRemove.Count(); i++)
                     {
                         staticQueue.Dequeue();
                     }
