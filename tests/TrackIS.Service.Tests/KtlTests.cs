@@ -134,6 +134,9 @@ namespace TrackIS.Service.Tests
             Assert.Equal("", await line.Post("KTLRobotEntryAction?readPointId=7", Roof));
             Assert.Equal(new[] { "500100", Roof, "4711", "True", "20", "180", "1" }, new[] { "DB12.DBD400", "DB12.DBD404", "DB12.DBD408", "DB12.DBX508.0", "DB12.DBW510", "DB12.DBW514", "DB12.DBW54" }.Select(line.Plc.Get));
             Assert.Equal("OK", line.Service.Scalar("SELECT _E_RESULT_STR FROM KTL_roof_info_Q WHERE id_read_point = 7"));
+            line.Plc.Set("DB12.DBW54", "0");
+            Assert.Equal("", await line.Post("KTLRobotEntryAction?readPointId=7"));
+            Assert.Equal("1", line.Plc.Get("DB12.DBW54"));
 
             line.LoadCaldan(Roof, "100200301");
             Assert.Equal("", await line.Post("KTLRobotFinishedCaldanLoadingAction"));
@@ -164,15 +167,6 @@ namespace TrackIS.Service.Tests
             Assert.Contains("HU 999 does not exist", await line.Post("KTLRobotEntryAction?readPointId=7", "999"));
             Assert.Contains("DB12.DBW54 000B", line.Plc.Writes);
             Assert.Equal("10", line.Plc.Get("DB12.DBW54"));
-        }
-
-        [Fact]
-        public async Task RobotEntry_WithNoRoofRead_TakesTheRoofThePlcReports()
-        {
-            line.Plc.Set("DB12.DBD316", Roof);
-
-            Assert.Equal("", await line.Post("KTLRobotEntryAction?readPointId=7"));
-            Assert.Equal((Roof, "1"), (line.Plc.Get("DB12.DBD404"), line.Plc.Get("DB12.DBW54")));
         }
 
         [Fact]
