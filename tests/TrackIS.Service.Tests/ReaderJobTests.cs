@@ -31,7 +31,9 @@ namespace TrackIS.Service.Tests
                 INSERT INTO read_point (id_reader, name, continuous, trigger_autostop_in_ms, min_acceptable_RSSI, analyse_time_scope_in_ms, output_on_every_analyse_interval, output_on_trigger_stop, output_only_best_tag, validated_tags_only) VALUES (1, 'Dock C', 0, 0, -70, 3000, 0, 1, 0, 0);
                 INSERT INTO antenna (id_read_point, power_level, name, physical_port_number, discrimination) VALUES (3, 300, 'C3', 3, 0);
                 INSERT INTO event_input (trigger_rfid_reading, name, db_connection_string, db_trigger_query, db_trigger_value, id_input_event_type) VALUES (1, 'Dock gate', @connection, 'SELECT string_value FROM setting WHERE name = ''dock gate''', 'open', 1);
-                INSERT INTO read_point_events (id_read_point, id_event_input, id_event_output, output_event_execution_order) VALUES (3, 4, 1, 0);",
+                INSERT INTO read_point_events (id_read_point, id_event_input, id_event_output, output_event_execution_order) VALUES (3, 4, 1, 0);
+                INSERT INTO event_input (trigger_rfid_reading, name, db_connection_string, db_trigger_query, db_trigger_value, id_input_event_type) VALUES (0, 'Dock bell', @connection, 'SELECT string_value FROM setting WHERE name = ''dock bell''', 'ring', 1);
+                INSERT INTO read_point_events (id_read_point, id_event_input, id_event_output, output_event_execution_order) VALUES (3, 5, 1, 0);",
                 ("@address", $"http://127.0.0.1:{outputPort}/erp"), ("@connection", Service.ConnectionString));
 
             recorder = new CallRecorder(Service, outputPort);
@@ -213,6 +215,13 @@ namespace TrackIS.Service.Tests
             service.Execute("UPDATE setting SET string_value = 'closed' WHERE name = 'dock gate'");
 
             Assert.True(RunningReader.WaitFor(() => running.Calls("DATABASE TRIGGER:DATA ALL GOOD (STOP)").Count > stopsBefore), "no stop");
+
+            service.Execute("INSERT INTO setting (name, string_value) VALUES ('dock bell', 'ring')");
+            Assert.True(RunningReader.WaitFor(() => running.Calls("Dock bell: GENERATING OUTPUT EVENTS").Count > 0), "no output events");
+            Thread.Sleep(1000);
+            int generated = running.Calls("Dock bell: GENERATING OUTPUT EVENTS").Count;
+            Thread.Sleep(1500);
+            Assert.Equal(generated, running.Calls("Dock bell: GENERATING OUTPUT EVENTS").Count);
         }
 
         [Fact]
