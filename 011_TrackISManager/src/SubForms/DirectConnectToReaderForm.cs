@@ -93,14 +93,7 @@ namespace TrackIS.Manager.SubForms
             {
                 using (var ping = new System.Net.NetworkInformation.Ping())
                 {
-                    System.Net.NetworkInformation.PingReply reply = null;
-                    try
-                    {
-                        reply = ping.Send(teReaderIP.Text);
-                    }
-                    catch (System.Net.NetworkInformation.PingException) { }
-                    catch (System.Net.Sockets.SocketException) { }
-                    catch (ArgumentException) { }
+                    var reply = SendPing(ping, teReaderIP.Text);
                     if(reply != null && reply.Status == System.Net.NetworkInformation.IPStatus.Success)
                     {
                         btnPing.Appearance.BackColor = System.Drawing.Color.Green;
@@ -113,6 +106,22 @@ namespace TrackIS.Manager.SubForms
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// An empty or unresolvable address gives no reply instead of an exception (Mono throws
+        /// SocketException where .NET Framework throws PingException).
+        /// </summary>
+        private static NetworkInformation.PingReply SendPing(NetworkInformation.Ping ping, string address)
+        {
+            try
+            {
+                return ping.Send(address);
+            }
+            catch (NetworkInformation.PingException) { }
+            catch (System.Net.Sockets.SocketException) { }
+            catch (ArgumentException) { }
+            return null;
         }
 
         private void teReaderIP_EditValueChanged(object sender, EventArgs e)
@@ -258,14 +267,7 @@ namespace TrackIS.Manager.SubForms
                 {
                     // A connection is only tried after a successful ping. A failed ping leaves the
                     // form unchanged and shows no message.
-                    NetworkInformation.PingReply reply = null;
-                    try
-                    {
-                        reply = ping.Send(readerIP);
-                    }
-                    catch (NetworkInformation.PingException) { }
-                    catch (System.Net.Sockets.SocketException) { }
-                    catch (ArgumentException) { }
+                    var reply = SendPing(ping, readerIP);
                     if (reply != null && reply.Status == NetworkInformation.IPStatus.Success)
                     {
                         var connected = false;
