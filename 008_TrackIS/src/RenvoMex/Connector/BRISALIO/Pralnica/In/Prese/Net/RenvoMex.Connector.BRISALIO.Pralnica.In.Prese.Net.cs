@@ -741,11 +741,12 @@ namespace TrackIS.Connector.BRISALIO.Pralnica.In.Prese.Net
                             if (plcTask.Wait(5000))
                             {
                                 plcReadResult = plcTask.Result ?? new List<BinContentInput>();
-                                if (plcReadResult.Any(b => !string.IsNullOrEmpty(b.Error)))
+                                string readError = plcReadResult.FirstOrDefault(b => !string.IsNullOrEmpty(b.Error))?.Error;
+                                if (readError != null)
                                 {
                                     ReportErrorToTargetPLC_Input(PLCIP, HMIError.plcReportedError);
                                     SetMOXAOutput(moxaIP, moxaOutputPins, "0,1,1");
-                                    SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), $"ERROR:PLC Read Error (PLC IP: {PLCIP}, BIN: {binNumber}): {plcReadResult.First(b => !string.IsNullOrEmpty(b.Error)).Error}", CommonVariables.Instance.ProgramVersion, LogEventLevel.Error);
+                                    SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), $"ERROR:PLC Read Error (PLC IP: {PLCIP}, BIN: {binNumber}): {readError}", CommonVariables.Instance.ProgramVersion, LogEventLevel.Error);
                                     return false;
                                 }
                                 if (plcReadResult.Count == 0)
