@@ -153,7 +153,7 @@ namespace TrackIS.Service.Tests
         }
 
         [Fact]
-        public void TriggerStacking_NewerDelayedStopCancelsTheOlder_AndTheStopAnalysesTheWholeStack()
+        public void TriggerStacking_NewerDelayedStopCancelsTheOlderOfItsReadPoint_AndTheStopAnalysesTheWholeStack()
         {
             RFIDData readPoint = NewReadPoint(7306, scopeInms: 200);
             readPoint.AllowTriggerStacking = true;
@@ -181,6 +181,14 @@ namespace TrackIS.Service.Tests
             TAGAnalyseResult result = Assert.Single(Assert.Single(RaisedFor(readPoint)));
             Assert.Equal((tag, 3), (result.TagEPC, result.CountInTimeFrame));
             Assert.False(readPoint.IsDataCollectionTriggered());
+
+            // A delayed stop of another read point leaves the pending one in place.
+            RFIDData first = NewReadPoint(7307), second = NewReadPoint(7308);
+            first.TriggerDataCollection(true, 9);
+            second.TriggerDataCollection(true, 9);
+            service.StopTriggerDataCollectionWithDelay(first.ReadPointId, 9, "first", 100);
+            service.StopTriggerDataCollectionWithDelay(second.ReadPointId, 9, "second", 100);
+            Assert.True(RunningReader.WaitFor(() => !first.IsDataCollectionTriggered() && !second.IsDataCollectionTriggered(), 2000));
         }
 
         private RFIDData NewReadPoint(int id, int scopeInms = 2000)

@@ -66,9 +66,9 @@ namespace TrackIS.Service.Net
                                 //if stacking trigger is allowed cancel cancelationtoken for triggerstop delay
                                 if (RFIDReadDataStorageObject.storage[_inputEvent.id_read_point].AllowTriggerStacking)
                                 {
-                                    // A pass while collection is already running cancels any
-                                    // pending delayed stop, so the stacked trigger continues.
-                                    _cancellationTokenSourceDelayStoppingTrigger?.Cancel();
+                                    // A pass while collection is already running cancels the read
+                                    // point's pending delayed stop, so the stacked trigger continues.
+                                    if (_cancellationTokenSourceDelayStoppingTrigger.TryGetValue(_inputEvent.id_read_point, out CancellationTokenSource pendingStop)) pendingStop.Cancel();
                                 }
 
                                 //Improved implementaion of autostop feature

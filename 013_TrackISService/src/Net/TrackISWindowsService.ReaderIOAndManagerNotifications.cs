@@ -342,15 +342,15 @@ namespace TrackIS.Service.Net
         }
 
         /// <summary>
-        /// Only one delayed stop is pending at any time across all read points: a new call cancels
-        /// the previous wait, so that earlier stop never runs. For example, stop A with delay 500
-        /// followed 200 ms later by stop B means only B's stop happens.
+        /// Only one delayed stop is pending at any time for a read point: a new call cancels the
+        /// read point's previous wait, so that earlier stop never runs. For example, stop A with
+        /// delay 500 followed 200 ms later by stop B of the same read point means only B's stop happens.
         /// </summary>
         public async void StopTriggerDataCollectionWithDelay(int id_read_point, int id_event_input, string name, int? delay)
         {
-            // Ensure only one delayed execution at a time (cancel previous delay)
-            _cancellationTokenSourceDelayStoppingTrigger?.Cancel();
-            _cancellationTokenSourceDelayStoppingTrigger = new CancellationTokenSource();
+            // Ensure only one delayed execution at a time per read point (cancel its previous delay)
+            CancellationTokenSource delayTokenSource = new CancellationTokenSource();
+            _cancellationTokenSourceDelayStoppingTrigger.AddOrUpdate(id_read_point, delayTokenSource, (_, previous) => { previous.Cancel(); return delayTokenSource; });
 
             try
             {
@@ -358,7 +358,7 @@ namespace TrackIS.Service.Net
                 {
                     // When delay is null the stop runs at once. The message below then reports 0
                     // ms.
-                    await Task.Delay(delay.Value, _cancellationTokenSourceDelayStoppingTrigger.Token);
+                    await Task.Delay(delay.Value, delayTokenSource.Token);
                 }
                 SendMessageToManagers($" MULTI IO TRIGGER {name} :DATA ALL GOOD (STOP WAS DELAYED FOR {delay.GetValueOrDefault()} ms BECAUSE OF TRIGGER STACKING OPTION ENABLED) ");
 

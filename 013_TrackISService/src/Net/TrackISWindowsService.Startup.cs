@@ -28,7 +28,7 @@ namespace TrackIS.Service.Net
         public static EventHandler<TagAnalysisEventArgs> AnalyseResultEvent;
         public static EventHandler<TagHitCountEventArgs> HitCountEvent;
         public static EventHandler<ReaderGPIStateEventArgs> GPIStatusEvent;
-        private static CancellationTokenSource _cancellationTokenSourceDelayStoppingTrigger;
+        private static readonly ConcurrentDictionary<int, CancellationTokenSource> _cancellationTokenSourceDelayStoppingTrigger = new();
 
         private AggregatorState aggregatorState = new AggregatorState();
         private readonly HttpClient httpClient = new HttpClient() { Timeout = TimeSpan.FromSeconds(5) };
