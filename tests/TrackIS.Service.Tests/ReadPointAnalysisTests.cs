@@ -1,8 +1,10 @@
 using System.Diagnostics;
+using System.Reflection;
 using System.Text.Json;
 using Symbol.RFID3;
 using TrackIS.Service.CustomEventArgs;
 using TrackIS.Service.Net;
+using TrackIS.Service.Plugins;
 using TrackIS.SharedMethods;
 using Xunit;
 using static TrackIS.Service.Domain.RFIDReadDataStorage;
@@ -70,6 +72,11 @@ namespace TrackIS.Service.Tests
             TAGAnalyseResult best = service.GetBestTagOfReadpoint(readPoint.ReadPointId);
             Assert.Equal(("Alpha", false), (best.TagName, best.Error));
             Assert.Contains($"\"TagEPC\":\"{strong}\"", service.GetBestTagOfReadpointFlat(readPoint.ReadPointId));
+            // Each transformation plugin's output keeps a key of its own.
+            typeof(TrackISWindowsService).GetField("transformationInstances", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(service, new List<Tuple<string, ITagDataTransformation>> { new("Up", new Prefix("U")), new("Low", new Prefix("L")) });
+            string flat = service.GetBestTagOfReadpointFlat(readPoint.ReadPointId);
+            Assert.Contains("\"TransformationJson0\":\"U:Alpha\"", flat);
+            Assert.Contains("\"TransformationJson1\":\"L:Alpha\"", flat);
             Assert.Equal(strong, Assert.Single(service.GetBestNTagsOfReadpoint(readPoint.ReadPointId, 1)).TagEPC);
             // The stored analysis still holds the discriminated tag, only the raised list leaves it out.
             List<TAGAnalyseResult> all = service.GetAllTagsOfReadpoint(readPoint.ReadPointId);
@@ -189,6 +196,12 @@ namespace TrackIS.Service.Tests
             service.StopTriggerDataCollectionWithDelay(first.ReadPointId, 9, "first", 100);
             service.StopTriggerDataCollectionWithDelay(second.ReadPointId, 9, "second", 100);
             Assert.True(RunningReader.WaitFor(() => !first.IsDataCollectionTriggered() && !second.IsDataCollectionTriggered(), 2000));
+        }
+
+        private sealed class Prefix(string prefix) : ITagDataTransformation
+        {
+            public object TransformTAGName(string TAGName) => prefix + ":" + TAGName;
+            public TransformationStatus GetStatus() => new TransformationStatus { success = true };
         }
 
         private RFIDData NewReadPoint(int id, int scopeInms = 2000)

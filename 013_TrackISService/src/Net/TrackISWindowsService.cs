@@ -446,10 +446,9 @@ namespace TrackIS.Service.Net
                                 int lastDotIndex = keyvalue.Key.LastIndexOf(".");
                                 string key = lastDotIndex > -1 ? keyvalue.Key.Substring(lastDotIndex + 1) : keyvalue.Key;
 
-                                // The pattern only matches a number between two dots, so bracketed
-                                // array indexes like "[0]" do not match and same-named leaves from
-                                // different array elements collapse to one key.
-                                Match number = Regex.Match(keyvalue.Key.ToString(), @"\.([0-9]+)\.");
+                                // An array element's index is appended, e.g.
+                                // "JsonTransformations[1].TransformationJson" becomes "TransformationJson1".
+                                Match number = Regex.Match(keyvalue.Key.ToString(), @"\[([0-9]+)\]\.");
                                 if (number.Success)
                                     key += number.Groups[1].Value;
 
