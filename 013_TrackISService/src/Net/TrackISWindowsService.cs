@@ -169,6 +169,7 @@ namespace TrackIS.Service.Net
                     $"Reader {reader.HostName}: skipping EPC prefilters — {prefixes.Count} minimal prefixes (from {allEpcs.Count} tags) exceeds limit of {100}.",
                     CommonVariables.Instance.ProgramVersion,
                     logEventLevel: Serilog.Events.LogEventLevel.Warning);
+                try { reader.Actions.PreFilters.DeleteAll(); } catch { /* best-effort */ }
                 return;
             }
 
