@@ -210,6 +210,9 @@ namespace TrackIS.Service.Tests
             camera.Read("ROOF-9");
 
             Assert.True(RunningReader.WaitFor(() => Convert.ToInt32(service.Scalar("SELECT COUNT(*) FROM client_message_history WHERE message LIKE '%(Zebra Camera) -> Rezultat:ROOF-9'")) == 1), "no cycle");
+            // While the camera is gone its reconnect attempts still let Stop process through.
+            camera.Dispose();
+            Assert.True(service.WaitForOutput("Connection error"), "no reconnect attempt");
             Assert.Equal("false", await service.Get("TrackIS_Service/StopProcess"));
             Assert.True(service.WaitForOutput("Disconnected from camera."));
         }

@@ -63,10 +63,13 @@ namespace TrackIS.Service.Net.Domain
                 this._readPointId = readPointId;
                 this._sourceInputTriggerId = sourceInputTriggerId;
 
-                this.ConnectToCamera();
+                if (!this.ConnectToCamera()) this.AttemptReconnect();
             }
 
-            private void ConnectToCamera()
+            /// <summary>
+            /// One connect attempt; false when it failed.
+            /// </summary>
+            private bool ConnectToCamera()
             {
                 lock (this.syncLock)
                 {
@@ -85,11 +88,13 @@ namespace TrackIS.Service.Net.Domain
 
                         this.StartReadingData();
                         this.StartMonitoringConnection();
+                        return true;
                     }
                     catch (Exception ex)
                     {
                         SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), "Connection error: " + ex.Message, CommonVariables.Instance.ProgramVersion, Serilog.Events.LogEventLevel.Error);
-                        this.AttemptReconnect();
+                        this.tcpClient?.Close();
+                        return false;
                     }
                 }
             }
@@ -199,13 +204,19 @@ namespace TrackIS.Service.Net.Domain
 
             /// <summary>
             /// Retries with a 2-second pause each time and no limit, and the thread doing the
-            /// reconnect is blocked while it runs.
+            /// reconnect is blocked while it runs. The lock is held only during each attempt, and
+            /// a DisconnectCamera between attempts cancels the failed attempt's token source and
+            /// ends the retries.
             /// </summary>
             private void AttemptReconnect()
             {
                 this.DisconnectCamera();
                 Thread.Sleep(2000); // Wait before attempting to reconnect
-                this.ConnectToCamera();
+                while (!this.ConnectToCamera())
+                {
+                    Thread.Sleep(2000);
+                    if (this.cancellationTokenSource.IsCancellationRequested) return;
+                }
             }
 
             public void DisconnectCamera()
@@ -255,11 +266,13 @@ namespace TrackIS.Service.Net.Domain
             {
                 // ConnectToCamera makes its own token source as well, so the one made here is
                 // replaced at once.
+                bool connected;
                 lock (this.syncLock)
                 {
                     this.cancellationTokenSource = new CancellationTokenSource();
-                    this.ConnectToCamera();
+                    connected = this.ConnectToCamera();
                 }
+                if (!connected) this.AttemptReconnect();
             }
         }
     }
