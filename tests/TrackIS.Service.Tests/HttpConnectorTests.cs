@@ -44,6 +44,9 @@ namespace TrackIS.Service.Tests
 
             Assert.True(RunningReader.WaitFor(() => GpoOn(3) > before[2] && reader.ReceivedCommands.Last(command => command.StartsWith("GPO 3")) == "GPO 3 0"));
             Assert.True(GpoOn(1) > before[0] && GpoOn(2) > before[1]);
+            // A pin the reader doesn't have fails the call, and the service keeps answering.
+            Assert.False((await service.Http.GetAsync("TrackIS_Service/QualenixGate/TestSemaphore?readPointId=1&greenPin=9")).IsSuccessStatusCode);
+            Assert.Contains("isRunning", await service.Get("TrackIS_Service/GetAggregatorState"));
         }
 
         [Fact]

@@ -54,7 +54,7 @@ namespace TrackIS.Service.Communication
         }
 
         [HttpGet]
-        public IActionResult TestSemaphore(
+        public async Task<IActionResult> TestSemaphore(
             int readPointId = 1,
             int redPin = 3,
             int yellowPin = 2,
@@ -72,7 +72,7 @@ namespace TrackIS.Service.Communication
                 SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), "ERROR: Parent reader not found", CommonVariables.Instance.ProgramVersion, LogEventLevel.Error);
                 return BadRequest("ERROR: Parent reader not found");
             }
-            SharedFunctions.TestSemaphore(parentRFIDReader, redPin, yellowPin, greenPin, timeInms);
+            await SharedFunctions.TestSemaphore(parentRFIDReader, redPin, yellowPin, greenPin, timeInms);
             return Ok();
         }
 

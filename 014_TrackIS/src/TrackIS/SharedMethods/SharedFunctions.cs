@@ -276,7 +276,7 @@ namespace TrackIS.SharedMethods
             gpoPort.PortState = Symbol.RFID3.GPOs.GPO_PORT_STATE.FALSE;
         }
 
-        public static async void TestSemaphore(RFIDReader parentReader, int redPin = 3, int yellowPin = 2, int greenPin = 1 , int timeInms = 250)
+        public static async Task TestSemaphore(RFIDReader parentReader, int redPin = 3, int yellowPin = 2, int greenPin = 1 , int timeInms = 250)
         {
             Symbol.RFID3.GPOs.Port gpoGreen = parentReader.Config.GPO[(greenPin)];
             Symbol.RFID3.GPOs.Port gpoYellow = parentReader.Config.GPO[(yellowPin)];
