@@ -14,6 +14,8 @@ namespace TrackIS.Service.Net.Communication
     public class GalbevexRFIDInventoryController : ControllerBase
     {
         private static readonly string UploadFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "uploads");
+        // An unpacked .gz may be as large as Kestrel lets a request body be (its default limit).
+        private const long MaxUnpackedBytes = 30_000_000;
 
         [HttpPost]
         public async Task<IActionResult> UploadFile(IFormFile file)
@@ -58,12 +60,26 @@ namespace TrackIS.Service.Net.Communication
                         while (System.IO.File.Exists(decompressedPath));
                     }
 
+                    long unpacked = 0;
                     using (var gzStream = new FileStream(destination, FileMode.Open, FileAccess.Read))
                     using (var decompressStream = new GZipStream(gzStream, CompressionMode.Decompress))
                     using (var outStream = new FileStream(decompressedPath, FileMode.Create))
-                        await decompressStream.CopyToAsync(outStream);
+                    {
+                        byte[] buffer = new byte[81920];
+                        int read;
+                        while (unpacked <= MaxUnpackedBytes && (read = await decompressStream.ReadAsync(buffer, 0, buffer.Length)) > 0)
+                        {
+                            unpacked += read;
+                            await outStream.WriteAsync(buffer, 0, read);
+                        }
+                    }
 
                     System.IO.File.Delete(destination);
+                    if (unpacked > MaxUnpackedBytes)
+                    {
+                        System.IO.File.Delete(decompressedPath);
+                        return StatusCode(413, $"Unpacked file is larger than {MaxUnpackedBytes} bytes.");
+                    }
                     return Ok(new { fileName = Path.GetFileName(decompressedPath) });
                 }
 
