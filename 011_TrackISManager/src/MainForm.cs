@@ -311,15 +311,16 @@ namespace TrackIS.Manager
 
                         // State is read again after starting because prestart results and reader
                         // connection errors are known only now. Either one stops the process again
-                        // through ResetManagerState before the dialog opens.
+                        // through ResetManagerState before the dialog shows that state.
                         aggregatorState = await GetAggregatorState();
                         if (
                             aggregatorState.prestartCheckSuccessul == false
                             || !aggregatorState.RFIDReadersConnectErrorsString.IsNullOrEmpty()
                         )
                         {
+                            AggregatorState failedState = aggregatorState;
                             ResetManagerState();
-                            StateMessageForm robotPrestartCheckForm = new StateMessageForm(aggregatorState);
+                            StateMessageForm robotPrestartCheckForm = new StateMessageForm(failedState);
                             robotPrestartCheckForm.ShowDialog();
                         }
                         else

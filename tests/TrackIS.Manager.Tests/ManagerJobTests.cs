@@ -99,7 +99,7 @@ namespace TrackIS.Manager.Tests
         }
 
         [Fact]
-        public void StartProcessIsRefusedWhenEnabledReadPointsExceedTheLicences()
+        public void StartProcessIsRefusedWhenEnabledReadPointsExceedTheLicences_AndAFailedPrestartCheckIsShown()
         {
             session.Execute("INSERT INTO reader (name, enabled, id_reader_type, reader_IPv4, antenna_dwell_time) VALUES ('Gate', 1, 0, '127.0.0.1', 0)");
             session.Execute("INSERT INTO read_point (id_reader, name, continuous, trigger_autostop_in_ms, output_on_every_analyse_interval, output_on_trigger_stop, output_only_best_tag, validated_tags_only) SELECT id, 'Gate point', 0, 0, 0, 1, 0, 0 FROM reader WHERE name = 'Gate'");
@@ -111,6 +111,14 @@ namespace TrackIS.Manager.Tests
                 Assert.Contains("Aktivnih je 1, licenciranih pa 0", session.DialogText(refusal));
                 session.Close(refusal);
                 Assert.Contains("\"isRunning\":false", session.ServiceState());
+
+                // Without read points the start goes on; the reader doesn't answer, so the state dialog names it.
+                session.Execute("DELETE FROM read_point");
+                session.Click("btnStartProcess");
+                var state = session.WaitForDialog(f => f is StateMessageForm);
+                Assert.Contains("RFID Reader Gate na IP 127.0.0.1 NI DOSEGLJIV!", session.DialogText(state));
+                session.Close(state);
+                Assert.True(ManagerSession.WaitFor(() => session.ServiceState().Contains("\"isRunning\":false")));
             }
             finally
             {
