@@ -171,7 +171,8 @@ namespace TrackIS.Manager.Tests
         [Fact]
         public void WebEventEditorOfAnOutputEventSavesItsPairs()
         {
-            session.Execute("INSERT INTO event_output (name, id_output_event_type, active, web_event_endpoint, id_web_event_request_type, web_event_JSON_keys, web_event_JSON_values) VALUES ('To ERP', 3, 1, 'http://127.0.0.1:9/erp', 1, 'station', '{Dock}')");
+            // The headers are stored with more values than keys.
+            session.Execute("INSERT INTO event_output (name, id_output_event_type, active, web_event_endpoint, id_web_event_request_type, web_event_JSON_keys, web_event_JSON_values, web_event_headers_keys, web_event_headers_values) VALUES ('To ERP', 3, 1, 'http://127.0.0.1:9/erp', 1, 'station', '{Dock}', 'line,shift', 'L1,A,L2')");
             var form = Open<OutputEventConfiguration>("barButtonItemConfigureOutputEvents");
             try
             {
@@ -189,6 +190,8 @@ namespace TrackIS.Manager.Tests
                 {
                     var json = (DataGridView)session.Field("jsonItems", editor);
                     Assert.Equal("Dock", json.Rows[0].Cells["Value"].Value);
+                    var headers = (DataGridView)session.Field("headerItems", editor);
+                    Assert.Equal(("L1", "A"), (headers.Rows[0].Cells["Value"].Value, headers.Rows[1].Cells["Value"].Value));
                     ((DataTable)((DataGridView)session.Field("queryItems", editor)).DataSource).Rows.Add("gate", "7");
                     return 0;
                 });

@@ -81,7 +81,7 @@ namespace TrackIS.SharedMethods
                 else //ali pa če niso ključi pri stringu vrednosti sestavimo "ročno" dict z istimi ključi [{"KLJUČ1","KLJUČ2","VREDNOST1","VREDNOST2","VREDNOST3","VREDNOST4"}] 
                 {
                     List<string> valStrings2 = values.Split(',').ToList();
-                    for (int i = 0; i < valStrings2.Count; i++)
+                    for (int i = 0; i < valStrings2.Count && i < restItemList.Count; i++)
                     {
                         restItemList[i].Value = valStrings2[i];
                     }
