@@ -9,7 +9,7 @@ using TrackIS.SharedMethods;
 namespace TrackIS.Service.Net.Communication
 {
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method)]
-    public class HideInSwaggerAttribute : Attribute
+    public partial class HideInSwaggerAttribute : Attribute
     {
     }
 
