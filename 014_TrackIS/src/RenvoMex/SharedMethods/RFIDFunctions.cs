@@ -392,21 +392,6 @@ namespace TrackIS.SharedMethods
                 // to all antennas.
                 if (selected.Length > 0) inventoryAntennaInfo = new Symbol.RFID3.AntennaInfo(selected);
             }
-            try
-            {
-                rfidReader.Actions.Inventory.Perform(null, new TriggerInfo(), inventoryAntennaInfo);
-            }
-            catch (Symbol.RFID3.OperationFailureException ex)
-            {
-                // Ghost session recovery: the reader still thinks an inventory is running
-                // (SetSession against it would return RFID_SEQ_INVENTORY_RUNNING). Stop and
-                // retry once. The stop must itself not throw, or the retry dispatch would
-                // not happen — wrap defensively.
-                SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), $"Reader {rfidReader.HostName}: Inventory.Perform failed ({ex.Message}), stopping and retrying.", CommonVariables.Instance.ProgramVersion, LogEventLevel.Warning, null);
-                try { rfidReader.Actions.Inventory.Stop(); } catch { /* ignore */ }
-                // The retry is not guarded, so a second failure propagates to the caller.
-                rfidReader.Actions.Inventory.Perform(null, new TriggerInfo(), inventoryAntennaInfo);
-            }
 
             // Now apply extended features (stateAware + fastRF). These touch RF mode /
             // singulation control and are independent of dwell.
@@ -448,6 +433,24 @@ namespace TrackIS.SharedMethods
                     }
                     rfidReader.Config.Antennas[antenna].SetSingulationControl(s1_singulationControl);
                 }
+            }
+
+            // The inventory starts once RF mode and singulation are set, as the reader refuses
+            // configuration while an inventory runs.
+            try
+            {
+                rfidReader.Actions.Inventory.Perform(null, new TriggerInfo(), inventoryAntennaInfo);
+            }
+            catch (Symbol.RFID3.OperationFailureException ex)
+            {
+                // Ghost session recovery: the reader still thinks an inventory is running
+                // (SetSession against it would return RFID_SEQ_INVENTORY_RUNNING). Stop and
+                // retry once. The stop must itself not throw, or the retry dispatch would
+                // not happen — wrap defensively.
+                SharedFunctions.LogEvent(SharedFunctions.GetCurrentMethod(), $"Reader {rfidReader.HostName}: Inventory.Perform failed ({ex.Message}), stopping and retrying.", CommonVariables.Instance.ProgramVersion, LogEventLevel.Warning, null);
+                try { rfidReader.Actions.Inventory.Stop(); } catch { /* ignore */ }
+                // The retry is not guarded, so a second failure propagates to the caller.
+                rfidReader.Actions.Inventory.Perform(null, new TriggerInfo(), inventoryAntennaInfo);
             }
 
             // Verify readback of what the reader actually applied for each connected antenna.
