@@ -234,9 +234,9 @@ namespace TrackIS.Service.Net
 
                             string contentJson = WebEventFunctions.GetContentList(ContentItemListList);
 
-                            // No request goes out when there are no results, even though the URL
-                            // was already built from the blank result.
-                            if (results != null && results.Count>0)
+                            // A request goes out also without results: its URL, query and headers
+                            // come from the blank result and its body is an empty list.
+                            if (firstResult != null)
                             {
                                 // The request runs on a fire-and-forget task. The status check's
                                 // WebException is not seen by the catch blocks below; a
