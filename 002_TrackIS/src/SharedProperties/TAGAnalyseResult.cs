@@ -41,7 +41,7 @@ namespace TrackIS.SharedProperties
         {
             get
             {
-                return (error == true) ? 0 : (DateTime.Now.Ticks - AnalyseTimestamp) / 1000;
+                return (error == true) ? 0 : (DateTime.Now.Ticks - AnalyseTimestamp) / TimeSpan.TicksPerMillisecond;
             }
         }
 

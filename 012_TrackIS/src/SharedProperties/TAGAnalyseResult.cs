@@ -71,7 +71,7 @@ namespace TrackIS.SharedProperties
         /// </summary>
         public long AnalyseAgeInms
         {
-            get => error ? 0 : (DateTime.Now.Ticks - this.AnalyseTimestamp) / 1000;
+            get => error ? 0 : (DateTime.Now.Ticks - this.AnalyseTimestamp) / TimeSpan.TicksPerMillisecond;
         }
         /// <summary>
         /// It is possible for multiple transformation plugins to be defined for one ReadPoint or one ReadPoint/Antenna combination
