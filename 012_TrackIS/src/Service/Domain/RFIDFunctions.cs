@@ -321,9 +321,7 @@ namespace TrackIS.Service.Domain
         foreach (ushort A in rfidReader.Config.Antennas.AvailableAntennas)
         {
           AntennaRfConfig antennaRfConfig = rfidReader.Config.Antennas[A].GetRfConfig();
-          // The stop trigger is set to N attempts, so the value is an attempt count rather than a
-          // time span, whatever the parameter name says.
-          antennaRfConfig.AntennaStopTriggerConfig.StopTriggerType = ANTENNA_STOP_TRIGGER_TYPE.ANTENNA_STOP_TRIGGER_TYPE_N_ATTEMPTS;
+          antennaRfConfig.AntennaStopTriggerConfig.StopTriggerType = ANTENNA_STOP_TRIGGER_TYPE.ANTENNA_STOP_ON_DWELL_TIME;
           antennaRfConfig.AntennaStopTriggerConfig.AntennaStopConditionValue = antennaDwellTime; // nastavi maksimalen čas, ko antenna išče tag
           rfidReader.Config.Antennas[A].SetRfConfig(antennaRfConfig);
         }
